@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using UnityEngine;
+
+public class FBucketInfo
+{
+	public List<float> Thresholds = new List<float>();
+
+	public bool LoadXml(XmlElement root)
+	{
+		foreach(XmlNode node in root.ChildNodes)
+		{
+			if(node.NodeType != XmlNodeType.Element)
+				continue;
+
+			XmlElement elem = node as XmlElement;
+			if(elem == null)
+				continue;
+
+			if(elem.Name == "Threshold")
+			{
+				float val = 0.0f;
+				if(float.TryParse(elem.GetAttribute("Value"), out val)== false)
+				{
+					Debug.LogError("invalid bucket threshold value");
+					continue;
+				}
+				Thresholds.Add(val);
+			}
+			else if(elem.Name == "Thresholds")
+			{
+				float start = 0.0f;
+				if(float.TryParse(elem.GetAttribute("Start"), out start)== false)
+					continue;
+
+				float end = 0.0f;
+				if(float.TryParse(elem.GetAttribute("End"), out end)== false)
+					continue;
+
+				float incre = 0.0f;
+				if(float.TryParse(elem.GetAttribute("Increment"), out incre)== false)
+					continue;
+
+				for(float cur = start; cur <= end; cur += incre)
+					Thresholds.Add(cur);
+			}
+		}
+
+		if(Thresholds.Count <= 0)
+			return false;
+
+		// sort in order of lowest to highest
+		Thresholds.Sort();
+
+		return true;
+	}
+
+	public int IndexOfFirstAbove(float val)
+	{
+		int n = Thresholds.Count;
+		for(int i = 0; i < n-1; ++i)
+		{
+			if(val < Thresholds[i])
+				return i;
+		}
+
+		if(val <= Thresholds[n-1])
+			return n-1;
+
+		return n;
+	}
+
+	public string Bucket(float val)
+	{
+		int index = IndexOfFirstAbove(val);
+		if(index == 0)
+			return "< " + Thresholds[0];
+		if(index >= Thresholds.Count)
+			return "> " + Thresholds[Thresholds.Count - 1];
+
+		return Thresholds[index-1].ToString() + "-" + Thresholds[index];
+	}
+}
+
+public class FBucketer
+{
+	protected static Dictionary<string, FBucketInfo> mBucketInfos = new Dictionary<string, FBucketInfo>();
+
+	public static void Init(string filename)
+	{
+		// load the bucket xml file
+		XmlDocument doc = new XmlDocument();
+		doc.XmlResolver = null;
+		try
+		{
+			TextAsset ta = (TextAsset)Resources.Load(filename, typeof(TextAsset));
+			doc.LoadXml (ta.text);
+			XmlElement root = doc.DocumentElement;
+			if(root == null)
+			{
+				Debug.LogError("Failed to load/parse bucket file");
+				return;
+			}
+
+			foreach(XmlNode node in root.ChildNodes)
+			{
+				if(node.NodeType != XmlNodeType.Element)
+					continue;
+
+				XmlElement elem = node as XmlElement;
+				if(elem == null)
+					continue;
+
+				string name = elem.GetAttribute("Name");
+				if(name == null)
+					continue;
+
+				FBucketInfo info = new FBucketInfo();
+				bool success = info.LoadXml(elem);
+				if(success == false)
+					continue;
+
+				mBucketInfos.Add(name, info);
+			}
+		}
+		catch(Exception e)
+		{
+			Debug.LogError ("Failed to load/parse bucket file: " + e);
+		}
+	}
+
+	public static string Bucket(string bucketInfoName, float val)
+	{
+		FBucketInfo bi;
+		if(mBucketInfos.TryGetValue(bucketInfoName, out bi) == false)
+			return null;
+
+		return bi.Bucket(val);
+	}
+}

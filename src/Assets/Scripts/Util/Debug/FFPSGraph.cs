@@ -1,0 +1,42 @@
+using UnityEngine;
+
+public class FFPSGraph : MonoBehaviour
+{
+    protected CircularBuffer<float> mFrameTimes = new CircularBuffer<float>(100, true);
+    protected LineRenderer mGraph;
+    private Color cColor = new Color(1f, 1f, 1f, 0.5f);
+    private const float cLineWidth = 0.008f;
+    protected float mLastTime;
+
+    private void Start()
+    {
+        this.mGraph = base.gameObject.AddComponent<LineRenderer>();
+        this.mGraph.transform.localPosition = new Vector3(0f, 0f, 1f);
+        this.mGraph.useWorldSpace = false;
+        this.mGraph.SetWidth(0.008f, 0.008f);
+        this.mGraph.SetColors(this.cColor, this.cColor);
+        Material material = Resources.Load("White", typeof(Material)) as Material;
+        this.mGraph.material = material;
+        this.mLastTime = Time.realtimeSinceStartup;
+    }
+
+    private void Update()
+    {
+        float frameTime = Time.realtimeSinceStartup - this.mLastTime;
+        this.mLastTime = Time.realtimeSinceStartup;
+        float sample = frameTime;
+        this.mFrameTimes.Put(sample);
+        float maxTime = 0f;
+        this.mGraph.SetVertexCount(this.mFrameTimes.Size);
+        int index = 0;
+        foreach (float time in this.mFrameTimes)
+        {
+            if (time > maxTime)
+            {
+                maxTime = time;
+            }
+            this.mGraph.SetPosition(index, new Vector3((float)index * 3f, time * 5000f, -1999f));
+            index++;
+        }
+    }
+}

@@ -1,0 +1,285 @@
+using System;
+using UnityEngine;
+
+public class FCamera : MonoBehaviour
+{
+    public GameObject FocusObject;
+
+    public Vector3 FocusOffset;
+
+    public Vector3 FocusOffsetWide;
+
+    public float AdjustedFocusOffsetX;
+
+    public float HorizontalDamping = 5f;
+
+    public float FloorChangeDamping = 10f;
+
+    public float VerticalDamping = 5f;
+
+    public float OrthoSize = 7.2f;
+
+    public float OrthoInDamping = 0.25f;
+
+    public float OrthoOutDamping = 0.25f;
+
+    protected Vector3 mSmoothDampVelocity = Vector3.zero;
+
+    protected float mMinimumX = -1000f;
+
+    protected float mMaximumX = 1000f;
+
+    protected bool mInterpolateBoth;
+
+    protected float mInterpolateBothDamping;
+
+    protected bool mFirstUpdate;
+
+    protected float mSmoothOrthoVelocity;
+
+    protected bool mInterpolateY;
+
+    protected Vector3 mScratchPoint1;
+
+    protected Vector3 mDesiredPosition;
+
+    public bool InterpolateY
+    {
+        get
+        {
+            return this.mInterpolateY;
+        }
+        set
+        {
+            this.mInterpolateY = value;
+        }
+    }
+
+    public FCamera()
+    {
+    }
+
+    private void Awake()
+    {
+        FApp.Init();
+        FApp.Camera = this;
+        FApp.Camera.mInterpolateY = false;
+        FApp.Camera.mFirstUpdate = true;
+    }
+
+    private void Update()
+    {
+        if (this.mFirstUpdate)
+        {
+            this.FindMinMaxX();
+            this.CalculateAdjustedFocusOffset();
+            this.mFirstUpdate = false;
+        }
+        if (FApp.HUD != null && FApp.HUD.GameScreen != null && FApp.HUD.GameScreen.Announcement != null)
+        {
+            this.AnnounceUpdate();
+            return;
+        }
+        this.FixedFloorUpdate();
+    }
+
+    public void CalculateAdjustedFocusOffset()
+    {
+        float single = 1.3333334f;
+        float single1 = 1.775f;
+        float single2 = (float)Screen.width / (float)Screen.height;
+        float single3 = (single2 - single) / (single1 - single);
+        float focusOffsetWide = (this.FocusOffsetWide.x - this.FocusOffset.x) * single3 + this.FocusOffset.x;
+        this.AdjustedFocusOffsetX = focusOffsetWide;
+    }
+
+    private Vector3 NearestPoint(Vector3 lineStart, Vector3 lineEnd, Vector3 point)
+    {
+        Vector3 vector3 = Vector3.Normalize(lineEnd - lineStart);
+        float single = Vector3.Dot(point - lineStart, vector3) / Vector3.Dot(vector3, vector3);
+        Vector3 vector31 = lineStart + single * vector3;
+        return vector31;
+    }
+
+    private Vector3 NearestPointStrict(Vector3 lineStart, Vector3 lineEnd, Vector3 point)
+    {
+        Vector3 vector3 = lineEnd - lineStart;
+        Vector3 vector31 = Vector3.Normalize(vector3);
+        float single = Vector3.Dot(point - lineStart, vector31) / Vector3.Dot(vector31, vector31);
+        Vector3 vector32 = lineStart + Mathf.Clamp(single, 0f, Vector3.Magnitude(vector3)) * vector31;
+        return vector32;
+    }
+
+    public void TurnOnInterpolateBoth(float damping)
+    {
+        this.mInterpolateBoth = true;
+        this.mInterpolateBothDamping = damping;
+        this.mSmoothDampVelocity = Vector3.zero;
+    }
+
+    public void TurnOffInterpolateBoth()
+    {
+        this.mInterpolateBoth = false;
+    }
+
+    public void FindMinMaxX()
+    {
+        GameObject gameObject = GameObject.Find("ElevatorRight");
+        if (gameObject != null)
+        {
+            float cameraXOffset = 0f;
+            FElevator component = gameObject.GetComponent<FElevator>();
+            if (component != null)
+            {
+                cameraXOffset = component.CameraXOffset;
+            }
+            this.mMaximumX = gameObject.transform.position.x - cameraXOffset;
+        }
+        gameObject = GameObject.Find("ElevatorLeft");
+        if (gameObject != null)
+        {
+            float single = 0f;
+            FElevator fElevator = gameObject.GetComponent<FElevator>();
+            if (fElevator != null)
+            {
+                single = fElevator.CameraXOffset;
+            }
+            this.mMinimumX = gameObject.transform.position.x + single;
+        }
+    }
+
+    private void FixedFloorUpdate()
+    {
+        if (this.FocusObject == null)
+        {
+            return;
+        }
+        if (FApp.World == null)
+        {
+            return;
+        }
+        float single = Time.deltaTime;
+        this.mDesiredPosition = this.FocusObject.transform.position;
+        if (FApp.World.Hero.HorizontalDirection.x >= 0f)
+        {
+            this.mDesiredPosition.x += this.AdjustedFocusOffsetX;
+        }
+        else
+        {
+            this.mDesiredPosition.x -= this.AdjustedFocusOffsetX;
+        }
+        this.mDesiredPosition.y += this.FocusOffset.y;
+        this.mDesiredPosition.z += this.FocusOffset.z;
+        if (this.mFirstUpdate)
+        {
+            base.transform.position = this.mDesiredPosition;
+            this.mFirstUpdate = false;
+            Camera.main.orthographicSize = this.OrthoSize;
+            return;
+        }
+        float orthographicSize = Camera.main.orthographicSize - this.OrthoSize;
+        if (Mathf.Abs(orthographicSize) > FUtil.Epsilon)
+        {
+            if (orthographicSize >= 0f)
+            {
+                Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, this.OrthoSize, ref this.mSmoothOrthoVelocity, this.OrthoInDamping, float.PositiveInfinity, single);
+            }
+            else
+            {
+                Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, this.OrthoSize, ref this.mSmoothOrthoVelocity, this.OrthoOutDamping, float.PositiveInfinity, single);
+            }
+        }
+        if (this.mInterpolateBoth)
+        {
+            Vector3 vector31 = Vector3.SmoothDamp(base.transform.position, this.mDesiredPosition, ref this.mSmoothDampVelocity, this.mInterpolateBothDamping, float.PositiveInfinity, single);
+            if (vector31.x < this.mMinimumX)
+            {
+                vector31.x = this.mMinimumX;
+            }
+            else if (vector31.x > this.mMaximumX)
+            {
+                vector31.x = this.mMaximumX;
+            }
+            base.transform.position = vector31;
+        }
+        else
+        {
+            float single2 = Mathf.SmoothDamp(base.transform.position.x, this.mDesiredPosition.x, ref this.mSmoothDampVelocity.x, this.HorizontalDamping, float.PositiveInfinity, single);
+            if (single2 < this.mMinimumX)
+            {
+                single2 = this.mMinimumX;
+            }
+            else if (single2 > this.mMaximumX)
+            {
+                single2 = this.mMaximumX;
+            }
+            float mDesiredPosition = base.transform.position.y;
+            if (this.InterpolateY)
+            {
+                mDesiredPosition = Mathf.SmoothDamp(base.transform.position.y, this.mDesiredPosition.y, ref this.mSmoothDampVelocity.y, this.VerticalDamping, float.PositiveInfinity, single);
+            }
+            else
+            {
+                int floorID = -1;
+                if (this.FocusObject == (FApp.Hero as Component).gameObject)
+                {
+                    floorID = FApp.World.Hero.FloorID;
+                }
+                else
+                {
+                    floorID = FApp.World.CalculateHeroFloor(this.FocusObject.transform.position.y);
+                }
+                if (floorID >= 0)
+                {
+                    FFloor item = FApp.World.Floors[floorID];
+                    this.mDesiredPosition.y = item.Elevation;
+                    this.mDesiredPosition.y = this.mDesiredPosition.y + this.FocusOffset.y;
+                    mDesiredPosition = Mathf.SmoothDamp(base.transform.position.y, this.mDesiredPosition.y, ref this.mSmoothDampVelocity.y, this.FloorChangeDamping, float.PositiveInfinity, single);
+                }
+                else
+                {
+                    mDesiredPosition = Mathf.SmoothDamp(base.transform.position.y, this.FocusOffset.y, ref this.mSmoothDampVelocity.y, this.VerticalDamping, float.PositiveInfinity, single);
+                }
+            }
+            base.transform.position = new Vector3(single2, mDesiredPosition, this.mDesiredPosition.z);
+        }
+    }
+
+    protected void AnnounceUpdate()
+    {
+        if (FApp.HUD.GameScreen.Announcement == null)
+        {
+            return;
+        }
+        float single = Time.deltaTime;
+        this.mScratchPoint1 = Vector3.SmoothDamp(base.transform.position, FApp.HUD.GameScreen.Announcement.CameraPosition, ref this.mSmoothDampVelocity, FApp.HUD.GameScreen.Announcement.PositionDamping, float.PositiveInfinity, single);
+        if (this.mScratchPoint1.x < this.mMinimumX)
+        {
+            this.mScratchPoint1.x = this.mMinimumX;
+        }
+        else if (this.mScratchPoint1.x > this.mMaximumX)
+        {
+            this.mScratchPoint1.x = this.mMaximumX;
+        }
+        base.transform.position = this.mScratchPoint1;
+        Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, FApp.HUD.GameScreen.Announcement.OrthoSize, ref this.mSmoothOrthoVelocity, FApp.HUD.GameScreen.Announcement.OrthoDamping, float.PositiveInfinity, single);
+    }
+
+    public bool IsAtDesiredPosition(float epsilon, bool evaluateZ = false)
+    {
+        Vector3 vector3 = this.mDesiredPosition - base.transform.position;
+        if (Mathf.Abs(vector3.x) > epsilon)
+        {
+            return false;
+        }
+        if (Mathf.Abs(vector3.y) > epsilon)
+        {
+            return false;
+        }
+        if (evaluateZ && Mathf.Abs(vector3.z) > epsilon)
+        {
+            return false;
+        }
+        return true;
+    }
+}

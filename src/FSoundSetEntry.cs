@@ -1,0 +1,118 @@
+using UnityEngine;
+using System.Xml;
+
+
+public class FSoundPlaybackInfo
+{
+    public float MinVolume = 1.0f;
+    public float MaxVolume = 1.0f;
+    public float MinPitch = 1.0f;
+    public float MaxPitch = 1.0f;
+
+    public FSoundPlaybackInfo()
+    {
+    }
+
+    public void LoadXml( XmlElement xmlRoot )
+    {
+        float temp;
+
+        if( float.TryParse( xmlRoot.GetAttribute( "Volume" ), out temp ) )
+        {
+            MinVolume = temp;
+            MaxVolume = temp;
+        }
+        if( float.TryParse( xmlRoot.GetAttribute( "MinVolume" ), out temp ) )
+        {
+            MinVolume = temp;
+        }
+        if( float.TryParse( xmlRoot.GetAttribute( "MaxVolume" ), out temp ) )
+        {
+            MaxVolume = temp;
+        }
+        if( MinVolume > MaxVolume )
+        {
+            FUtil.Swap( ref MinVolume, ref MaxVolume );
+        }
+
+        if( float.TryParse( xmlRoot.GetAttribute( "Pitch" ), out temp ) )
+        {
+            MinPitch = temp;
+            MaxPitch = temp;
+        }
+        if( float.TryParse( xmlRoot.GetAttribute( "MinPitch" ), out temp ) )
+        {
+            MinPitch = temp;
+        }
+        if( float.TryParse( xmlRoot.GetAttribute( "MaxPitch" ), out temp ) )
+        {
+            MaxPitch = temp;
+        }
+        if( MinPitch > MaxPitch )
+        {
+            FUtil.Swap( ref MinPitch, ref MaxPitch );
+        }
+    }
+
+    public float GetVolume( float parentVolume )
+    {
+        float volume = FApp.Random.RangeFloat( MinVolume, MaxVolume );
+
+        volume *= parentVolume;
+
+        return volume;
+    }
+
+    public float GetPitch( float parentPitch )
+    {
+        float pitch = FApp.Random.RangeFloat( MinPitch, MaxPitch );
+
+        pitch *= parentPitch;
+
+        return pitch;
+    }
+}
+
+public class FSoundSetEntry
+{
+    public AudioClip Clip;
+    public FSoundPlaybackInfo PlaybackInfo = new FSoundPlaybackInfo();
+    public int Weight = 1;
+
+    public FSoundSetEntry()
+    {
+    }
+
+    public bool LoadXml( XmlElement xmlRoot )
+    {
+        string name = xmlRoot.GetAttribute( "Name" );
+        if( name == null )
+        {
+            return false;
+        }
+
+        Clip = Resources.Load( "Sounds/" + name ) as AudioClip;
+        if( Clip == null )
+        {
+            Debug.LogError( "failed to load sound: " + name );
+            return false;
+        }
+
+        PlaybackInfo.LoadXml( xmlRoot );
+
+        int tempWeight;
+        if( int.TryParse( xmlRoot.GetAttribute( "Weight" ), out tempWeight ) )
+        {
+            Weight = tempWeight;
+        }
+
+        return true;
+    }
+
+    public FAudioHelper PlayAtPoint( Vector3 position, float parentVolume, float parentPitch, bool looping, bool selfDestruct )
+    {
+        FAudioHelper audioHelper = FApp.SoundManager.PlayClipAtPoint( Clip, position, PlaybackInfo.GetVolume( parentVolume ), PlaybackInfo.GetPitch( parentPitch ), looping, selfDestruct );
+
+        return audioHelper;
+    }
+}

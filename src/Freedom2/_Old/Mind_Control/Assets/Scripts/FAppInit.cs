@@ -1,0 +1,8 @@
+using UnityEngine;
+
+
+public class FAppInit : MonoBehaviour {
+	void Awake() {
+		FApp.Init();
+	}
+}

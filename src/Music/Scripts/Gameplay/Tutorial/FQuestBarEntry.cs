@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[RequireComponent(typeof(UIPanel))]
+public class FQuestBarEntry
+{
+    public FQuestTask task;
+}

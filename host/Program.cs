@@ -1,0 +1,419 @@
+// The start: plays the part of Unity's player for the game's scripts. It registers what the
+// Unity project's asset database would hold (prefabs and scenes, built from the game's own
+// components with blank art), loads the first scene, runs the frame loop and turns commands
+// read from standard input (or a file) into time, button messages, touches and key presses.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml;
+using UnityEngine;
+
+public static class Program
+{
+    public const string FirstScene = "Start";
+
+    // Inspector fields that point at the owner of a widget (filled from an ancestor) or that the
+    // code sets at run time or leaves optional (left empty): never filled with a new child.
+    static readonly HashSet<string> OwnerFields = new HashSet<string> { "BonusScreen", "StartingCardPanel",
+        "Recipient", "ChangeRecipient", "Boss", "InitialFocusObject", "FocusObject", "StartingHero", "SpawnPoint", "HeroPrefabs" };
+    const int ArrayLength = 4;      // bonus cards, quest tasks, tabs, boosts, prize icons
+    const int GridItems = 60;       // items of the store's and the starting card's grids
+    const int MaxDepth = 8;
+
+    public static int Main(string[] args)
+    {
+        RegisterAll();
+        Start();
+        TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
+        bool echo = args.Length > 0 || Console.IsInputRedirected;
+        string line;
+        while ((line = input.ReadLine()) != null)
+        {
+            string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#"))
+                continue;
+            if (echo)
+                Console.WriteLine("> " + line.Trim());
+            if (words[0] == "quit")
+                break;
+            Command(words);
+        }
+        return 0;
+    }
+
+    /// <summary>Loads the first scene and runs its first frame.</summary>
+    public static void Start()
+    {
+        Application.LoadLevel(FirstScene);
+        Engine.Step();
+    }
+
+    public static void Command(string[] words)
+    {
+        switch (words[0])
+        {
+            case "wait":
+                Engine.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+                break;
+            case "send":
+                GameObject target = FindObject(words[1]);
+                if (target == null)
+                    Console.WriteLine("no object named " + words[1]);
+                else if (words.Length > 3)
+                    target.SendMessage(words[2], string.Join(" ", words.Skip(3)));
+                else
+                    target.SendMessage(words[2]);
+                Engine.Step();
+                break;
+            case "tap":
+                Tap();
+                break;
+            case "key":
+                Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+                Engine.Step();
+                break;
+            case "show":
+                Console.Write(Show());
+                break;
+            default:
+                Console.WriteLine("commands: wait SECONDS | send OBJECT METHOD [ARG] | tap | key KEYCODE | show | quit");
+                break;
+        }
+    }
+
+    /// <summary>A finger down and up in the middle of the screen, on what lies on top there: the
+    /// countdown's full-screen button while it waits for a tap, else the game's world layer.</summary>
+    static void Tap()
+    {
+        FGameScreen game = FApp.HUD.GameScreen;
+        GameObject target = game.CountdownPanel.InputButton.activeInHierarchy ? game.CountdownPanel.InputButton : game.WorldLayer;
+        Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2);
+        Engine.SetTouch(middle, TouchPhase.Began);
+        Engine.Step();
+        target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        Engine.SetTouch(middle, TouchPhase.Ended);
+        Engine.Step();
+        target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        Engine.Step();
+    }
+
+    /// <summary>An active object by name (or path), else any object of that name under the scene's roots.</summary>
+    public static GameObject FindObject(string name)
+    {
+        GameObject found = GameObject.Find(name);
+        if (found != null)
+            return found;
+        foreach (Transform root in Roots())
+            foreach (Transform t in Tree(root))
+                if (t.name == name)
+                    return t.gameObject;
+        return null;
+    }
+
+    static IEnumerable<Transform> Roots()
+    {
+        return ((Transform[])UnityEngine.Object.FindObjectsOfType(typeof(Transform))).Where(t => t.parent == null);
+    }
+
+    static IEnumerable<Transform> Tree(Transform t)
+    {
+        yield return t;
+        for (int i = 0; i < t.childCount; i++)
+            foreach (Transform c in Tree(t.GetChild(i)))
+                yield return c;
+    }
+
+    /// <summary>The screens and panels that are on, each with the text of its active labels.</summary>
+    public static string Show()
+    {
+        System.Text.StringBuilder text = new System.Text.StringBuilder();
+        foreach (Transform root in Roots())
+            Show(root, 0, text);
+        return text.ToString();
+    }
+
+    static void Show(Transform t, int indent, System.Text.StringBuilder text)
+    {
+        if (!t.gameObject.activeInHierarchy)
+            return;
+        bool screen = t.GetComponent<FScreen>() != null || t.GetComponent<FPanel>() != null
+            || (t.parent != null && t.parent.GetComponent<FHUD>() != null && t.GetComponents<MonoBehaviour>().Length > 0);
+        if (screen)
+        {
+            text.Append(new string(' ', indent * 2)).Append(t.name).Append('\n');
+            indent++;
+        }
+        UILabel label = t.GetComponent<UILabel>();
+        if (label != null && !string.IsNullOrEmpty(label.text))
+            text.Append(new string(' ', indent * 2)).Append(t.name).Append(": ").Append(label.text.Replace("\n", " ")).Append('\n');
+        for (int i = 0; i < t.childCount; i++)
+            Show(t.GetChild(i), indent, text);
+    }
+
+    /// <summary>Everything the Unity project holds besides the scripts: settings, prefabs, scenes.</summary>
+    public static void RegisterAll()
+    {
+        Engine.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+        foreach (Layers layer in Enum.GetValues(typeof(Layers)))
+            Engine.LayerNames[(int)layer] = layer.ToString();
+        RegisterPrefabs();
+        RegisterScenes();
+    }
+
+    static void RegisterPrefabs()
+    {
+        GameObject hud = Build("HUD", typeof(FHUD));
+        SetLayer(hud, LayerMask.NameToLayer("UI"));
+        FHUD h = hud.GetComponent<FHUD>();
+        h.HUDCamera.orthographic = true;
+        h.HUDCamera.cullingMask = 1 << hud.layer;
+        FGameScreen game = h.GameScreen;
+        game.WorldLayer.AddComponent<FHUDWorldLayer>();
+        game.WorldLayer.AddComponent<BoxCollider>();
+        game.HealthBar.foreground = Child(game.HealthBar.gameObject, "Foreground").transform;
+        game.HealthBar.foreground.gameObject.AddComponent<UIFilledSprite>();
+        ButtonMessage.Wire(game.CountdownPanel.InputButton, game.CountdownPanel.gameObject, "ButtonInput");
+        FElevatorPanel elevatorPanel = game.ElevatorPanel;
+        for (int i = 0; i < ArrayLength; i++)
+        {
+            elevatorPanel.BonusCardPanels[i].gameObject.AddComponent<Animation>();
+            elevatorPanel.BonusCards[i].Index = i;
+            elevatorPanel.BonusCards[i].transform.parent = elevatorPanel.BonusCardPanels[i].transform;
+            elevatorPanel.BonusCards[i].gameObject.AddComponent<BoxCollider>();
+        }
+        AddGridItems(h.BonusCardScreen.BonusGrid);
+        AddGridItems(game.StartingCardPanel.BonusGrid);
+        h.StatScreen.StatGridItem = ItemPrefab("StatGridItem", typeof(FStatScreenEntry));
+        h.NewsPanel.NewsGridItemPrefab = ItemPrefab("NewsGridItem", typeof(FNewsPanelItem));
+        Engine.RegisterPrefab("Prefabs/HUD", hud);
+
+        Engine.RegisterPrefab("Prefabs/Pool", BuildPool());
+
+        GameObject world = Build("World", typeof(FWorld));
+        world.GetComponent<FWorld>().HeroPrefabs = BuildHeroes();
+        Engine.RegisterPrefab("Prefabs/World", world);
+
+        GameObject camera = Build("Main Camera", typeof(Camera), typeof(FCamera));
+        camera.tag = "MainCamera";
+        camera.GetComponent<Camera>().orthographic = true;
+        camera.GetComponent<Camera>().orthographicSize = 7.2f;
+        Engine.RegisterPrefab("Prefabs/Main Camera", camera);
+
+        Engine.RegisterPrefab("Prefabs/Misc/AudioListener", Build("AudioListener", typeof(AudioListener), typeof(FAudioListener)));
+        Engine.RegisterPrefab("Prefabs/Misc/zzzzzzAudioHelper", Build("zzzzzzAudioHelper", typeof(AudioSource), typeof(FAudioHelper)));
+
+        foreach (FElevator.ElevatorSide side in Enum.GetValues(typeof(FElevator.ElevatorSide)))
+        {
+            GameObject elevator = Build("Elevator" + side, typeof(FElevator));
+            FElevator e = elevator.GetComponent<FElevator>();
+            e.Side = side;
+            e.AnimationObject.AddComponent<Animation>();
+            e.PlayerPositioningObject.transform.parent = e.AnimationObject.transform;
+            GameObject trigger = Child(elevator, "Trigger");
+            trigger.AddComponent<BoxCollider>().isTrigger = true;
+            FSendCollisionToParent relay = trigger.AddComponent<FSendCollisionToParent>();
+            relay.ParentEnterMethod = "EnterElevator";
+            relay.ParentExitMethod = "ExitElevatorLog";
+            Engine.RegisterPrefab("Prefabs/Platforms/Elevator" + side, elevator);
+            Engine.RegisterPrefab("Prefabs/Platforms/ElevatorRoom" + side, Build("ElevatorRoom" + side));
+        }
+    }
+
+    /// <summary>The hero prefabs named by Heroes.xml, each with the children its parts switch between.</summary>
+    static GameObject[] BuildHeroes()
+    {
+        List<GameObject> heroes = new List<GameObject>();
+        foreach (XmlElement hero in Data("Heroes").DocumentElement.ChildNodes.OfType<XmlElement>())
+        {
+            GameObject prefab = Build(hero.GetAttribute("prefab"), typeof(CharacterController), typeof(FHero));
+            SetLayer(prefab, LayerMask.NameToLayer("Hero"));
+            FHero h = prefab.GetComponent<FHero>();
+            h.AnimationObject.AddComponent<Animation>();
+            h.AnimationObject.AddComponent<FHeroAnimObject>();
+            h.StompCollider.AddComponent<CapsuleCollider>().isTrigger = true;
+            h.MobCollider.AddComponent<CapsuleCollider>();
+            Child(prefab, "Collector").AddComponent<CapsuleCollider>().isTrigger = true;
+            foreach (XmlElement replacement in hero.GetElementsByTagName("Replacement"))
+                Child(h.AnimationObject, replacement.GetAttribute("Name"));
+            Engine.RegisterPrefab("Prefabs/Heroes/" + prefab.name, prefab);
+            heroes.Add(prefab);
+        }
+        return heroes.ToArray();
+    }
+
+    /// <summary>The object pool, holding one prefab for each name the code and Loot.xml spawn.</summary>
+    static GameObject BuildPool()
+    {
+        GameObject pool = Build("Pool", typeof(FObjectManager));
+        // TODO: fill the pool's prefab list once FObjectManager is known.
+        return pool;
+    }
+
+    static void RegisterScenes()
+    {
+        Engine.RegisterScene(FirstScene, () => Bootstrap(false));
+        Engine.RegisterScene("testgenerate2", () => Bootstrap(true));
+        Engine.RegisterScene("RoomCompositeScene", () => new GameObject("RoomContainer").AddComponent<FRoomComposite>());
+        Engine.RegisterScene("BackgroundNightSky", () => new GameObject("BackgroundSkyCamera").AddComponent<Camera>());
+        foreach (string room in RoomNames())
+        {
+            float width = float.Parse(room.Substring(room.LastIndexOf('_') + 1), System.Globalization.CultureInfo.InvariantCulture);
+            Engine.RegisterScene(room, () =>
+            {
+                GameObject root = new GameObject(room);
+                Child(root, "PlacementStart");
+                Child(root, "PlacementEnd").transform.localPosition = new Vector3(width, 0, 0);
+            });
+        }
+    }
+
+    static FBootstrap Bootstrap(bool generate)
+    {
+        GameObject go = new GameObject("Bootstrap");
+        go.SetActive(false);
+        FBootstrap bootstrap = go.AddComponent<FBootstrap>();
+        bootstrap.GenerateWorld = generate;
+        bootstrap.GenerateRooms = generate;
+        bootstrap.GotoMainMenu = !generate;
+        if (!generate)
+            bootstrap.Sky = string.Empty;
+        go.SetActive(true);
+        return bootstrap;
+    }
+
+    /// <summary>Every room Floors.xml names: in Room nodes and in requirements' Room attributes.</summary>
+    static IEnumerable<string> RoomNames()
+    {
+        XmlDocument floors = Data("Floors");
+        IEnumerable<string> nodes = floors.GetElementsByTagName("Room").OfType<XmlElement>().Select(e => e.GetAttribute("Name"));
+        IEnumerable<string> requirements = floors.SelectNodes("//@Room").OfType<XmlAttribute>().Select(a => a.Value);
+        return nodes.Concat(requirements).Where(n => n.Length > 0).Distinct();
+    }
+
+    static XmlDocument Data(string name)
+    {
+        XmlDocument doc = new XmlDocument();
+        doc.LoadXml(((TextAsset)Resources.Load(name, typeof(TextAsset))).text);
+        return doc;
+    }
+
+    // ---- Prefab building: the inspector's part ----
+
+    /// <summary>An inactive root carrying these components, their inspector fields filled.</summary>
+    static GameObject Build(string name, params Type[] components)
+    {
+        GameObject root = new GameObject(name);
+        root.SetActive(false);
+        foreach (Type type in components)
+            Add(root, type, 0);
+        return root;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.parent = parent.transform;
+        child.layer = parent.layer;
+        return child;
+    }
+
+    /// <summary>Adds a component and fills its null component and object fields with new children:
+    /// every screen, panel and widget a script names then exists, as in the project's prefabs.</summary>
+    static Component Add(GameObject go, Type type, int depth)
+    {
+        if (type == typeof(Transform))
+            return go.transform;
+        Component component = go.GetComponent(type) ?? go.AddComponent(type);
+        if (depth >= MaxDepth || type.Assembly != typeof(FHUD).Assembly)
+            return component;
+        foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            if (!field.IsPublic && !field.IsDefined(typeof(SerializeField)))
+                continue;
+            Type t = field.FieldType;
+            object value = field.GetValue(component);
+            if (OwnerFields.Contains(field.Name) && t.IsArray)
+                continue;
+            if (t.IsArray && Fillable(t.GetElementType()) && (value == null || ((Array)value).Length == 0))
+            {
+                Array array = Array.CreateInstance(t.GetElementType(), ArrayLength);
+                for (int i = 0; i < ArrayLength; i++)
+                    array.SetValue(New(go, field.Name + i, t.GetElementType(), depth), i);
+                field.SetValue(component, array);
+            }
+            else if (Fillable(t) && value as UnityEngine.Object == null)
+                field.SetValue(component, OwnerFields.Contains(field.Name) ? Owner(go, t) : New(go, field.Name, t, depth));
+        }
+        return component;
+    }
+
+    static bool Fillable(Type t)
+    {
+        return t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract);
+    }
+
+    /// <summary>A game component of that type on the object or above it (a widget's screen).</summary>
+    static object Owner(GameObject go, Type t)
+    {
+        if (!typeof(Component).IsAssignableFrom(t))
+            return null;
+        for (Transform tr = go.transform; tr != null; tr = tr.parent)
+            if (tr.GetComponent(t) != null)
+                return tr.GetComponent(t);
+        return null;
+    }
+
+    static object New(GameObject parent, string name, Type t, int depth)
+    {
+        GameObject child = Child(parent, name);
+        if (t == typeof(GameObject))
+            return child;
+        // panels start hidden and are turned on by the code; story images are part of their screen
+        if (typeof(FPanel).IsAssignableFrom(t) && !typeof(FStoryImagePanel).IsAssignableFrom(t))
+            child.SetActive(false);
+        if (typeof(FStoryImagePanel).IsAssignableFrom(t) || typeof(FAdPanel).IsAssignableFrom(t))
+            Child(child, "Texture").AddComponent<UITexture>();
+        return Add(child, t, depth + 1);
+    }
+
+    static void AddGridItems(UIGrid grid)
+    {
+        for (int i = 0; i < GridItems; i++)
+            Add(Child(grid.gameObject, "Item" + i.ToString("D2")), typeof(FBonusGridItem), MaxDepth - 2);
+    }
+
+    static GameObject ItemPrefab(string name, Type type)
+    {
+        GameObject item = Build(name, type);
+        Engine.RegisterPrefab("Prefabs/UI/" + name, item);
+        return item;
+    }
+
+    static void SetLayer(GameObject go, int layer)
+    {
+        foreach (Transform t in Tree(go.transform))
+            t.gameObject.layer = layer;
+    }
+
+    /// <summary>What an NGUI button message does: on a click, calls a method on a target object.</summary>
+    public class ButtonMessage : MonoBehaviour
+    {
+        public GameObject Target;
+        public string FunctionName;
+
+        public static void Wire(GameObject button, GameObject target, string functionName)
+        {
+            ButtonMessage message = button.AddComponent<ButtonMessage>();
+            message.Target = target;
+            message.FunctionName = functionName;
+        }
+
+        void OnClick()
+        {
+            Target.SendMessage(FunctionName, gameObject, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+}

@@ -104,6 +104,14 @@ public class FMainMenu : FScreen
 		FApp.HUD.TurnOnScoreScreen();
 	}
 
+	public void ButtonClearData()
+	{
+		PreviewLabs.PlayerPrefs.DeleteAll();
+		FApp.CurrentPlayerData = new FPlayerData();
+		FApp.QuestManager.PickCurrentQuest();
+		FillCurrentQuest();
+	}
+
 	protected void FillCurrentQuest()
 	{
 		if(CurrentQuest != null)

@@ -1,0 +1,52 @@
+// Stands in for NGUI 2.x's NGUITools helpers, working on the engine stand-in's objects: SetActive, AddChild,
+// AddWidgetCollider and FindCameraForLayer. The stand-in cameras have no culling mask, so FindCameraForLayer
+// matches a camera by the layer of its GameObject. There are none of NGUITools' other helpers (sounds, widgets,
+// depth, prefabs by name).
+using UnityEngine;
+
+public static class NGUITools
+{
+    /// <summary>Sets the object's own active state.</summary>
+    public static void SetActive(GameObject go, bool state)
+    {
+        go.SetActive(state);
+    }
+
+    /// <summary>A copy of prefab placed under parent at its origin, unrotated, unscaled, on the parent's layer.</summary>
+    public static GameObject AddChild(GameObject parent, GameObject prefab)
+    {
+        GameObject go = Object.Instantiate(prefab);
+        if (go != null && parent != null)
+        {
+            Transform t = go.transform;
+            t.parent = parent.transform;
+            t.localPosition = Vector3.zero;
+            t.localRotation = Quaternion.identity;
+            t.localScale = new Vector3(1f, 1f, 1f);
+            go.layer = parent.layer;
+        }
+        return go;
+    }
+
+    /// <summary>Gives the object a collider (so that it can be touched) unless it has one.</summary>
+    public static void AddWidgetCollider(GameObject go)
+    {
+        if (go.GetComponent<Collider>() == null)
+        {
+            go.AddComponent<Collider>();
+        }
+    }
+
+    /// <summary>An active camera whose GameObject is on the layer, or null.</summary>
+    public static Camera FindCameraForLayer(int layer)
+    {
+        foreach (Camera cam in Object.FindObjectsOfType<Camera>())
+        {
+            if (cam.gameObject.layer == layer)
+            {
+                return cam;
+            }
+        }
+        return null;
+    }
+}

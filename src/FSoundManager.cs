@@ -229,7 +229,7 @@ public class FSoundManager
         mAmbientBed.Play( soundsetName, EffectVolume, fadeOutTime, fadeInTime, fadeIfNotCrossFading, fadeInStartDelay );
     }
 
-    public bool FadeOutAmbientBed( float fadeTime )
+    public bool FadeOutAmbientBed( float fadeTime = 0.25f )
     {
         return mAmbientBed.FadeOut( fadeTime );
     }

@@ -8,7 +8,7 @@ public class FGoogleAnalytics
     {
     }
 
-    public static void TrackEvent(string category, string action, string label, long val)
+    public static void TrackEvent(string category, string action, string label, long val = 0)
     {
     }
 }

@@ -463,7 +463,7 @@ public class FElevatorPanel : FPanel
     	
     	SetSide();
     	
-    	if ( mElevator.Side == FElevator.ElevatorSide.LEFT )
+    	if ( mElevator.Side == FElevator.ElevatorSide.Left )
     	{
     		base.TurnOn( TransitionInLeftClip, "ElevatorPanelAnimationComplete", null );
     	}
@@ -675,7 +675,7 @@ public class FElevatorPanel : FPanel
     	{
     		v = CardPanel.gameObject.transform.position;
     		
-    		if ( mElevator.Side == FElevator.ElevatorSide.LEFT )
+    		if ( mElevator.Side == FElevator.ElevatorSide.Left )
     		{
     			v.x 		= LeftPosition.transform.position.x;
     		}
@@ -691,7 +691,7 @@ public class FElevatorPanel : FPanel
     	{
     		v = ButtonPanel.gameObject.transform.position;
     		
-    		if ( mElevator.Side == FElevator.ElevatorSide.LEFT )
+    		if ( mElevator.Side == FElevator.ElevatorSide.Left )
     		{
     			v.x 		= LeftPosition.transform.position.x;
     		}
@@ -710,7 +710,7 @@ public class FElevatorPanel : FPanel
     	
     	if ( FloorName != null )
     	{
-    		if ( mElevator.Side == FElevator.ElevatorSide.LEFT )
+    		if ( mElevator.Side == FElevator.ElevatorSide.Left )
     		{
     			FloorName.transform.position = LeftFloorNamePosition.transform.position;
     		}
@@ -770,7 +770,7 @@ public class FElevatorPanel : FPanel
     	
     	Vector3 v = BackgroundFade.gameObject.transform.position;
     	
-    	if ( mElevator.Side == FElevator.ElevatorSide.LEFT )
+    	if ( mElevator.Side == FElevator.ElevatorSide.Left )
     	{
     		uiStretch.relativeSize.x = -Mathf.Abs( uiStretch.relativeSize.x );
     			

@@ -62,6 +62,7 @@ public class FNewsManager
 			if ( sinceLastUpdate.TotalMinutes < cMinutesBetweenUpdates )
                 return;
 		}
+		FPluginRelay.Instance.RequestNews();
 	}
 
     public static void NewsUpdatedInt( String[] idList, String[] titleList, String[] textList, int[] popupList,

@@ -278,7 +278,7 @@ public class FPinballText : MonoBehaviour
 	/// <param name="length">The duration of the animation.</param>
 	/// <param name="immediate">If set to <c>true</c> the change is instant.</param>
 	/// <param name="soundSet">A sound set to play during the animation.</param>
-	public void SetNumber(int n, float length, bool immediate = false, string soundSet = "")
+	public void SetNumber(int n, float length = 1.0f, bool immediate = false, string soundSet = "")
 	{
 		// Instantly change the numbers.
 		if (immediate || Mathf.Abs(length) < Mathf.Epsilon)

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using IXTENOR;
 
 
 /// <summary>

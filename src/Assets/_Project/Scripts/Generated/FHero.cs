@@ -1213,7 +1213,7 @@ public class FHero : MonoBehaviour
 			{
 				FireArmor += Mathf.FloorToInt(e.Amount);
 			}
-			else if (e.Type == FBuffEffect.EffectType.Buff)
+			else if (e.Type == FBuffEffect.EffectType.Variable)
 			{
 				if (e.Operation == FBuffEffect.Op.cBaseAdd)
 				{
@@ -1291,7 +1291,7 @@ public class FHero : MonoBehaviour
 		{
 			mFloorCoins += toAdd;
 		}
-		FApp.StatManager.Event(null, FStat.StatAction.AddCoin, (float)toAdd);
+		FApp.StatManager.Event(null, FStat.StatAction.AddCoin, toAdd);
 	}
 	
 	public void AddTokens(int tokens)

@@ -39,7 +39,7 @@ public class FStatCounterFloat : FStat
 		}
 
 		// Type
-		mType = StatType.CounterInt;
+		mType = StatType.CounterFloat;
 		
 		// StartCount
 		if( ! float.TryParse( root.GetAttribute( "StartCount" ), out mCount ) )

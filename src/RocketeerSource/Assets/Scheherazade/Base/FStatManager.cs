@@ -286,7 +286,7 @@ public class FStatManager
 		}
 	}
 	
-	public void Event( GameObject o, FStat.StatAction action, int count )
+	public void Event( GameObject o, FStat.StatAction action, int count = 1 )
 	{	
 		List<FStat> stats = mStatsByAction[(int)action];
 		if( stats == null ) {
@@ -298,7 +298,7 @@ public class FStatManager
 		}
 	}
 	
-	public void StringEvent( string s, FStat.StatAction action, int count )
+	public void StringEvent( string s, FStat.StatAction action, int count = 1 )
 	{	
 		List<FStat> stats = mStatsByAction[(int)action];
 		if( stats == null ) {
@@ -336,7 +336,7 @@ public class FStatManager
 		}
 	}
 	
-	public int GetIntCounter( string name, int defaultValue ) {
+	public int GetIntCounter( string name, int defaultValue = 0 ) {
 		FStatCounterInt stat = GetStat( name ) as FStatCounterInt;
 		if( stat == null ) {
 			return defaultValue;			

@@ -1,0 +1,7 @@
+/// <summary>
+/// Where a score entry comes from.
+/// </summary>
+public enum FScoreEntryTypes
+{
+	GameCenter,
+}

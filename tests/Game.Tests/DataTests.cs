@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class DataTests
+{
+    // Access to the loaders' static lists, which outlive a test.
+    class Buckets : FBucketer { public static void Clear() { mBucketInfos.Clear(); } }
+    class Tips : FTipManager { public static int Reset() { int n = mTips.Count; mTips.Clear(); return n; } }
+
+    [Fact]
+    public void EveryDataFileLoadsThroughItsManagerWithoutError()
+    {
+        Engine.Reset();
+        foreach (string name in new[] { "CoinCopper", "CoinSilver", "CoinHealth", "CrateSmall", "MobSpider", "CollectableCookie" })
+        {
+            GameObject prefab = new GameObject(name);
+            prefab.SetActive(false);
+            Engine.RegisterPrefab(name, prefab);
+        }
+        GameObject helper = new GameObject("zzzzzzAudioHelper");
+        helper.SetActive(false);
+        helper.AddComponent<AudioSource>();
+        helper.AddComponent<FAudioHelper>();
+        Engine.RegisterPrefab("Prefabs/Misc/zzzzzzAudioHelper", helper);
+        Buckets.Clear();
+        Tips.Reset();
+
+        // FApp.Init
+        FApp.ParseConfigs();
+        Assert.Equal("http://127.0.0.1:8080/", FComboServer.RootURL);
+        FBucketer.Init("Buckets");
+        Assert.Equal("60-120", FBucketer.Bucket("GameTime", 90f));
+
+        // FApp.Init2
+        FDownloadManager.Init();
+        FApp.HeroManager = FHeroManager.CreateFromXmlFile("Heroes");
+        Assert.Equal(1, FApp.HeroManager.GetHeroByPrefab("HeroStein").ID);
+        FApp.StatManager = FStatManager.CreateFromXmlFile("Stats");
+        Assert.IsType<FStatCounterFloat>(FApp.StatManager.GetStat("LifetimeGameTime"));
+        FApp.QuestManager = FQuestManager.CreateFromXmlFile("Quests");
+        Assert.Equal(2, FApp.QuestManager.NumberQuests);
+        Assert.Equal(3, FApp.QuestManager.GetQuest("Chapter1").Tasks.Count);
+        Assert.Same(FApp.QuestManager.GetQuest("Chapter1").GetTask("Ch1Spiders"), FApp.StatManager.GetStat("Ch1SpidersStat0").QuestTask);
+        FApp.LootTableManager = FLootTableManager.CreateFromXmlFile("Loot");
+        Assert.Equal(6, FApp.LootTableManager.LootTables.Count);
+        FApp.UpgradeManager = FUpgradeManager.CreateFromXmlFile("Upgrades");
+        Assert.Equal(2, FApp.UpgradeManager.GetUpgrade("MagnetGold").GetUpgradeLevel());
+        Assert.False(FApp.UpgradeManager.GetUpgrade("MechaLegs").ValidForHero(FApp.HeroManager.GetHeroByName("Stein").ID));
+        FApp.BuffManager = FBuffManager.CreateFromXmlFile("Buffs");
+        Assert.Equal(2, FApp.BuffManager.GetBuff("Slime").Effects.Count);
+        FApp.SoundManager = FSoundManager.CreateFromXmlFile("SoundSets");
+        Assert.NotNull(FApp.SoundManager.GetSoundSet("MainMenuTheme"));
+        FApp.IAPManager = FIAPManager.CreateFromXmlFile("IAPPacks");
+        Assert.Equal("FrankFanClub", FApp.IAPManager.StoreIDMap["frank_fan_club"].Name);
+        Assert.NotEqual(FPlayerData.Currency.Money, FApp.IAPManager.GetPack("ExtraLifePOP").Currency);
+        FApp.BoostManager = FBoostManager.CreateFromXmlFile("Boosts");
+        Assert.Equal("BoostCard", FApp.BoostManager.GetBoost(2).Name);
+        Assert.NotNull(FApp.BoostManager.GetBoost(FApp.BoostManager.GetBoost("PrizeNuke").RealBoostName));
+        Assert.NotNull(FApp.UpgradeManager.GetUpgrade(FApp.BoostManager.GetBoost("PrizeCoins").RewardEffect));
+        FApp.TextNuggetManager = FTextNuggetManager.CreateFromXmlFile("TextNuggets");
+        List<FTextNugget> credits = new List<FTextNugget>();
+        FApp.TextNuggetManager.GetNuggets(FTextNugget.Categories.Credit, credits);
+        Assert.Equal(3, credits.Count);
+        Assert.True(FTipManager.Init());
+        Assert.Equal(5, Tips.Reset());
+        FAchievementManager.Init();
+        Assert.True(FAchievementManager.StatHasAchievements("LifetimeFloors"));
+        FAdManager.Init();
+        Assert.NotNull(FAdManager.GetAdPlacement("Early"));
+        Assert.NotNull(FAdManager.GetAdPlacement("Default"));
+
+        // FBootstrap
+        FApp.FloorDescriptionManager = new FFloorDescriptionManager();
+        Assert.True(FApp.FloorDescriptionManager.LoadFromXmlFile("Floors"));
+        Assert.NotNull(FApp.FloorDescriptionManager.GetFloorDescription("DefaultLevel"));
+        Assert.Equal(3, FApp.FloorDescriptionManager.NameSets.Count);
+        Assert.Equal(5, FApp.FloorDescriptionManager.RoomIDs.Count);
+        Assert.True(FApp.FloorDescriptionManager.GetTagID("SkeletonFloor") >= 0);
+
+        Assert.Equal(0, Engine.ErrorCount);
+    }
+}

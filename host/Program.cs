@@ -92,11 +92,11 @@ public static class Program
         Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2);
         Engine.SetTouch(middle, TouchPhase.Began);
         Engine.Step();
-        target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        UICamera.Notify(target, "OnPress", true);
         Engine.SetTouch(middle, TouchPhase.Ended);
         Engine.Step();
-        target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-        target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        UICamera.Notify(target, "OnPress", false);
+        UICamera.Notify(target, "OnClick", null);
         Engine.Step();
     }
 
@@ -169,7 +169,6 @@ public static class Program
         SetLayer(hud, LayerMask.NameToLayer("UI"));
         FHUD h = hud.GetComponent<FHUD>();
         h.HUDCamera.orthographic = true;
-        h.HUDCamera.cullingMask = 1 << hud.layer;
         FGameScreen game = h.GameScreen;
         game.WorldLayer.AddComponent<FHUDWorldLayer>();
         game.WorldLayer.AddComponent<BoxCollider>();

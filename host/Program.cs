@@ -15,9 +15,9 @@ public static class Program
     public const string FirstScene = "Start";
 
     // Inspector fields that point at the owner of a widget (filled from an ancestor) or that the
-    // code sets at run time or leaves optional (left empty): never filled with a new child.
-    static readonly HashSet<string> OwnerFields = new HashSet<string> { "BonusScreen", "StartingCardPanel",
-        "Recipient", "ChangeRecipient", "Boss", "InitialFocusObject", "FocusObject", "StartingHero", "SpawnPoint", "HeroPrefabs" };
+    // code sets at run time (left empty): never filled with a new child.
+    static readonly HashSet<string> OwnerFields = new HashSet<string> {
+        "BonusScreen", "StartingCardPanel", "Recipient", "ChangeRecipient", "Boss", "InitialFocusObject" };
     const int ArrayLength = 4;      // bonus cards, quest tasks, tabs, boosts, prize icons
     const int GridItems = 60;       // items of the store's and the starting card's grids
     const int MaxDepth = 8;
@@ -165,7 +165,7 @@ public static class Program
 
     static void RegisterPrefabs()
     {
-        GameObject hud = Build("HUD", typeof(FHUD));
+        GameObject hud = Build("HUD", true, typeof(FHUD));
         SetLayer(hud, LayerMask.NameToLayer("UI"));
         FHUD h = hud.GetComponent<FHUD>();
         h.HUDCamera.orthographic = true;
@@ -185,39 +185,39 @@ public static class Program
         }
         AddGridItems(h.BonusCardScreen.BonusGrid);
         AddGridItems(game.StartingCardPanel.BonusGrid);
-        h.StatScreen.StatGridItem = ItemPrefab("StatGridItem", typeof(FStatScreenEntry));
-        h.NewsPanel.NewsGridItemPrefab = ItemPrefab("NewsGridItem", typeof(FNewsPanelItem));
-        Engine.RegisterPrefab("Prefabs/HUD", hud);
+        h.StatScreen.StatGridItem = Register("Prefabs/UI/StatGridItem", Build("StatGridItem", true, typeof(FStatScreenEntry)));
+        h.NewsPanel.NewsGridItemPrefab = Register("Prefabs/UI/NewsGridItem", Build("NewsGridItem", true, typeof(FNewsPanelItem)));
+        Register("Prefabs/HUD", hud);
 
-        Engine.RegisterPrefab("Prefabs/Pool", BuildPool());
+        Register("Prefabs/Pool", BuildPool());
 
-        GameObject world = Build("World", typeof(FWorld));
+        GameObject world = Build("World", false, typeof(FWorld));
         world.GetComponent<FWorld>().HeroPrefabs = BuildHeroes();
-        Engine.RegisterPrefab("Prefabs/World", world);
+        Register("Prefabs/World", world);
 
-        GameObject camera = Build("Main Camera", typeof(Camera), typeof(FCamera));
+        GameObject camera = Build("Main Camera", false, typeof(Camera), typeof(FCamera));
         camera.tag = "MainCamera";
         camera.GetComponent<Camera>().orthographic = true;
         camera.GetComponent<Camera>().orthographicSize = 7.2f;
-        Engine.RegisterPrefab("Prefabs/Main Camera", camera);
+        Register("Prefabs/Main Camera", camera);
 
-        Engine.RegisterPrefab("Prefabs/Misc/AudioListener", Build("AudioListener", typeof(AudioListener), typeof(FAudioListener)));
-        Engine.RegisterPrefab("Prefabs/Misc/zzzzzzAudioHelper", Build("zzzzzzAudioHelper", typeof(AudioSource), typeof(FAudioHelper)));
+        Register("Prefabs/Misc/AudioListener", Build("AudioListener", false, typeof(AudioListener), typeof(FAudioListener)));
+        Register("Prefabs/Misc/zzzzzzAudioHelper", Build("zzzzzzAudioHelper", false, typeof(AudioSource), typeof(FAudioHelper)));
 
         foreach (FElevator.ElevatorSide side in Enum.GetValues(typeof(FElevator.ElevatorSide)))
         {
-            GameObject elevator = Build("Elevator" + side, typeof(FElevator));
+            GameObject elevator = Build("Elevator" + side, true, typeof(FElevator));
             FElevator e = elevator.GetComponent<FElevator>();
             e.Side = side;
             e.AnimationObject.AddComponent<Animation>();
             e.PlayerPositioningObject.transform.parent = e.AnimationObject.transform;
             GameObject trigger = Child(elevator, "Trigger");
             trigger.AddComponent<BoxCollider>().isTrigger = true;
-            FSendCollisionToParent relay = trigger.AddComponent<FSendCollisionToParent>();
+            FSendCollisionToParent relay = (FSendCollisionToParent)Add(trigger, typeof(FSendCollisionToParent), false);
             relay.ParentEnterMethod = "EnterElevator";
             relay.ParentExitMethod = "ExitElevatorLog";
-            Engine.RegisterPrefab("Prefabs/Platforms/Elevator" + side, elevator);
-            Engine.RegisterPrefab("Prefabs/Platforms/ElevatorRoom" + side, Build("ElevatorRoom" + side));
+            Register("Prefabs/Platforms/Elevator" + side, elevator);
+            Register("Prefabs/Platforms/ElevatorRoom" + side, Build("ElevatorRoom" + side, false));
         }
     }
 
@@ -227,27 +227,55 @@ public static class Program
         List<GameObject> heroes = new List<GameObject>();
         foreach (XmlElement hero in Data("Heroes").DocumentElement.ChildNodes.OfType<XmlElement>())
         {
-            GameObject prefab = Build(hero.GetAttribute("prefab"), typeof(CharacterController), typeof(FHero));
-            SetLayer(prefab, LayerMask.NameToLayer("Hero"));
+            GameObject prefab = Build(hero.GetAttribute("prefab"), true, typeof(CharacterController), typeof(FHero));
             FHero h = prefab.GetComponent<FHero>();
             h.AnimationObject.AddComponent<Animation>();
             h.AnimationObject.AddComponent<FHeroAnimObject>();
             h.StompCollider.AddComponent<CapsuleCollider>().isTrigger = true;
             h.MobCollider.AddComponent<CapsuleCollider>();
+            h.StompLandEffect = "StompLandEffect";
+            h.MechaStompLandEffect = "MechaStompLandEffect";
             Child(prefab, "Collector").AddComponent<CapsuleCollider>().isTrigger = true;
             foreach (XmlElement replacement in hero.GetElementsByTagName("Replacement"))
                 Child(h.AnimationObject, replacement.GetAttribute("Name"));
-            Engine.RegisterPrefab("Prefabs/Heroes/" + prefab.name, prefab);
-            heroes.Add(prefab);
+            SetLayer(prefab, LayerMask.NameToLayer("Hero"));
+            heroes.Add(Register("Prefabs/Heroes/" + prefab.name, prefab));
         }
         return heroes.ToArray();
     }
 
-    /// <summary>The object pool, holding one prefab for each name the code and Loot.xml spawn.</summary>
+    /// <summary>The object pool, holding a prefab for each name the code spawns and each prefab Loot.xml names.</summary>
     static GameObject BuildPool()
     {
-        GameObject pool = Build("Pool", typeof(FObjectManager));
-        // TODO: fill the pool's prefab list once FObjectManager is known.
+        GameObject pool = Build("Pool", false, typeof(FObjectManager));
+        FObjectManager manager = pool.GetComponent<FObjectManager>();
+        string[] effects = { "FXNuke", "FXRetaliate", "StompLandEffect", "MechaStompLandEffect", "FireballImpact", "MobDeath" };
+        IEnumerable<string> loot = Data("Loot").GetElementsByTagName("Prefab").OfType<XmlElement>().Select(e => e.GetAttribute("Name"));
+        string[] replacements = { "CoinHealth", "CrateMedium", "CollectableCookie", "CollectableCandy", "CollectableCupcake", "CollectablePretzel" };
+        foreach (string name in effects.Concat(new[] { "Fireball" }).Concat(loot).Concat(replacements).Distinct())
+        {
+            GameObject prefab =
+                effects.Contains(name) ? Build(name, false, typeof(ParticleSystem)) :
+                name == "Fireball" ? Build(name, false, typeof(SphereCollider), typeof(FProjectile)) :
+                name.StartsWith("Coin") ? Build(name, false, typeof(SphereCollider), typeof(FCollectableCoin)) :
+                name.StartsWith("Collectable") ? Build(name, false, typeof(SphereCollider), typeof(FCollectable)) :
+                name.StartsWith("Mob") ? Build(name, false, typeof(CharacterController), typeof(Animation), typeof(FMob)) :
+                name.StartsWith("Crate") ? Build(name, false, typeof(BoxCollider), typeof(FStompAffected)) :
+                Build(name, false);
+            if (prefab.GetComponent<Collider>() != null && prefab.GetComponent<CharacterController>() == null)
+                prefab.GetComponent<Collider>().isTrigger = true;
+            if (prefab.GetComponent<FCollectable>() != null)
+                prefab.GetComponent<FCollectable>().Coins = name == "CoinSilver" ? 10 : 1;
+            if (prefab.GetComponent<FProjectile>() != null)
+                prefab.GetComponent<FProjectile>().DeathEffect = "FireballImpact";
+            if (prefab.GetComponent<FMob>() != null)
+                prefab.GetComponent<FMob>().DeathParticle = manager.Prefabs.First(p => p.Name == "MobDeath").Prefab;
+            string layer = prefab.GetComponent<FCollectable>() != null ? "Collection" : prefab.GetComponent<FMob>() != null ? "Mob"
+                : prefab.GetComponent<FStompAffected>() != null ? "StompAffected" : prefab.GetComponent<FProjectile>() != null ? "Projectile" : "Default";
+            SetLayer(prefab, LayerMask.NameToLayer(layer));
+            // a prefab in a Resources folder, found by name before the pool exists
+            manager.Prefabs.Add(new FObjectManager.Entry { Name = name, Prefab = Register(name, prefab) });
+        }
         return pool;
     }
 
@@ -255,8 +283,8 @@ public static class Program
     {
         Engine.RegisterScene(FirstScene, () => Bootstrap(false));
         Engine.RegisterScene("testgenerate2", () => Bootstrap(true));
-        Engine.RegisterScene("RoomCompositeScene", () => new GameObject("RoomContainer").AddComponent<FRoomComposite>());
-        Engine.RegisterScene("BackgroundNightSky", () => new GameObject("BackgroundSkyCamera").AddComponent<Camera>());
+        Engine.RegisterScene("RoomCompositeScene", () => Build("RoomContainer", false, typeof(FRoomComposite)).SetActive(true));
+        Engine.RegisterScene("BackgroundNightSky", () => Build("BackgroundSkyCamera", false, typeof(Camera)).SetActive(true));
         foreach (string room in RoomNames())
         {
             float width = float.Parse(room.Substring(room.LastIndexOf('_') + 1), System.Globalization.CultureInfo.InvariantCulture);
@@ -269,18 +297,17 @@ public static class Program
         }
     }
 
-    static FBootstrap Bootstrap(bool generate)
+    /// <summary>The first scene's and the run scene's bootstrap object.</summary>
+    static void Bootstrap(bool generate)
     {
-        GameObject go = new GameObject("Bootstrap");
-        go.SetActive(false);
-        FBootstrap bootstrap = go.AddComponent<FBootstrap>();
+        GameObject go = Build("Bootstrap", false, typeof(FBootstrap));
+        FBootstrap bootstrap = go.GetComponent<FBootstrap>();
         bootstrap.GenerateWorld = generate;
         bootstrap.GenerateRooms = generate;
         bootstrap.GotoMainMenu = !generate;
         if (!generate)
             bootstrap.Sky = string.Empty;
         go.SetActive(true);
-        return bootstrap;
     }
 
     /// <summary>Every room Floors.xml names: in Room nodes and in requirements' Room attributes.</summary>
@@ -299,15 +326,22 @@ public static class Program
         return doc;
     }
 
-    // ---- Prefab building: the inspector's part ----
+    // ---- Prefab building: the inspector's and the serializer's part ----
 
-    /// <summary>An inactive root carrying these components, their inspector fields filled.</summary>
-    static GameObject Build(string name, params Type[] components)
+    static GameObject Register(string path, GameObject prefab)
+    {
+        Engine.RegisterPrefab(path, prefab);
+        return prefab;
+    }
+
+    /// <summary>An inactive root carrying these components. With fill, their inspector fields that name
+    /// components or objects get new children (see Add).</summary>
+    static GameObject Build(string name, bool fill, params Type[] components)
     {
         GameObject root = new GameObject(name);
         root.SetActive(false);
         foreach (Type type in components)
-            Add(root, type, 0);
+            Add(root, type, fill);
         return root;
     }
 
@@ -315,38 +349,59 @@ public static class Program
     {
         GameObject child = new GameObject(name);
         child.transform.parent = parent.transform;
-        child.layer = parent.layer;
         return child;
     }
 
-    /// <summary>Adds a component and fills its null component and object fields with new children:
-    /// every screen, panel and widget a script names then exists, as in the project's prefabs.</summary>
-    static Component Add(GameObject go, Type type, int depth)
+    static Component Add(GameObject go, Type type, bool fill, int depth = 0)
     {
         if (type == typeof(Transform))
             return go.transform;
         Component component = go.GetComponent(type) ?? go.AddComponent(type);
-        if (depth >= MaxDepth || type.Assembly != typeof(FHUD).Assembly)
-            return component;
-        foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        if (type.Assembly == typeof(FHUD).Assembly)
+            Deserialize(component, fill, depth);
+        return component;
+    }
+
+    /// <summary>What Unity's serializer gives a script's fields that the prefab leaves empty: "" for
+    /// strings, empty arrays and lists, new serializable objects. With fill, a field naming a component
+    /// or an object gets a new child carrying it (arrays get several), so that every screen, panel and
+    /// widget the scripts reference exists; an owner's field is pointed at the owner above.</summary>
+    static void Deserialize(object target, bool fill, int depth)
+    {
+        GameObject go = (target as Component)?.gameObject;
+        foreach (FieldInfo field in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
         {
-            if (!field.IsPublic && !field.IsDefined(typeof(SerializeField)))
+            if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsInitOnly || field.IsNotSerialized)
                 continue;
             Type t = field.FieldType;
-            object value = field.GetValue(component);
-            if (OwnerFields.Contains(field.Name) && t.IsArray)
+            object value = field.GetValue(target);
+            if (value != null && !(value is UnityEngine.Object && (UnityEngine.Object)value == null) && !(value is Array && ((Array)value).Length == 0))
                 continue;
-            if (t.IsArray && Fillable(t.GetElementType()) && (value == null || ((Array)value).Length == 0))
+            if (fill && go != null && depth < MaxDepth && OwnerFields.Contains(field.Name))
+                field.SetValue(target, Owner(go, t));
+            else if (fill && go != null && depth < MaxDepth && Fillable(t))
+                field.SetValue(target, New(go, field.Name, t, depth));
+            else if (fill && go != null && depth < MaxDepth && t.IsArray && Fillable(t.GetElementType()))
             {
                 Array array = Array.CreateInstance(t.GetElementType(), ArrayLength);
                 for (int i = 0; i < ArrayLength; i++)
                     array.SetValue(New(go, field.Name + i, t.GetElementType(), depth), i);
-                field.SetValue(component, array);
+                field.SetValue(target, array);
             }
-            else if (Fillable(t) && value as UnityEngine.Object == null)
-                field.SetValue(component, OwnerFields.Contains(field.Name) ? Owner(go, t) : New(go, field.Name, t, depth));
+            else if (value != null || typeof(UnityEngine.Object).IsAssignableFrom(t))
+                continue;
+            else if (t == typeof(string))
+                field.SetValue(target, "");
+            else if (t.IsArray)
+                field.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+            else if ((t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) || (t.IsSerializable && t.Assembly == typeof(FHUD).Assembly && t.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth))
+            {
+                object created = Activator.CreateInstance(t);
+                if (!t.IsGenericType)
+                    Deserialize(created, false, depth + 1);
+                field.SetValue(target, created);
+            }
         }
-        return component;
     }
 
     static bool Fillable(Type t)
@@ -354,7 +409,7 @@ public static class Program
         return t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract);
     }
 
-    /// <summary>A game component of that type on the object or above it (a widget's screen).</summary>
+    /// <summary>A component of that type on the object or above it (a widget's screen).</summary>
     static object Owner(GameObject go, Type t)
     {
         if (!typeof(Component).IsAssignableFrom(t))
@@ -374,21 +429,14 @@ public static class Program
         if (typeof(FPanel).IsAssignableFrom(t) && !typeof(FStoryImagePanel).IsAssignableFrom(t))
             child.SetActive(false);
         if (typeof(FStoryImagePanel).IsAssignableFrom(t) || typeof(FAdPanel).IsAssignableFrom(t))
-            Child(child, "Texture").AddComponent<UITexture>();
-        return Add(child, t, depth + 1);
+            Child(child, "Texture").AddComponent<UITexture>().material = (Material)Resources.Load("UI/Blank", typeof(Material));
+        return Add(child, t, true, depth + 1);
     }
 
     static void AddGridItems(UIGrid grid)
     {
         for (int i = 0; i < GridItems; i++)
-            Add(Child(grid.gameObject, "Item" + i.ToString("D2")), typeof(FBonusGridItem), MaxDepth - 2);
-    }
-
-    static GameObject ItemPrefab(string name, Type type)
-    {
-        GameObject item = Build(name, type);
-        Engine.RegisterPrefab("Prefabs/UI/" + name, item);
-        return item;
+            Add(Child(grid.gameObject, "Item" + i.ToString("D2")), typeof(FBonusGridItem), true, MaxDepth - 2);
     }
 
     static void SetLayer(GameObject go, int layer)

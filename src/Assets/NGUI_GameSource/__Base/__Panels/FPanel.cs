@@ -97,7 +97,7 @@ public class FPanel : MonoBehaviour
 
 		if (!gameObject.activeInHierarchy || (animationName == null && string.IsNullOrEmpty(callbackMethod)))
 		{
-			Finish(transition, callbackMethod, callbackTarget, turnOff);
+			FinishTransition(transition, callbackMethod, callbackTarget, turnOff);
 			return;
 		}
 
@@ -116,10 +116,10 @@ public class FPanel : MonoBehaviour
 		}
 		while (transition == mTransition && animationName != null && anim.IsPlaying(animationName));
 
-		Finish(transition, callbackMethod, callbackTarget, turnOff);
+		FinishTransition(transition, callbackMethod, callbackTarget, turnOff);
 	}
 
-	protected void Finish(int transition, string callbackMethod, GameObject callbackTarget, bool turnOff)
+	protected void FinishTransition(int transition, string callbackMethod, GameObject callbackTarget, bool turnOff)
 	{
 		if (transition != mTransition)
 		{

@@ -1,0 +1,113 @@
+// Stand-in for Unity's Social API: there is no game service on this machine, so the local user is
+// never signed in. Authenticate and ReportScore call back false, leaderboards load no scores
+// (false), LoadUsers returns no users, and the leaderboard UI shows nothing. Callbacks run at once.
+using System;
+using UnityEngine.SocialPlatforms;
+
+namespace UnityEngine
+{
+    public static class Social
+    {
+        static readonly LocalUser sLocalUser = new LocalUser();
+
+        public static ILocalUser localUser { get { return sLocalUser; } }
+
+        public static void ReportScore(long score, string board, Action<bool> callback)
+        {
+            callback(false);
+        }
+
+        public static ILeaderboard CreateLeaderboard()
+        {
+            return new Leaderboard();
+        }
+
+        public static void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback)
+        {
+            callback(new IUserProfile[0]);
+        }
+
+        public static void ShowLeaderboardUI()
+        {
+        }
+
+        sealed class LocalUser : ILocalUser
+        {
+            public string userName { get { return string.Empty; } }
+            public string id { get { return string.Empty; } }
+            public Texture2D image { get { return null; } }
+
+            public void Authenticate(Action<bool> callback)
+            {
+                callback(false);
+            }
+        }
+
+        sealed class Leaderboard : ILeaderboard
+        {
+            public string id { get; set; }
+            public UserScope userScope { get; set; }
+            public SocialPlatforms.Range range { get; set; }
+            public TimeScope timeScope { get; set; }
+            public IScore[] scores { get { return new IScore[0]; } }
+
+            public void LoadScores(Action<bool> callback)
+            {
+                callback(false);
+            }
+        }
+    }
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface IUserProfile
+    {
+        string userName { get; }
+        string id { get; }
+        Texture2D image { get; }
+    }
+
+    public interface ILocalUser : IUserProfile
+    {
+        void Authenticate(Action<bool> callback);
+    }
+
+    public interface IScore
+    {
+        string userID { get; }
+        long value { get; set; }
+    }
+
+    public interface ILeaderboard
+    {
+        string id { get; set; }
+        UserScope userScope { get; set; }
+        Range range { get; set; }
+        TimeScope timeScope { get; set; }
+        IScore[] scores { get; }
+        void LoadScores(Action<bool> callback);
+    }
+
+    public struct Range
+    {
+        public int from;
+        public int count;
+
+        public Range(int fromValue, int valueCount)
+        {
+            from = fromValue;
+            count = valueCount;
+        }
+    }
+
+    public enum UserScope
+    {
+        Global = 0
+    }
+
+    public enum TimeScope
+    {
+        AllTime = 2
+    }
+}

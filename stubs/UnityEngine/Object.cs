@@ -103,6 +103,31 @@ namespace UnityEngine
             return (T)Clone(original, false, Vector3.zero, Quaternion.identity);
         }
 
+        /// <summary>Every object of the type in the scene on an active object (no prefabs, no inactive objects).</summary>
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            List<Object> found = new List<Object>();
+            foreach (GameObject go in Engine.sSceneObjects)
+            {
+                if (go.mDestroyed || !go.activeInHierarchy)
+                    continue;
+                if (type.IsInstanceOfType(go))
+                    found.Add(go);
+                foreach (Component c in go.mComponents)
+                    if (type.IsInstanceOfType(c))
+                        found.Add(c);
+            }
+            Array result = Array.CreateInstance(type, found.Count);
+            for (int i = 0; i < found.Count; i++)
+                result.SetValue(found[i], i);
+            return (Object[])result;
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return (T[])FindObjectsOfType(typeof(T));
+        }
+
         // ---- Cloning ----
 
         static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)

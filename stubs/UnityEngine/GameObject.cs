@@ -144,6 +144,11 @@ namespace UnityEngine
             SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         }
 
+        public void SendMessage(string methodName, object value)
+        {
+            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        }
+
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             Messages.Require(Messages.Deliver(this, methodName, value), methodName, options);

@@ -81,6 +81,12 @@ namespace UnityEngine
             return (float)(Math.Acos(Mathf.Clamp(Dot(from, to) / lengths, -1f, 1f)) * 180.0 / Math.PI);
         }
 
+        /// <summary>a + (b - a) * t with t clamped to 0..1.</summary>
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
+        {
+            return a + (b - a) * Mathf.Clamp01(t);
+        }
+
         internal static Vector3 Cross(Vector3 a, Vector3 b)
         {
             return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
@@ -258,6 +264,16 @@ namespace UnityEngine
         public Vector3 min { get { return center - extents; } }
         public Vector3 max { get { return center + extents; } }
 
+        /// <summary>Grows the box to hold the other one too.</summary>
+        public void Encapsulate(Bounds bounds)
+        {
+            Vector3 a = min, b = max, c = bounds.min, d = bounds.max;
+            Vector3 low = new Vector3(Math.Min(a.x, c.x), Math.Min(a.y, c.y), Math.Min(a.z, c.z));
+            Vector3 high = new Vector3(Math.Max(b.x, d.x), Math.Max(b.y, d.y), Math.Max(b.z, d.z));
+            center = (low + high) * 0.5f;
+            extents = (high - low) * 0.5f;
+        }
+
         /// <summary>Grows the size by amount (half of it on each side).</summary>
         public void Expand(Vector3 amount)
         {
@@ -282,6 +298,9 @@ namespace UnityEngine
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
+
+        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+        public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 
         public static float Clamp(float value, float min, float max)
         {

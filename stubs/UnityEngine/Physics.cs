@@ -11,6 +11,16 @@ namespace UnityEngine
             return new Collider[0];
         }
 
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
+        {
+            return new RaycastHit[0];
+        }
+
+        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask)
+        {
+            return new RaycastHit[0];
+        }
+
         public static bool GetIgnoreLayerCollision(int layer1, int layer2)
         {
             return false;
@@ -59,6 +69,15 @@ namespace UnityEngine
     }
 
     public class CapsuleCollider : Collider
+    {
+        [SerializeField] float mRadius = 0.5f;
+
+        public float radius { get { return mRadius; } set { mRadius = value; } }
+
+        internal override Vector3 LocalSize { get { return new Vector3(2f * mRadius, 2f * mRadius, 2f * mRadius); } }
+    }
+
+    public class SphereCollider : Collider
     {
         [SerializeField] float mRadius = 0.5f;
 
@@ -147,6 +166,7 @@ namespace UnityEngine
     {
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
+        public float distance { get; set; }
         public Collider collider { get; internal set; }
     }
 }

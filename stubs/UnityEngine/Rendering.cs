@@ -61,6 +61,19 @@ namespace UnityEngine
 
         public bool enabled { get { return mEnabled; } set { mEnabled = value; } }
 
+        /// <summary>World-space box around the mesh of the object's MeshFilter (a point at the object without one).</summary>
+        public Bounds bounds
+        {
+            get
+            {
+                MeshFilter filter = GetComponent<MeshFilter>();
+                Bounds local = filter != null && filter.sharedMesh != null ? filter.sharedMesh.bounds : new Bounds();
+                Vector3 scale = transform.lossyScale;
+                Vector3 size = Vector3.Scale(local.extents * 2f, new Vector3(Math.Abs(scale.x), Math.Abs(scale.y), Math.Abs(scale.z)));
+                return new Bounds(transform.TransformPoint(local.center), size);
+            }
+        }
+
         public Material sharedMaterial
         {
             get { return mMaterials.Length > 0 ? mMaterials[0] : null; }
@@ -225,10 +238,30 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
+        Color[] mPixels;
+
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
             this.width = width;
             this.height = height;
+        }
+
+        /// <summary>A copy of the pixels (row by row from the bottom); blank (clear) until set.</summary>
+        public Color[] GetPixels()
+        {
+            if (mPixels == null || mPixels.Length != width * height)
+                mPixels = new Color[width * height];
+            return (Color[])mPixels.Clone();
+        }
+
+        public void SetPixels(Color[] colors)
+        {
+            mPixels = (Color[])colors.Clone();
+        }
+
+        /// <summary>Uploads the pixels to the GPU: there is none.</summary>
+        public void Apply()
+        {
         }
 
         /// <summary>An id standing for the GPU texture: the object's own id.</summary>
@@ -237,7 +270,7 @@ namespace UnityEngine
             return mInstanceId;
         }
 
-        /// <summary>Takes the size from PNG or JPEG data; false (size unchanged) for anything else.</summary>
+        /// <summary>Takes the size from PNG or JPEG data (the pixels are not decoded: blank); false (size unchanged) for anything else.</summary>
         public bool LoadImage(byte[] data)
         {
             if (data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')

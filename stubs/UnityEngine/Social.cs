@@ -1,6 +1,7 @@
 // Stand-in for Unity's Social API: there is no game service on this machine, so the local user is
-// never signed in. Authenticate and ReportScore call back false, leaderboards load no scores
-// (false), LoadUsers returns no users, and the leaderboard UI shows nothing. Callbacks run at once.
+// never signed in. Authenticate, ReportScore and ReportProgress call back false, leaderboards load
+// no scores (false), LoadUsers returns no users, and the leaderboard and achievement UIs show
+// nothing. Callbacks run at once.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -15,6 +16,15 @@ namespace UnityEngine
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
             callback(false);
+        }
+
+        public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        {
+            callback(false);
+        }
+
+        public static void ShowAchievementsUI()
+        {
         }
 
         public static ILeaderboard CreateLeaderboard()
@@ -36,6 +46,7 @@ namespace UnityEngine
             public string userName { get { return string.Empty; } }
             public string id { get { return string.Empty; } }
             public Texture2D image { get { return null; } }
+            public bool authenticated { get { return false; } }
 
             public void Authenticate(Action<bool> callback)
             {
@@ -70,6 +81,7 @@ namespace UnityEngine.SocialPlatforms
 
     public interface ILocalUser : IUserProfile
     {
+        bool authenticated { get; }
         void Authenticate(Action<bool> callback);
     }
 

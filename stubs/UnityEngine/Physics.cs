@@ -77,13 +77,10 @@ namespace UnityEngine
         internal override Vector3 LocalSize { get { return new Vector3(2f * mRadius, 2f * mRadius, 2f * mRadius); } }
     }
 
+    /// <summary>A sphere of Unity's default radius 0.5.</summary>
     public class SphereCollider : Collider
     {
-        [SerializeField] float mRadius = 0.5f;
-
-        public float radius { get { return mRadius; } set { mRadius = value; } }
-
-        internal override Vector3 LocalSize { get { return new Vector3(2f * mRadius, 2f * mRadius, 2f * mRadius); } }
+        internal override Vector3 LocalSize { get { return new Vector3(1f, 1f, 1f); } }
     }
 
     public class CharacterController : Collider

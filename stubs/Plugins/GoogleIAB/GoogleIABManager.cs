@@ -16,9 +16,11 @@ public class GoogleIABManager : MonoBehaviour
     private readonly List<GooglePurchase> mOwned = new List<GooglePurchase>();
 
     public static event Action billingSupportedEvent;
+#pragma warning disable CS0067 // never raised: billing is always supported and inventory queries succeed
     public static event Action<string> billingNotSupportedEvent;
     public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
     public static event Action<string> queryInventoryFailedEvent;
+#pragma warning restore CS0067
     public static event Action<string, string> purchaseCompleteAwaitingVerificationEvent;
     public static event Action<string, int> purchaseFailedEvent;
     public static event Action<GooglePurchase> consumePurchaseSucceededEvent;

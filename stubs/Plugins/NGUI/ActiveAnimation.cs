@@ -39,6 +39,7 @@ public class ActiveAnimation : IgnoreTimeScale
         active.mClip = clipName;
         active.callWhenFinished = null;
         active.eventReceiver = null;
+        anim[clipName].speed = Mathf.Abs(anim[clipName].speed) * (int)playDirection;
         anim.Play(clipName);
         active.enabled = true;
         return active;

@@ -37,12 +37,12 @@ public static class NGUITools
         }
     }
 
-    /// <summary>An active camera whose GameObject is on the layer, or null.</summary>
+    /// <summary>A camera in the scene whose GameObject is active and on the layer, or null.</summary>
     public static Camera FindCameraForLayer(int layer)
     {
-        foreach (Camera cam in Object.FindObjectsOfType<Camera>())
+        foreach (Camera cam in Resources.FindObjectsOfTypeAll(typeof(Camera)))
         {
-            if (cam.gameObject.layer == layer)
+            if (cam.gameObject.activeInHierarchy && cam.gameObject.layer == layer)
             {
                 return cam;
             }

@@ -15,10 +15,21 @@ public class UIAtlas : MonoBehaviour
         set { mReplacement = value; }
     }
 
-    /// <summary>Material the atlas' sprites are drawn with (its replacement's, if any).</summary>
+    /// <summary>Material the atlas' sprites are drawn with: its replacement's, if any, else its own (blank until set).</summary>
     public Material spriteMaterial
     {
-        get { return mReplacement != null ? mReplacement.spriteMaterial : mMaterial; }
+        get
+        {
+            if (mReplacement != null)
+            {
+                return mReplacement.spriteMaterial;
+            }
+            if (mMaterial == null)
+            {
+                mMaterial = new Material();
+            }
+            return mMaterial;
+        }
     }
 }
 

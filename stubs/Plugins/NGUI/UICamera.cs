@@ -12,12 +12,9 @@ public class UICamera : MonoBehaviour
         return false;
     }
 
-    /// <summary>Sends funcName (with obj as its argument, if any) to go when go is active.</summary>
+    /// <summary>Sends funcName (with obj as its argument, if any) to go's scripts; an inactive go gets nothing.</summary>
     public static void Notify(GameObject go, string funcName, object obj)
     {
-        if (go != null && go.activeInHierarchy)
-        {
-            go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
-        }
+        go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
     }
 }

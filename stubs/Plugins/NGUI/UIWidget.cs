@@ -1,6 +1,7 @@
 // Stands in for NGUI 2.x's widgets: UIWidget (the base) and the UISprite, UIFilledSprite, UILabel and UITexture
 // the game uses. A small working replacement that holds what a widget shows: colour and alpha, material, a
-// label's text, a sprite's name, a texture. Nothing is drawn: there is no geometry, atlas lookup, font, pivot,
+// label's text, a sprite's name, a texture (the main texture of the widget's material, a blank material of its
+// own until one is set). Nothing is drawn: there is no geometry, atlas lookup, font, pivot,
 // depth or fill amount. MakePixelPerfect rounds the widget's local position to whole pixels.
 using UnityEngine;
 
@@ -23,9 +24,17 @@ public abstract class UIWidget : MonoBehaviour
         set { mColor.a = value; }
     }
 
+    /// <summary>Material the widget is drawn with: a blank one of its own until one is set.</summary>
     public Material material
     {
-        get { return mMaterial; }
+        get
+        {
+            if (mMaterial == null)
+            {
+                mMaterial = new Material();
+            }
+            return mMaterial;
+        }
         set { mMaterial = value; }
     }
 

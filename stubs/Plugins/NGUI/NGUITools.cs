@@ -40,9 +40,9 @@ public static class NGUITools
     /// <summary>A camera in the scene whose GameObject is active and on the layer, or null.</summary>
     public static Camera FindCameraForLayer(int layer)
     {
-        foreach (Camera cam in Resources.FindObjectsOfTypeAll(typeof(Camera)))
+        foreach (Camera cam in Object.FindObjectsOfType<Camera>())
         {
-            if (cam.gameObject.activeInHierarchy && cam.gameObject.layer == layer)
+            if (cam.gameObject.layer == layer)
             {
                 return cam;
             }

@@ -37,7 +37,7 @@ public static class NGUITools
         }
     }
 
-    /// <summary>An active camera whose GameObject is on the layer, or null.</summary>
+    /// <summary>A camera in the scene whose GameObject is active and on the layer, or null.</summary>
     public static Camera FindCameraForLayer(int layer)
     {
         foreach (Camera cam in Object.FindObjectsOfType<Camera>())

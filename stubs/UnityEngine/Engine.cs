@@ -137,7 +137,7 @@ namespace UnityEngine
         }
 
         /// <summary>For tests: every object gone (without messages), registries, input and coroutines cleared,
-        /// time back to 0, settings back to their defaults, error count 0.</summary>
+        /// time back to 0, settings back to their defaults, Random restarted from a fixed seed, error count 0.</summary>
         public static void Reset()
         {
             foreach (Object o in sAll)

@@ -27,9 +27,10 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool activeSelf { get { return mActiveSelf; } }
 
+        /// <summary>Active itself and every parent, and in the scene (prefabs never are).</summary>
         public bool activeInHierarchy
         {
-            get { return !mIsAsset && ActiveChain; }
+            get { return mActiveSelf && !mIsAsset && (mTransform.mParent == null || mTransform.mParent.gameObject.activeInHierarchy); }
         }
 
         /// <summary>Active itself and every parent (what GetComponent(s)InChildren look at, also on prefabs).</summary>

@@ -161,8 +161,7 @@ namespace UnityEngine
         Texture mMainTexture;
         Color mColor = Color.white;
 
-        /// <summary>A blank material (white, no texture), for the host to register as an asset.</summary>
-        public Material() { }
+        internal Material() { }
 
         internal Material(Material source)
         {

@@ -28,12 +28,12 @@ public static class NGUITools
         return go;
     }
 
-    /// <summary>Gives the object a collider (so that it can be touched) unless it has one.</summary>
+    /// <summary>Gives the object a box collider (so that it can be touched) unless it has a collider.</summary>
     public static void AddWidgetCollider(GameObject go)
     {
         if (go.GetComponent<Collider>() == null)
         {
-            go.AddComponent<Collider>();
+            go.AddComponent<BoxCollider>();
         }
     }
 

@@ -7,7 +7,7 @@ using UnityEngine;
 // (<Achievement Name="id" Stat="StatName" Threshold="100"/>) or by completing a quest
 // (<Achievement Name="id" Quest="QuestName"/>). Progress is reported through Social once the user is signed in.
 public static class FAchievementManager {
-  protected class Achievement {
+  private class Achievement {
     public string Name;
     public string Stat;
     public float Threshold;
@@ -15,8 +15,8 @@ public static class FAchievementManager {
     public double ReportedProgress = -1.0;
   }
 
-  protected static List<Achievement> mAchievements;
-  protected static List<Achievement> Achievements {
+  private static List<Achievement> mAchievements;
+  private static List<Achievement> Achievements {
     get {
       // stats ask for their achievements while they load, before Init
       if (mAchievements == null) {
@@ -26,7 +26,7 @@ public static class FAchievementManager {
     }
   }
 
-  protected static bool mInitialized;
+  private static bool mInitialized;
   public static bool Initialized { get { return mInitialized; } }
 
   public static void Init() {
@@ -39,7 +39,7 @@ public static class FAchievementManager {
     }
   }
 
-  protected static void LoadXml(string filename) {
+  private static void LoadXml(string filename) {
     mAchievements = new List<Achievement>();
     try {
       TextAsset textAsset = (TextAsset)Resources.Load(filename, typeof(TextAsset));
@@ -119,7 +119,7 @@ public static class FAchievementManager {
   }
 
   // report only progress the platform has not been told yet (stats sync on every change)
-  protected static void ReportProgress(Achievement achievement, double progress) {
+  private static void ReportProgress(Achievement achievement, double progress) {
     if (progress <= achievement.ReportedProgress) {
       return;
     }

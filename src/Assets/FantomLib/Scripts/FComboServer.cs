@@ -11,7 +11,7 @@ public static class FComboServer {
 
     public static event Action ServerURLUpdatedEvent;
 
-    protected static string mRootURL;
+    private static string mRootURL;
     public static string RootURL {
         get { return mRootURL; }
         set {
@@ -39,7 +39,7 @@ public static class FComboServer {
         FPluginRelay.Instance.StartCoroutine(WaitForVerification(request, onSuccess, onFailure));
     }
 
-    protected static IEnumerator WaitForVerification(HTTP.Request request, Action<string, bool> onSuccess, Action onFailure)
+    private static IEnumerator WaitForVerification(HTTP.Request request, Action<string, bool> onSuccess, Action onFailure)
     {
         while(!request.isDone) {
             yield return null;

@@ -3,7 +3,7 @@
 /// </summary>
 public static class FVersionInfo
 {
-    protected static string mVersionString;
+    private static string mVersionString;
 
     /// <summary>  Reads the version (major.minor.build) of the game's assembly.
     /// </summary>

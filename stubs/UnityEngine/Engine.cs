@@ -75,9 +75,12 @@ namespace UnityEngine
                 MarkAsset(child.gameObject);
         }
 
-        /// <summary>A texture, audio clip, material or other asset that Resources.Load(path) returns.</summary>
+        /// <summary>A texture, audio clip, material or other asset that Resources.Load(path) returns
+        /// (named after the path's last part when it has no name, as Unity names assets after their files).</summary>
         public static void RegisterAsset(string path, Object asset)
         {
+            if (string.IsNullOrEmpty(asset.name))
+                asset.name = Path.GetFileName(path);
             sAssets[path] = asset;
         }
 
@@ -229,7 +232,7 @@ namespace UnityEngine
             foreach (GameObject go in tree)
                 go.mDying = true;
             foreach (GameObject go in tree)
-                RefreshTreeNode(go);
+                RefreshNode(go);
             foreach (GameObject go in tree)
                 foreach (Component c in go.mComponents.ToArray())
                     EndComponent(c);
@@ -239,7 +242,7 @@ namespace UnityEngine
                 go.mDestroyed = true;
         }
 
-        static void RefreshTreeNode(GameObject go)
+        static void RefreshNode(GameObject go)
         {
             foreach (Component c in go.mComponents.ToArray())
                 if (c is Behaviour)

@@ -161,7 +161,8 @@ namespace UnityEngine
         Texture mMainTexture;
         Color mColor = Color.white;
 
-        internal Material() { }
+        /// <summary>A blank material (white, no texture).</summary>
+        public Material() { }
 
         internal Material(Material source)
         {

@@ -17,7 +17,9 @@ public static class Program
     // Inspector fields that point at the owner of a widget (filled from an ancestor) or that the
     // code sets at run time (left empty): never filled with a new child.
     static readonly HashSet<string> OwnerFields = new HashSet<string> {
-        "BonusScreen", "StartingCardPanel", "Recipient", "ChangeRecipient", "Boss", "InitialFocusObject" };
+        "FBonusGridItem.BonusScreen", "FBonusGridItem.StartingCardPanel", "FBonusCardPopup.BonusScreen",
+        "FCountdownPanel.Recipient", "FNewsPanel.Recipient", "FPOPPanel.Recipient", "FPinballText.ChangeRecipient",
+        "FBossBar.Boss", "FScreen.InitialFocusObject" };
     const int ArrayLength = 4;      // bonus cards, quest tasks, tabs, boosts, prize icons
     const int GridItems = 60;       // items of the store's and the starting card's grids
     const int MaxDepth = 8;
@@ -83,12 +85,13 @@ public static class Program
         }
     }
 
-    /// <summary>A finger down and up in the middle of the screen, on what lies on top there: the
-    /// countdown's full-screen button while it waits for a tap, else the game's world layer.</summary>
+    /// <summary>A finger down and up in the middle of the screen, on what lies on top there: a full-screen
+    /// button (the story, a quest's "tap to continue", the countdown's "tap anywhere") when one is on,
+    /// else the game's world layer.</summary>
     static void Tap()
     {
-        FGameScreen game = FApp.HUD.GameScreen;
-        GameObject target = game.CountdownPanel.InputButton.activeInHierarchy ? game.CountdownPanel.InputButton : game.WorldLayer;
+        ButtonMessage[] buttons = UnityEngine.Object.FindObjectsOfType<ButtonMessage>();
+        GameObject target = buttons.Length > 0 ? buttons[0].gameObject : FApp.HUD.GameScreen.WorldLayer;
         Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2);
         Engine.SetTouch(middle, TouchPhase.Began);
         Engine.Step();
@@ -100,22 +103,11 @@ public static class Program
         Engine.Step();
     }
 
-    /// <summary>An active object by name (or path), else any object of that name under the scene's roots.</summary>
+    /// <summary>An active object of that name, else any object of that name.</summary>
     public static GameObject FindObject(string name)
     {
-        GameObject found = GameObject.Find(name);
-        if (found != null)
-            return found;
-        foreach (Transform root in Roots())
-            foreach (Transform t in Tree(root))
-                if (t.name == name)
-                    return t.gameObject;
-        return null;
-    }
-
-    static IEnumerable<Transform> Roots()
-    {
-        return ((Transform[])UnityEngine.Object.FindObjectsOfType(typeof(Transform))).Where(t => t.parent == null);
+        return GameObject.Find(name) ?? Resources.FindObjectsOfTypeAll(typeof(GameObject)).Cast<GameObject>()
+            .FirstOrDefault(go => go.name == name);
     }
 
     static IEnumerable<Transform> Tree(Transform t)
@@ -130,8 +122,9 @@ public static class Program
     public static string Show()
     {
         System.Text.StringBuilder text = new System.Text.StringBuilder();
-        foreach (Transform root in Roots())
-            Show(root, 0, text);
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+            if (t.parent == null)
+                Show(t, 0, text);
         return text.ToString();
     }
 
@@ -159,6 +152,8 @@ public static class Program
         Engine.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         foreach (Layers layer in Enum.GetValues(typeof(Layers)))
             Engine.LayerNames[(int)layer] = layer.ToString();
+        foreach (XmlElement sound in Data("SoundSets").GetElementsByTagName("Sound"))
+            Engine.RegisterAsset("Sounds/" + sound.GetAttribute("Name"), new AudioClip { name = sound.GetAttribute("Name") });
         RegisterPrefabs();
         RegisterScenes();
     }
@@ -175,6 +170,8 @@ public static class Program
         game.HealthBar.foreground = Child(game.HealthBar.gameObject, "Foreground").transform;
         game.HealthBar.foreground.gameObject.AddComponent<UIFilledSprite>();
         ButtonMessage.Wire(game.CountdownPanel.InputButton, game.CountdownPanel.gameObject, "ButtonInput");
+        ButtonMessage.Wire(h.QuestScreen.StoryPanel.gameObject, h.QuestScreen.gameObject, "ButtonContinue");
+        ButtonMessage.Wire(h.QuestCompleteScreen.TapContinue.gameObject, h.QuestCompleteScreen.gameObject, "ButtonTap");
         FElevatorPanel elevatorPanel = game.ElevatorPanel;
         for (int i = 0; i < ArrayLength; i++)
         {
@@ -371,13 +368,13 @@ public static class Program
         GameObject go = (target as Component)?.gameObject;
         foreach (FieldInfo field in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
         {
-            if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsInitOnly || field.IsNotSerialized)
+            if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute)))
                 continue;
             Type t = field.FieldType;
             object value = field.GetValue(target);
             if (value != null && !(value is UnityEngine.Object && (UnityEngine.Object)value == null) && !(value is Array && ((Array)value).Length == 0))
                 continue;
-            if (fill && go != null && depth < MaxDepth && OwnerFields.Contains(field.Name))
+            if (fill && go != null && depth < MaxDepth && OwnerFields.Contains(field.DeclaringType.Name + "." + field.Name))
                 field.SetValue(target, Owner(go, t));
             else if (fill && go != null && depth < MaxDepth && Fillable(t))
                 field.SetValue(target, New(go, field.Name, t, depth));
@@ -394,7 +391,7 @@ public static class Program
                 field.SetValue(target, "");
             else if (t.IsArray)
                 field.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
-            else if ((t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) || (t.IsSerializable && t.Assembly == typeof(FHUD).Assembly && t.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth))
+            else if ((t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) || (t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly == typeof(FHUD).Assembly && t.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth))
             {
                 object created = Activator.CreateInstance(t);
                 if (!t.IsGenericType)

@@ -118,13 +118,17 @@ public static class Program
                 yield return c;
     }
 
-    /// <summary>The screens and panels that are on, each with the text of its active labels.</summary>
+    /// <summary>The screens and panels that are on, each with the text of its active labels, and the run's state.</summary>
     public static string Show()
     {
         System.Text.StringBuilder text = new System.Text.StringBuilder();
         foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
             if (t.parent == null)
                 Show(t, 0, text);
+        FWorld world = FApp.World;
+        if (world != null && world.Floors != null && world.Hero != null)
+            text.Append("World: " + world.GetGameState + ", " + world.Floors.Count + " floors, " + world.Hero.name + " on floor "
+                + (world.Hero.FloorID + 1) + " at " + world.Hero.transform.position + "\n");
         return text.ToString();
     }
 
@@ -182,8 +186,8 @@ public static class Program
         }
         AddGridItems(h.BonusCardScreen.BonusGrid);
         AddGridItems(game.StartingCardPanel.BonusGrid);
-        h.StatScreen.StatGridItem = Register("Prefabs/UI/StatGridItem", Build("StatGridItem", true, typeof(FStatScreenEntry)));
-        h.NewsPanel.NewsGridItemPrefab = Register("Prefabs/UI/NewsGridItem", Build("NewsGridItem", true, typeof(FNewsPanelItem)));
+        ItemPrefab(h.StatScreen.StatGridItem, typeof(FStatScreenEntry));
+        ItemPrefab(h.NewsPanel.NewsGridItemPrefab, typeof(FNewsPanelItem));
         Register("Prefabs/HUD", hud);
 
         Register("Prefabs/Pool", BuildPool());
@@ -434,6 +438,15 @@ public static class Program
     {
         for (int i = 0; i < GridItems; i++)
             Add(Child(grid.gameObject, "Item" + i.ToString("D2")), typeof(FBonusGridItem), true, MaxDepth - 2);
+    }
+
+    /// <summary>A grid's item prefab (a field naming a GameObject that the screen copies into its grid).</summary>
+    static void ItemPrefab(GameObject item, Type type)
+    {
+        item.SetActive(false);
+        item.transform.parent = null;
+        Add(item, type, true);
+        Register("Prefabs/UI/" + item.name, item);
     }
 
     static void SetLayer(GameObject go, int layer)

@@ -23,6 +23,7 @@ public static class Program
     const int ArrayLength = 4;      // bonus cards, quest tasks, tabs, boosts, prize icons
     const int GridItems = 60;       // items of the store's and the starting card's grids
     const int MaxDepth = 8;
+    static readonly string[] Effects = { "FXNuke", "FXRetaliate", "StompLandEffect", "MechaStompLandEffect", "FireballImpact", "MobDeath" };
 
     public static int Main(string[] args)
     {
@@ -52,7 +53,7 @@ public static class Program
         Engine.Step();
     }
 
-    public static void Command(string[] words)
+    static void Command(string[] words)
     {
         switch (words[0])
         {
@@ -104,7 +105,7 @@ public static class Program
     }
 
     /// <summary>An active object of that name, else any object of that name.</summary>
-    public static GameObject FindObject(string name)
+    static GameObject FindObject(string name)
     {
         return GameObject.Find(name) ?? Resources.FindObjectsOfTypeAll(typeof(GameObject)).Cast<GameObject>()
             .FirstOrDefault(go => go.name == name);
@@ -119,7 +120,7 @@ public static class Program
     }
 
     /// <summary>The screens and panels that are on, each with the text of its active labels, and the run's state.</summary>
-    public static string Show()
+    static string Show()
     {
         System.Text.StringBuilder text = new System.Text.StringBuilder();
         foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
@@ -164,8 +165,7 @@ public static class Program
 
     static void RegisterPrefabs()
     {
-        GameObject hud = Build("HUD", true, typeof(FHUD));
-        SetLayer(hud, LayerMask.NameToLayer("UI"));
+        GameObject hud = OnLayer(Build("HUD", true, typeof(FHUD)), "UI");
         FHUD h = hud.GetComponent<FHUD>();
         h.HUDCamera.orthographic = true;
         FGameScreen game = h.GameScreen;
@@ -239,8 +239,7 @@ public static class Program
             Child(prefab, "Collector").AddComponent<CapsuleCollider>().isTrigger = true;
             foreach (XmlElement replacement in hero.GetElementsByTagName("Replacement"))
                 Child(h.AnimationObject, replacement.GetAttribute("Name"));
-            SetLayer(prefab, LayerMask.NameToLayer("Hero"));
-            heroes.Add(Register("Prefabs/Heroes/" + prefab.name, prefab));
+            heroes.Add(Register("Prefabs/Heroes/" + prefab.name, OnLayer(prefab, "Hero")));
         }
         return heroes.ToArray();
     }
@@ -249,35 +248,45 @@ public static class Program
     static GameObject BuildPool()
     {
         GameObject pool = Build("Pool", false, typeof(FObjectManager));
-        FObjectManager manager = pool.GetComponent<FObjectManager>();
-        string[] effects = { "FXNuke", "FXRetaliate", "StompLandEffect", "MechaStompLandEffect", "FireballImpact", "MobDeath" };
+        List<FObjectManager.Entry> entries = pool.GetComponent<FObjectManager>().Prefabs;
         IEnumerable<string> loot = Data("Loot").GetElementsByTagName("Prefab").OfType<XmlElement>().Select(e => e.GetAttribute("Name"));
         string[] replacements = { "CoinHealth", "CrateMedium", "CollectableCookie", "CollectableCandy", "CollectableCupcake", "CollectablePretzel" };
-        foreach (string name in effects.Concat(new[] { "Fireball" }).Concat(loot).Concat(replacements).Distinct())
+        foreach (string name in Effects.Concat(new[] { "Fireball" }).Concat(loot).Concat(replacements).Distinct())
         {
-            GameObject prefab =
-                effects.Contains(name) ? Build(name, false, typeof(ParticleSystem)) :
-                name == "Fireball" ? Build(name, false, typeof(SphereCollider), typeof(FProjectile)) :
-                name.StartsWith("Coin") ? Build(name, false, typeof(SphereCollider), typeof(FCollectableCoin)) :
-                name.StartsWith("Collectable") ? Build(name, false, typeof(SphereCollider), typeof(FCollectable)) :
-                name.StartsWith("Mob") ? Build(name, false, typeof(CharacterController), typeof(Animation), typeof(FMob)) :
-                name.StartsWith("Crate") ? Build(name, false, typeof(BoxCollider), typeof(FStompAffected)) :
-                Build(name, false);
-            if (prefab.GetComponent<Collider>() != null && prefab.GetComponent<CharacterController>() == null)
-                prefab.GetComponent<Collider>().isTrigger = true;
-            if (prefab.GetComponent<FCollectable>() != null)
-                prefab.GetComponent<FCollectable>().Coins = name == "CoinSilver" ? 10 : 1;
-            if (prefab.GetComponent<FProjectile>() != null)
-                prefab.GetComponent<FProjectile>().DeathEffect = "FireballImpact";
+            GameObject prefab = PoolPrefab(name);
             if (prefab.GetComponent<FMob>() != null)
-                prefab.GetComponent<FMob>().DeathParticle = manager.Prefabs.First(p => p.Name == "MobDeath").Prefab;
-            string layer = prefab.GetComponent<FCollectable>() != null ? "Collection" : prefab.GetComponent<FMob>() != null ? "Mob"
-                : prefab.GetComponent<FStompAffected>() != null ? "StompAffected" : prefab.GetComponent<FProjectile>() != null ? "Projectile" : "Default";
-            SetLayer(prefab, LayerMask.NameToLayer(layer));
-            // a prefab in a Resources folder, found by name before the pool exists
-            manager.Prefabs.Add(new FObjectManager.Entry { Name = name, Prefab = Register(name, prefab) });
+                prefab.GetComponent<FMob>().DeathParticle = entries.Find(e => e.Name == "MobDeath").Prefab;
+            // a prefab in a Resources folder too: the loot tables look it up by name before the pool exists
+            entries.Add(new FObjectManager.Entry { Name = name, Prefab = Register(name, prefab) });
         }
         return pool;
+    }
+
+    /// <summary>A pooled prefab: an effect, the fireball, else by the start of its name a coin, collectable, mob or crate.</summary>
+    static GameObject PoolPrefab(string name)
+    {
+        if (Effects.Contains(name))
+            return Build(name, false, typeof(ParticleSystem));
+        if (name == "Fireball")
+        {
+            GameObject fireball = OnLayer(Build(name, false, typeof(SphereCollider), typeof(FProjectile)), "Projectile");
+            fireball.GetComponent<Collider>().isTrigger = true;
+            fireball.GetComponent<FProjectile>().DeathEffect = "FireballImpact";
+            return fireball;
+        }
+        if (name.StartsWith("Coin") || name.StartsWith("Collectable"))
+        {
+            GameObject item = OnLayer(Build(name, false, typeof(SphereCollider), name.StartsWith("Coin") ? typeof(FCollectableCoin) : typeof(FCollectable)), "Collection");
+            item.GetComponent<Collider>().isTrigger = true;
+            if (name.StartsWith("Coin"))
+                item.GetComponent<FCollectable>().Coins = name == "CoinSilver" ? 5 : 1;
+            return item;
+        }
+        if (name.StartsWith("Mob"))
+            return OnLayer(Build(name, false, typeof(CharacterController), typeof(Animation), typeof(FMob)), "Mob");
+        if (name.StartsWith("Crate"))
+            return OnLayer(Build(name, false, typeof(BoxCollider), typeof(FStompAffected)), "StompAffected");
+        return Build(name, false);
     }
 
     static void RegisterScenes()
@@ -449,10 +458,11 @@ public static class Program
         Register("Prefabs/UI/" + item.name, item);
     }
 
-    static void SetLayer(GameObject go, int layer)
+    static GameObject OnLayer(GameObject go, string layer)
     {
         foreach (Transform t in Tree(go.transform))
-            t.gameObject.layer = layer;
+            t.gameObject.layer = LayerMask.NameToLayer(layer);
+        return go;
     }
 
     /// <summary>What an NGUI button message does: on a click, calls a method on a target object.</summary>

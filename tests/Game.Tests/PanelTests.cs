@@ -52,4 +52,21 @@ public class PanelTests
         Assert.Equal(1, target.Calls);
         Assert.True(panel.Off);
     }
+
+    [Fact]
+    public void PanelCallsBackOnlyOnceItsClipHasEnded()
+    {
+        Engine.Reset();
+        FPanel panel = new GameObject("Panel").AddComponent<FPanel>();
+        panel.gameObject.AddComponent<Animation>();
+        Recipient target = NewRecipient("Target");
+
+        panel.TurnOn("PanelIn", "Answer", target.gameObject);
+        Engine.Run(0.25f);
+        Assert.Equal(0, target.Calls);
+        Engine.Run(0.5f);
+
+        Assert.Equal(1, target.Calls);
+        Assert.True(panel.On);
+    }
 }

@@ -13,7 +13,6 @@ public class FQuestScreen : FScreen {
         StoryIntro
     }
 
-    public GameObject QuestList;
     public UILabel QuestName;
     public UILabel NoQuestText;
     public UILabel Tokens;
@@ -68,9 +67,7 @@ public class FQuestScreen : FScreen {
         }
         mState = States.StoryIntro;
 
-        if(QuestList != null) {
-            NGUITools.SetActive(QuestList, false);
-        }
+        HideQuestList();
         if(StoryPanel != null) {
             StoryPanel.TurnOn();
             StoryPanel.LoadStoryImage(quest.ID);
@@ -83,6 +80,9 @@ public class FQuestScreen : FScreen {
 
     public void SyncQuest()
     {
+        if(mState == States.StoryIntro) {
+            return;
+        }
         FQuest quest = FApp.QuestManager.CurrentQuest;
 
         if(QuestName != null) {
@@ -95,6 +95,7 @@ public class FQuestScreen : FScreen {
             NGUITools.SetActive(NoQuestText.gameObject, quest == null);
         }
         if(Tokens != null) {
+            NGUITools.SetActive(Tokens.gameObject, true);
             Tokens.text = FApp.CurrentPlayerData.Tokens.ToString();
         }
         FQuestScreenTask.SyncQuest(quest, QuestTasks, QuestReward, true);
@@ -164,10 +165,24 @@ public class FQuestScreen : FScreen {
         if(StoryText != null) {
             NGUITools.SetActive(StoryText.gameObject, false);
         }
-        if(QuestList != null) {
-            NGUITools.SetActive(QuestList, true);
-        }
         SyncQuest();
+    }
+
+    /// <summary>
+    /// Hides the quest list while the story is shown
+    /// </summary>
+    protected void HideQuestList()
+    {
+        if(QuestName != null) {
+            NGUITools.SetActive(QuestName.gameObject, false);
+        }
+        if(NoQuestText != null) {
+            NGUITools.SetActive(NoQuestText.gameObject, false);
+        }
+        if(Tokens != null) {
+            NGUITools.SetActive(Tokens.gameObject, false);
+        }
+        FQuestScreenTask.SyncQuest(null, QuestTasks, QuestReward, false);
     }
 
     protected void EndStory()

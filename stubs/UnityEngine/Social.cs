@@ -1,6 +1,6 @@
 // Stand-in for Unity's Social API: there is no game service on this machine, so the local user is
 // never signed in. Authenticate, ReportScore and ReportProgress call back false, leaderboards load
-// no scores (false), LoadUsers returns no users, and the leaderboard and achievement UIs show
+// an empty board (nobody signed in ever reported a score), LoadUsers returns no users, and the leaderboard and achievement UIs show
 // nothing. Callbacks run at once.
 using System;
 using UnityEngine.SocialPlatforms;
@@ -64,7 +64,7 @@ namespace UnityEngine
 
             public void LoadScores(Action<bool> callback)
             {
-                callback(false);
+                callback(true);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Xml;
 using UnityEngine;
 using Xunit;
 
@@ -11,6 +12,7 @@ public class DataTests
     [Fact]
     public void EveryDataFileLoadsThroughItsManagerWithoutError()
     {
+        FApp.Init(); // the app instance, made once per run: the pool's prefab lookup needs it
         Engine.Reset();
         foreach (string name in new[] { "CoinCopper", "CoinSilver", "CoinHealth", "CrateSmall", "MobSpider", "CollectableCookie" })
         {
@@ -23,6 +25,12 @@ public class DataTests
         helper.AddComponent<AudioSource>();
         helper.AddComponent<FAudioHelper>();
         Engine.RegisterPrefab("Prefabs/Misc/zzzzzzAudioHelper", helper);
+        XmlDocument sounds = new XmlDocument();
+        sounds.LoadXml(((TextAsset)Resources.Load("SoundSets", typeof(TextAsset))).text);
+        foreach (XmlElement sound in sounds.GetElementsByTagName("Sound"))
+        {
+            Engine.RegisterAsset("Sounds/" + sound.GetAttribute("Name"), new AudioClip());
+        }
         Buckets.Clear();
         Tips.Reset();
 

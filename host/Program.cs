@@ -1,0 +1,466 @@
+// The start: plays the part of Unity's player for the game's scripts. It registers what the
+// Unity project's asset database would hold (prefabs and scenes, built from the game's own
+// components with blank art), loads the first scene, runs the frame loop and turns commands
+// read from standard input (or a file) into time, button messages, touches and key presses.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml;
+using UnityEngine;
+
+public static class Program
+{
+    public const string FirstScene = "Start";
+
+    // Inspector fields that point at the owner of a widget (filled from an ancestor) or that the
+    // code sets at run time (left empty): never filled with a new child.
+    static readonly HashSet<string> OwnerFields = new HashSet<string> {
+        "BonusScreen", "StartingCardPanel", "Recipient", "ChangeRecipient", "Boss", "InitialFocusObject" };
+    const int ArrayLength = 4;      // bonus cards, quest tasks, tabs, boosts, prize icons
+    const int GridItems = 60;       // items of the store's and the starting card's grids
+    const int MaxDepth = 8;
+
+    public static int Main(string[] args)
+    {
+        RegisterAll();
+        Start();
+        TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
+        bool echo = args.Length > 0 || Console.IsInputRedirected;
+        string line;
+        while ((line = input.ReadLine()) != null)
+        {
+            string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#"))
+                continue;
+            if (echo)
+                Console.WriteLine("> " + line.Trim());
+            if (words[0] == "quit")
+                break;
+            Command(words);
+        }
+        return 0;
+    }
+
+    /// <summary>Loads the first scene and runs its first frame.</summary>
+    public static void Start()
+    {
+        Application.LoadLevel(FirstScene);
+        Engine.Step();
+    }
+
+    public static void Command(string[] words)
+    {
+        switch (words[0])
+        {
+            case "wait":
+                Engine.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+                break;
+            case "send":
+                GameObject target = FindObject(words[1]);
+                if (target == null)
+                    Console.WriteLine("no object named " + words[1]);
+                else if (words.Length > 3)
+                    target.SendMessage(words[2], string.Join(" ", words.Skip(3)));
+                else
+                    target.SendMessage(words[2]);
+                Engine.Step();
+                break;
+            case "tap":
+                Tap();
+                break;
+            case "key":
+                Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+                Engine.Step();
+                break;
+            case "show":
+                Console.Write(Show());
+                break;
+            default:
+                Console.WriteLine("commands: wait SECONDS | send OBJECT METHOD [ARG] | tap | key KEYCODE | show | quit");
+                break;
+        }
+    }
+
+    /// <summary>A finger down and up in the middle of the screen, on what lies on top there: the
+    /// countdown's full-screen button while it waits for a tap, else the game's world layer.</summary>
+    static void Tap()
+    {
+        FGameScreen game = FApp.HUD.GameScreen;
+        GameObject target = game.CountdownPanel.InputButton.activeInHierarchy ? game.CountdownPanel.InputButton : game.WorldLayer;
+        Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2);
+        Engine.SetTouch(middle, TouchPhase.Began);
+        Engine.Step();
+        UICamera.Notify(target, "OnPress", true);
+        Engine.SetTouch(middle, TouchPhase.Ended);
+        Engine.Step();
+        UICamera.Notify(target, "OnPress", false);
+        UICamera.Notify(target, "OnClick", null);
+        Engine.Step();
+    }
+
+    /// <summary>An active object by name (or path), else any object of that name under the scene's roots.</summary>
+    public static GameObject FindObject(string name)
+    {
+        GameObject found = GameObject.Find(name);
+        if (found != null)
+            return found;
+        foreach (Transform root in Roots())
+            foreach (Transform t in Tree(root))
+                if (t.name == name)
+                    return t.gameObject;
+        return null;
+    }
+
+    static IEnumerable<Transform> Roots()
+    {
+        return ((Transform[])UnityEngine.Object.FindObjectsOfType(typeof(Transform))).Where(t => t.parent == null);
+    }
+
+    static IEnumerable<Transform> Tree(Transform t)
+    {
+        yield return t;
+        for (int i = 0; i < t.childCount; i++)
+            foreach (Transform c in Tree(t.GetChild(i)))
+                yield return c;
+    }
+
+    /// <summary>The screens and panels that are on, each with the text of its active labels.</summary>
+    public static string Show()
+    {
+        System.Text.StringBuilder text = new System.Text.StringBuilder();
+        foreach (Transform root in Roots())
+            Show(root, 0, text);
+        return text.ToString();
+    }
+
+    static void Show(Transform t, int indent, System.Text.StringBuilder text)
+    {
+        if (!t.gameObject.activeInHierarchy)
+            return;
+        bool screen = t.GetComponent<FScreen>() != null || t.GetComponent<FPanel>() != null
+            || (t.parent != null && t.parent.GetComponent<FHUD>() != null && t.GetComponents<MonoBehaviour>().Length > 0);
+        if (screen)
+        {
+            text.Append(new string(' ', indent * 2)).Append(t.name).Append('\n');
+            indent++;
+        }
+        UILabel label = t.GetComponent<UILabel>();
+        if (label != null && !string.IsNullOrEmpty(label.text))
+            text.Append(new string(' ', indent * 2)).Append(t.name).Append(": ").Append(label.text.Replace("\n", " ")).Append('\n');
+        for (int i = 0; i < t.childCount; i++)
+            Show(t.GetChild(i), indent, text);
+    }
+
+    /// <summary>Everything the Unity project holds besides the scripts: settings, prefabs, scenes.</summary>
+    public static void RegisterAll()
+    {
+        Engine.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+        foreach (Layers layer in Enum.GetValues(typeof(Layers)))
+            Engine.LayerNames[(int)layer] = layer.ToString();
+        RegisterPrefabs();
+        RegisterScenes();
+    }
+
+    static void RegisterPrefabs()
+    {
+        GameObject hud = Build("HUD", true, typeof(FHUD));
+        SetLayer(hud, LayerMask.NameToLayer("UI"));
+        FHUD h = hud.GetComponent<FHUD>();
+        h.HUDCamera.orthographic = true;
+        FGameScreen game = h.GameScreen;
+        game.WorldLayer.AddComponent<FHUDWorldLayer>();
+        game.WorldLayer.AddComponent<BoxCollider>();
+        game.HealthBar.foreground = Child(game.HealthBar.gameObject, "Foreground").transform;
+        game.HealthBar.foreground.gameObject.AddComponent<UIFilledSprite>();
+        ButtonMessage.Wire(game.CountdownPanel.InputButton, game.CountdownPanel.gameObject, "ButtonInput");
+        FElevatorPanel elevatorPanel = game.ElevatorPanel;
+        for (int i = 0; i < ArrayLength; i++)
+        {
+            elevatorPanel.BonusCardPanels[i].gameObject.AddComponent<Animation>();
+            elevatorPanel.BonusCards[i].Index = i;
+            elevatorPanel.BonusCards[i].transform.parent = elevatorPanel.BonusCardPanels[i].transform;
+            elevatorPanel.BonusCards[i].gameObject.AddComponent<BoxCollider>();
+        }
+        AddGridItems(h.BonusCardScreen.BonusGrid);
+        AddGridItems(game.StartingCardPanel.BonusGrid);
+        h.StatScreen.StatGridItem = Register("Prefabs/UI/StatGridItem", Build("StatGridItem", true, typeof(FStatScreenEntry)));
+        h.NewsPanel.NewsGridItemPrefab = Register("Prefabs/UI/NewsGridItem", Build("NewsGridItem", true, typeof(FNewsPanelItem)));
+        Register("Prefabs/HUD", hud);
+
+        Register("Prefabs/Pool", BuildPool());
+
+        GameObject world = Build("World", false, typeof(FWorld));
+        world.GetComponent<FWorld>().HeroPrefabs = BuildHeroes();
+        Register("Prefabs/World", world);
+
+        GameObject camera = Build("Main Camera", false, typeof(Camera), typeof(FCamera));
+        camera.tag = "MainCamera";
+        camera.GetComponent<Camera>().orthographic = true;
+        camera.GetComponent<Camera>().orthographicSize = 7.2f;
+        Register("Prefabs/Main Camera", camera);
+
+        Register("Prefabs/Misc/AudioListener", Build("AudioListener", false, typeof(AudioListener), typeof(FAudioListener)));
+        Register("Prefabs/Misc/zzzzzzAudioHelper", Build("zzzzzzAudioHelper", false, typeof(AudioSource), typeof(FAudioHelper)));
+
+        foreach (FElevator.ElevatorSide side in Enum.GetValues(typeof(FElevator.ElevatorSide)))
+        {
+            GameObject elevator = Build("Elevator" + side, true, typeof(FElevator));
+            FElevator e = elevator.GetComponent<FElevator>();
+            e.Side = side;
+            e.AnimationObject.AddComponent<Animation>();
+            e.PlayerPositioningObject.transform.parent = e.AnimationObject.transform;
+            GameObject trigger = Child(elevator, "Trigger");
+            trigger.AddComponent<BoxCollider>().isTrigger = true;
+            FSendCollisionToParent relay = (FSendCollisionToParent)Add(trigger, typeof(FSendCollisionToParent), false);
+            relay.ParentEnterMethod = "EnterElevator";
+            relay.ParentExitMethod = "ExitElevatorLog";
+            Register("Prefabs/Platforms/Elevator" + side, elevator);
+            Register("Prefabs/Platforms/ElevatorRoom" + side, Build("ElevatorRoom" + side, false));
+        }
+    }
+
+    /// <summary>The hero prefabs named by Heroes.xml, each with the children its parts switch between.</summary>
+    static GameObject[] BuildHeroes()
+    {
+        List<GameObject> heroes = new List<GameObject>();
+        foreach (XmlElement hero in Data("Heroes").DocumentElement.ChildNodes.OfType<XmlElement>())
+        {
+            GameObject prefab = Build(hero.GetAttribute("prefab"), true, typeof(CharacterController), typeof(FHero));
+            FHero h = prefab.GetComponent<FHero>();
+            h.AnimationObject.AddComponent<Animation>();
+            h.AnimationObject.AddComponent<FHeroAnimObject>();
+            h.StompCollider.AddComponent<CapsuleCollider>().isTrigger = true;
+            h.MobCollider.AddComponent<CapsuleCollider>();
+            h.StompLandEffect = "StompLandEffect";
+            h.MechaStompLandEffect = "MechaStompLandEffect";
+            Child(prefab, "Collector").AddComponent<CapsuleCollider>().isTrigger = true;
+            foreach (XmlElement replacement in hero.GetElementsByTagName("Replacement"))
+                Child(h.AnimationObject, replacement.GetAttribute("Name"));
+            SetLayer(prefab, LayerMask.NameToLayer("Hero"));
+            heroes.Add(Register("Prefabs/Heroes/" + prefab.name, prefab));
+        }
+        return heroes.ToArray();
+    }
+
+    /// <summary>The object pool, holding a prefab for each name the code spawns and each prefab Loot.xml names.</summary>
+    static GameObject BuildPool()
+    {
+        GameObject pool = Build("Pool", false, typeof(FObjectManager));
+        FObjectManager manager = pool.GetComponent<FObjectManager>();
+        string[] effects = { "FXNuke", "FXRetaliate", "StompLandEffect", "MechaStompLandEffect", "FireballImpact", "MobDeath" };
+        IEnumerable<string> loot = Data("Loot").GetElementsByTagName("Prefab").OfType<XmlElement>().Select(e => e.GetAttribute("Name"));
+        string[] replacements = { "CoinHealth", "CrateMedium", "CollectableCookie", "CollectableCandy", "CollectableCupcake", "CollectablePretzel" };
+        foreach (string name in effects.Concat(new[] { "Fireball" }).Concat(loot).Concat(replacements).Distinct())
+        {
+            GameObject prefab =
+                effects.Contains(name) ? Build(name, false, typeof(ParticleSystem)) :
+                name == "Fireball" ? Build(name, false, typeof(SphereCollider), typeof(FProjectile)) :
+                name.StartsWith("Coin") ? Build(name, false, typeof(SphereCollider), typeof(FCollectableCoin)) :
+                name.StartsWith("Collectable") ? Build(name, false, typeof(SphereCollider), typeof(FCollectable)) :
+                name.StartsWith("Mob") ? Build(name, false, typeof(CharacterController), typeof(Animation), typeof(FMob)) :
+                name.StartsWith("Crate") ? Build(name, false, typeof(BoxCollider), typeof(FStompAffected)) :
+                Build(name, false);
+            if (prefab.GetComponent<Collider>() != null && prefab.GetComponent<CharacterController>() == null)
+                prefab.GetComponent<Collider>().isTrigger = true;
+            if (prefab.GetComponent<FCollectable>() != null)
+                prefab.GetComponent<FCollectable>().Coins = name == "CoinSilver" ? 10 : 1;
+            if (prefab.GetComponent<FProjectile>() != null)
+                prefab.GetComponent<FProjectile>().DeathEffect = "FireballImpact";
+            if (prefab.GetComponent<FMob>() != null)
+                prefab.GetComponent<FMob>().DeathParticle = manager.Prefabs.First(p => p.Name == "MobDeath").Prefab;
+            string layer = prefab.GetComponent<FCollectable>() != null ? "Collection" : prefab.GetComponent<FMob>() != null ? "Mob"
+                : prefab.GetComponent<FStompAffected>() != null ? "StompAffected" : prefab.GetComponent<FProjectile>() != null ? "Projectile" : "Default";
+            SetLayer(prefab, LayerMask.NameToLayer(layer));
+            // a prefab in a Resources folder, found by name before the pool exists
+            manager.Prefabs.Add(new FObjectManager.Entry { Name = name, Prefab = Register(name, prefab) });
+        }
+        return pool;
+    }
+
+    static void RegisterScenes()
+    {
+        Engine.RegisterScene(FirstScene, () => Bootstrap(false));
+        Engine.RegisterScene("testgenerate2", () => Bootstrap(true));
+        Engine.RegisterScene("RoomCompositeScene", () => Build("RoomContainer", false, typeof(FRoomComposite)).SetActive(true));
+        Engine.RegisterScene("BackgroundNightSky", () => Build("BackgroundSkyCamera", false, typeof(Camera)).SetActive(true));
+        foreach (string room in RoomNames())
+        {
+            float width = float.Parse(room.Substring(room.LastIndexOf('_') + 1), System.Globalization.CultureInfo.InvariantCulture);
+            Engine.RegisterScene(room, () =>
+            {
+                GameObject root = new GameObject(room);
+                Child(root, "PlacementStart");
+                Child(root, "PlacementEnd").transform.localPosition = new Vector3(width, 0, 0);
+            });
+        }
+    }
+
+    /// <summary>The first scene's and the run scene's bootstrap object.</summary>
+    static void Bootstrap(bool generate)
+    {
+        GameObject go = Build("Bootstrap", false, typeof(FBootstrap));
+        FBootstrap bootstrap = go.GetComponent<FBootstrap>();
+        bootstrap.GenerateWorld = generate;
+        bootstrap.GenerateRooms = generate;
+        bootstrap.GotoMainMenu = !generate;
+        if (!generate)
+            bootstrap.Sky = string.Empty;
+        go.SetActive(true);
+    }
+
+    /// <summary>Every room Floors.xml names: in Room nodes and in requirements' Room attributes.</summary>
+    static IEnumerable<string> RoomNames()
+    {
+        XmlDocument floors = Data("Floors");
+        IEnumerable<string> nodes = floors.GetElementsByTagName("Room").OfType<XmlElement>().Select(e => e.GetAttribute("Name"));
+        IEnumerable<string> requirements = floors.SelectNodes("//@Room").OfType<XmlAttribute>().Select(a => a.Value);
+        return nodes.Concat(requirements).Where(n => n.Length > 0).Distinct();
+    }
+
+    static XmlDocument Data(string name)
+    {
+        XmlDocument doc = new XmlDocument();
+        doc.LoadXml(((TextAsset)Resources.Load(name, typeof(TextAsset))).text);
+        return doc;
+    }
+
+    // ---- Prefab building: the inspector's and the serializer's part ----
+
+    static GameObject Register(string path, GameObject prefab)
+    {
+        Engine.RegisterPrefab(path, prefab);
+        return prefab;
+    }
+
+    /// <summary>An inactive root carrying these components. With fill, their inspector fields that name
+    /// components or objects get new children (see Add).</summary>
+    static GameObject Build(string name, bool fill, params Type[] components)
+    {
+        GameObject root = new GameObject(name);
+        root.SetActive(false);
+        foreach (Type type in components)
+            Add(root, type, fill);
+        return root;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.parent = parent.transform;
+        return child;
+    }
+
+    static Component Add(GameObject go, Type type, bool fill, int depth = 0)
+    {
+        if (type == typeof(Transform))
+            return go.transform;
+        Component component = go.GetComponent(type) ?? go.AddComponent(type);
+        if (type.Assembly == typeof(FHUD).Assembly)
+            Deserialize(component, fill, depth);
+        return component;
+    }
+
+    /// <summary>What Unity's serializer gives a script's fields that the prefab leaves empty: "" for
+    /// strings, empty arrays and lists, new serializable objects. With fill, a field naming a component
+    /// or an object gets a new child carrying it (arrays get several), so that every screen, panel and
+    /// widget the scripts reference exists; an owner's field is pointed at the owner above.</summary>
+    static void Deserialize(object target, bool fill, int depth)
+    {
+        GameObject go = (target as Component)?.gameObject;
+        foreach (FieldInfo field in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsInitOnly || field.IsNotSerialized)
+                continue;
+            Type t = field.FieldType;
+            object value = field.GetValue(target);
+            if (value != null && !(value is UnityEngine.Object && (UnityEngine.Object)value == null) && !(value is Array && ((Array)value).Length == 0))
+                continue;
+            if (fill && go != null && depth < MaxDepth && OwnerFields.Contains(field.Name))
+                field.SetValue(target, Owner(go, t));
+            else if (fill && go != null && depth < MaxDepth && Fillable(t))
+                field.SetValue(target, New(go, field.Name, t, depth));
+            else if (fill && go != null && depth < MaxDepth && t.IsArray && Fillable(t.GetElementType()))
+            {
+                Array array = Array.CreateInstance(t.GetElementType(), ArrayLength);
+                for (int i = 0; i < ArrayLength; i++)
+                    array.SetValue(New(go, field.Name + i, t.GetElementType(), depth), i);
+                field.SetValue(target, array);
+            }
+            else if (value != null || typeof(UnityEngine.Object).IsAssignableFrom(t))
+                continue;
+            else if (t == typeof(string))
+                field.SetValue(target, "");
+            else if (t.IsArray)
+                field.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+            else if ((t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) || (t.IsSerializable && t.Assembly == typeof(FHUD).Assembly && t.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth))
+            {
+                object created = Activator.CreateInstance(t);
+                if (!t.IsGenericType)
+                    Deserialize(created, false, depth + 1);
+                field.SetValue(target, created);
+            }
+        }
+    }
+
+    static bool Fillable(Type t)
+    {
+        return t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract);
+    }
+
+    /// <summary>A component of that type on the object or above it (a widget's screen).</summary>
+    static object Owner(GameObject go, Type t)
+    {
+        if (!typeof(Component).IsAssignableFrom(t))
+            return null;
+        for (Transform tr = go.transform; tr != null; tr = tr.parent)
+            if (tr.GetComponent(t) != null)
+                return tr.GetComponent(t);
+        return null;
+    }
+
+    static object New(GameObject parent, string name, Type t, int depth)
+    {
+        GameObject child = Child(parent, name);
+        if (t == typeof(GameObject))
+            return child;
+        // panels start hidden and are turned on by the code; story images are part of their screen
+        if (typeof(FPanel).IsAssignableFrom(t) && !typeof(FStoryImagePanel).IsAssignableFrom(t))
+            child.SetActive(false);
+        if (typeof(FStoryImagePanel).IsAssignableFrom(t) || typeof(FAdPanel).IsAssignableFrom(t))
+            Child(child, "Texture").AddComponent<UITexture>().material = (Material)Resources.Load("UI/Blank", typeof(Material));
+        return Add(child, t, true, depth + 1);
+    }
+
+    static void AddGridItems(UIGrid grid)
+    {
+        for (int i = 0; i < GridItems; i++)
+            Add(Child(grid.gameObject, "Item" + i.ToString("D2")), typeof(FBonusGridItem), true, MaxDepth - 2);
+    }
+
+    static void SetLayer(GameObject go, int layer)
+    {
+        foreach (Transform t in Tree(go.transform))
+            t.gameObject.layer = layer;
+    }
+
+    /// <summary>What an NGUI button message does: on a click, calls a method on a target object.</summary>
+    public class ButtonMessage : MonoBehaviour
+    {
+        public GameObject Target;
+        public string FunctionName;
+
+        public static void Wire(GameObject button, GameObject target, string functionName)
+        {
+            ButtonMessage message = button.AddComponent<ButtonMessage>();
+            message.Target = target;
+            message.FunctionName = functionName;
+        }
+
+        void OnClick()
+        {
+            Target.SendMessage(FunctionName, gameObject, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+}

@@ -4,6 +4,8 @@ using Xunit;
 
 public class HostTests
 {
+    class Buckets : FBucketer { public static void Clear() { mBucketInfos.Clear(); } }
+
     [Fact]
     public void BootThroughTheHostsRegistrationShowsTheMainMenuWithTheCurrentChapter()
     {
@@ -12,6 +14,7 @@ public class HostTests
             if (!field.IsLiteral && !field.IsInitOnly)
                 field.SetValue(null, null);
         typeof(FApp).GetField("mNeedsInit2", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+        Buckets.Clear();
 
         Program.RegisterAll();
         Program.Start();

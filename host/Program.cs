@@ -65,7 +65,11 @@ public static class Program
                 if (target == null)
                     Console.WriteLine("no object named " + words[1]);
                 else if (words.Length > 3)
-                    target.SendMessage(words[2], string.Join(" ", words.Skip(3)));
+                {
+                    string arg = string.Join(" ", words.Skip(3));
+                    bool flag;
+                    target.SendMessage(words[2], bool.TryParse(arg, out flag) ? (object)flag : arg);
+                }
                 else
                     target.SendMessage(words[2]);
                 Engine.Step();

@@ -72,6 +72,7 @@ public class FBonusCardScreen : FScreen
 	
 	void Start()
 	{
+		FStorekit.PricesUpdatedEvent += PricesFetched;
 		TabMode = TabModes.None;
 		
 		mPopupUpgrade = null;

@@ -1,8 +1,8 @@
 // Stands in for NGUI 2.x's widgets: UIWidget (the base) and the UISprite, UIFilledSprite, UILabel and UITexture
-// the game uses. A small working replacement that holds what a widget shows: colour and alpha, material, a
-// label's text, a sprite's name, a texture (the main texture of the widget's material, a blank material of its
-// own until one is set). Nothing is drawn: there is no geometry, atlas lookup, font, pivot,
-// depth or fill amount. MakePixelPerfect rounds the widget's local position to whole pixels.
+// the game uses. A small working replacement that holds what a widget shows: colour and alpha, material (a blank
+// one of its own until one is set; a UITexture's picture is its material's main texture), a label's text, a
+// sprite's name. Nothing is drawn: there is no geometry, atlas lookup, font, pivot, depth or fill amount.
+// MakePixelPerfect rounds the widget's local position to whole pixels.
 using UnityEngine;
 
 public abstract class UIWidget : MonoBehaviour
@@ -77,10 +77,4 @@ public class UILabel : UIWidget
 
 public class UITexture : UIWidget
 {
-    /// <summary>The texture shown: the main texture of the widget's material.</summary>
-    public Texture mainTexture
-    {
-        get { return material.mainTexture; }
-        set { material.mainTexture = value; }
-    }
 }

@@ -5,24 +5,19 @@ using UnityEngine;
 
 public class UIAtlas : MonoBehaviour
 {
-    [SerializeField] private Material mMaterial;
-    [SerializeField] private UIAtlas mReplacement;
-
     /// <summary>Atlas used instead of this one (null: this one).</summary>
-    public UIAtlas replacement
-    {
-        get { return mReplacement; }
-        set { mReplacement = value; }
-    }
+    public UIAtlas replacement;
 
-    /// <summary>Material the atlas' sprites are drawn with: its replacement's, if any, else its own (blank until set).</summary>
+    [SerializeField] private Material mMaterial;
+
+    /// <summary>Material the atlas' sprites are drawn with: its replacement's, if any, else a blank one of its own.</summary>
     public Material spriteMaterial
     {
         get
         {
-            if (mReplacement != null)
+            if (replacement != null)
             {
-                return mReplacement.spriteMaterial;
+                return replacement.spriteMaterial;
             }
             if (mMaterial == null)
             {
@@ -35,12 +30,6 @@ public class UIAtlas : MonoBehaviour
 
 public class UIFont : MonoBehaviour
 {
-    [SerializeField] private UIFont mReplacement;
-
     /// <summary>Font used instead of this one (null: this one).</summary>
-    public UIFont replacement
-    {
-        get { return mReplacement; }
-        set { mReplacement = value; }
-    }
+    public UIFont replacement;
 }

@@ -1,20 +1,17 @@
 // Stands in for NGUI 2.x's UIGrid and UITable, which arrange their children. Reposition lays the active children
-// out in child order: UIGrid in cells of cellWidth x cellHeight, left to right, starting a new row below after
-// maxPerLine cells (0: one row); UITable stacks them downwards, each as tall as its tallest widget (a widget's
-// height is its local y scale, as in NGUI 2.x, times its number of text lines for a label). There is no sorting,
-// padding, pivot, vertical arrangement or automatic repositioning.
+// out in child order: UIGrid in one row of cells 200 units wide, left to right; UITable stacks them downwards, each
+// as tall as its tallest widget (a widget's height is its local y scale, as in NGUI 2.x, times its number of text
+// lines for a label). There are no cell sizes or line lengths to set, no sorting, padding, pivot or automatic
+// repositioning.
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-    public float cellWidth = 200f;
-    public float cellHeight = 200f;
-    public int maxPerLine = 0;
+    private const float cCellWidth = 200f;
 
     public void Reposition()
     {
-        int x = 0;
-        int y = 0;
+        float x = 0f;
         for (int i = 0; i < transform.childCount; i++)
         {
             Transform child = transform.GetChild(i);
@@ -22,13 +19,8 @@ public class UIGrid : MonoBehaviour
             {
                 continue;
             }
-            child.localPosition = new Vector3(cellWidth * x, -cellHeight * y, child.localPosition.z);
-            x++;
-            if (maxPerLine > 0 && x >= maxPerLine)
-            {
-                x = 0;
-                y++;
-            }
+            child.localPosition = new Vector3(x, 0f, child.localPosition.z);
+            x += cCellWidth;
         }
     }
 }

@@ -12,7 +12,7 @@ namespace AnimationOrTween
     }
 }
 
-public class ActiveAnimation : IgnoreTimeScale
+public class ActiveAnimation : MonoBehaviour
 {
     /// <summary>Message sent to eventReceiver when the clip has finished.</summary>
     public string callWhenFinished;

@@ -17,7 +17,7 @@ public class UIPanel : MonoBehaviour
     }
 }
 
-public class UIDraggablePanel : IgnoreTimeScale
+public class UIDraggablePanel : MonoBehaviour
 {
     private bool mStartKnown;
     private Vector3 mStartPosition;
@@ -49,10 +49,11 @@ public class UIDraggablePanel : IgnoreTimeScale
     }
 }
 
-public class SpringPanel : IgnoreTimeScale
+public class SpringPanel : MonoBehaviour
 {
     private Vector3 mTarget;
     private float mStrength;
+    private float mLastTime;
 
     /// <summary>Starts moving the panel's local position towards pos; a higher strength arrives sooner.</summary>
     public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
@@ -64,13 +65,16 @@ public class SpringPanel : IgnoreTimeScale
         }
         spring.mTarget = pos;
         spring.mStrength = strength;
+        spring.mLastTime = Time.realtimeSinceStartup;
         spring.enabled = true;
         return spring;
     }
 
     private void Update()
     {
-        float delta = UpdateRealTimeDelta();
+        float now = Time.realtimeSinceStartup;
+        float delta = now - mLastTime;
+        mLastTime = now;
         Vector3 pos = transform.localPosition;
         Vector3 next = pos + (mTarget - pos) * (1f - (float)Math.Exp(-mStrength * delta));
         if ((mTarget - next).sqrMagnitude < 0.0001f)

@@ -2,7 +2,7 @@
 // It does not resize the foreground and takes no drag input.
 using UnityEngine;
 
-public class UISlider : IgnoreTimeScale
+public class UISlider : MonoBehaviour
 {
     /// <summary>The bar's fill part.</summary>
     public Transform foreground;

@@ -1,6 +1,6 @@
-// Stands in for fastJSON's JSON class (old singleton API, JSON.Instance.Parse), used by FNewsManager.
-// Parse hands the text to System.Text.Json and returns plain objects: Dictionary<string, object> for objects,
-// List<object> for arrays, string, long (integral numbers) or double, bool, or null. It does no object
+// Stands in for fastJSON's JSON class (old singleton API, JSON.Instance.Parse), used by FNewsManager and
+// FComboServer. Parse hands the text to System.Text.Json and returns plain objects: Dictionary<string, object> for
+// objects, List<object> for arrays, string, long (integral numbers) or double, bool, or null. It does no object
 // (de)serialisation and has none of fastJSON's other members; malformed text throws System.Text.Json's JsonException.
 using System.Collections.Generic;
 using System.Text.Json;

@@ -56,7 +56,7 @@ public class SpringPanel : MonoBehaviour
     private float mLastTime;
 
     /// <summary>Starts moving the panel's local position towards pos; a higher strength arrives sooner.</summary>
-    public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
+    public static void Begin(GameObject go, Vector3 pos, float strength)
     {
         SpringPanel spring = go.GetComponent<SpringPanel>();
         if (spring == null)
@@ -67,7 +67,6 @@ public class SpringPanel : MonoBehaviour
         spring.mStrength = strength;
         spring.mLastTime = Time.realtimeSinceStartup;
         spring.enabled = true;
-        return spring;
     }
 
     private void Update()

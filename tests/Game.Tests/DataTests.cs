@@ -48,8 +48,8 @@ public class DataTests
         Assert.IsType<FStatCounterFloat>(FApp.StatManager.GetStat("LifetimeGameTime"));
         FApp.QuestManager = FQuestManager.CreateFromXmlFile("Quests");
         Assert.Equal(2, FApp.QuestManager.NumberQuests);
-        Assert.Equal(3, FApp.QuestManager.GetQuest("Chapter1").Tasks.Count);
-        Assert.Same(FApp.QuestManager.GetQuest("Chapter1").GetTask("Ch1Spiders"), FApp.StatManager.GetStat("Ch1SpidersStat0").QuestTask);
+        Assert.Equal(3, FApp.QuestManager.GetQuest("Chapter2").Tasks.Count);
+        Assert.Same(FApp.QuestManager.GetQuest("Chapter2").GetTask("Ch2Spiders"), FApp.StatManager.GetStat("Ch2SpidersStat0").QuestTask);
         FApp.LootTableManager = FLootTableManager.CreateFromXmlFile("Loot");
         Assert.Equal(6, FApp.LootTableManager.LootTables.Count);
         FApp.UpgradeManager = FUpgradeManager.CreateFromXmlFile("Upgrades");

@@ -18,8 +18,7 @@ public static class Program
     // code sets at run time (left empty): never filled with a new child.
     static readonly HashSet<string> OwnerFields = new HashSet<string> {
         "FBonusGridItem.BonusScreen", "FBonusGridItem.StartingCardPanel", "FBonusCardPopup.BonusScreen",
-        "FCountdownPanel.Recipient", "FNewsPanel.Recipient", "FPOPPanel.Recipient", "FPinballText.ChangeRecipient",
-        "FBossBar.Boss", "FScreen.InitialFocusObject" };
+        "FCountdownPanel.Recipient", "FNewsPanel.Recipient", "FPOPPanel.Recipient", "FScreen.InitialFocusObject" };
     const int ArrayLength = 4;      // bonus cards, quest tasks, tabs, boosts, prize icons
     const int GridItems = 60;       // items of the store's and the starting card's grids
     const int MaxDepth = 8;
@@ -35,7 +34,7 @@ public static class Program
         while ((line = input.ReadLine()) != null)
         {
             string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0 || words[0].StartsWith("#"))
+            if (words.Length == 0)
                 continue;
             if (echo)
                 Console.WriteLine("> " + line.Trim());
@@ -61,7 +60,7 @@ public static class Program
                 Engine.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
                 break;
             case "send":
-                GameObject target = FindObject(words[1]);
+                GameObject target = GameObject.Find(words[1]);
                 if (target == null)
                     Console.WriteLine("no object named " + words[1]);
                 else if (words.Length > 3)
@@ -106,13 +105,6 @@ public static class Program
         UICamera.Notify(target, "OnPress", false);
         UICamera.Notify(target, "OnClick", null);
         Engine.Step();
-    }
-
-    /// <summary>An active object of that name, else any object of that name.</summary>
-    static GameObject FindObject(string name)
-    {
-        return GameObject.Find(name) ?? Resources.FindObjectsOfTypeAll(typeof(GameObject)).Cast<GameObject>()
-            .FirstOrDefault(go => go.name == name);
     }
 
     static IEnumerable<Transform> Tree(Transform t)
@@ -171,10 +163,8 @@ public static class Program
     {
         GameObject hud = OnLayer(Build("HUD", true, typeof(FHUD)), "UI");
         FHUD h = hud.GetComponent<FHUD>();
-        h.HUDCamera.orthographic = true;
         FGameScreen game = h.GameScreen;
         game.WorldLayer.AddComponent<FHUDWorldLayer>();
-        game.WorldLayer.AddComponent<BoxCollider>();
         game.HealthBar.foreground = Child(game.HealthBar.gameObject, "Foreground").transform;
         game.HealthBar.foreground.gameObject.AddComponent<UIFilledSprite>();
         ButtonMessage.Wire(game.CountdownPanel.InputButton, game.CountdownPanel.gameObject, "ButtonInput");
@@ -186,7 +176,6 @@ public static class Program
             elevatorPanel.BonusCardPanels[i].gameObject.AddComponent<Animation>();
             elevatorPanel.BonusCards[i].Index = i;
             elevatorPanel.BonusCards[i].transform.parent = elevatorPanel.BonusCardPanels[i].transform;
-            elevatorPanel.BonusCards[i].gameObject.AddComponent<BoxCollider>();
         }
         AddGridItems(h.BonusCardScreen.BonusGrid);
         AddGridItems(game.StartingCardPanel.BonusGrid);
@@ -202,8 +191,6 @@ public static class Program
 
         GameObject camera = Build("Main Camera", false, typeof(Camera), typeof(FCamera));
         camera.tag = "MainCamera";
-        camera.GetComponent<Camera>().orthographic = true;
-        camera.GetComponent<Camera>().orthographicSize = 7.2f;
         Register("Prefabs/Main Camera", camera);
 
         Register("Prefabs/Misc/AudioListener", Build("AudioListener", false, typeof(AudioListener), typeof(FAudioListener)));
@@ -260,7 +247,7 @@ public static class Program
             GameObject prefab = PoolPrefab(name);
             if (prefab.GetComponent<FMob>() != null)
                 prefab.GetComponent<FMob>().DeathParticle = entries.Find(e => e.Name == "MobDeath").Prefab;
-            // a prefab in a Resources folder too: the loot tables look it up by name before the pool exists
+            // registered, as every prefab, so that it is an asset and stays out of the scene
             entries.Add(new FObjectManager.Entry { Name = name, Prefab = Register(name, prefab) });
         }
         return pool;

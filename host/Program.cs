@@ -171,6 +171,9 @@ public static class Program
         ButtonMessage.Wire(h.QuestScreen.StoryPanel.gameObject, h.QuestScreen.gameObject, "ButtonContinue");
         ButtonMessage.Wire(h.QuestCompleteScreen.TapContinue.gameObject, h.QuestCompleteScreen.gameObject, "ButtonTap");
         FElevatorPanel elevatorPanel = game.ElevatorPanel;
+        // the coin and token counts, which the screens look up on their labels
+        foreach (UILabel label in new[] { game.CoinLabel, h.BonusCardScreen.Coins, h.BonusCardScreen.Tokens, elevatorPanel.PiggyBankCoins, elevatorPanel.BankCoinValue })
+            Add(label.gameObject, typeof(FPinballText), false);
         for (int i = 0; i < ArrayLength; i++)
         {
             elevatorPanel.BonusCardPanels[i].gameObject.AddComponent<Animation>();

@@ -115,7 +115,8 @@ public static class Program
                 yield return c;
     }
 
-    /// <summary>The screens and panels that are on, each with the text of its active labels, and the run's state.</summary>
+    /// <summary>The screens, panels and other objects with buttons that are on (by the names a button's message
+    /// goes to), each with the text of its active labels, and the run's state.</summary>
     static string Show()
     {
         System.Text.StringBuilder text = new System.Text.StringBuilder();
@@ -134,7 +135,7 @@ public static class Program
         if (!t.gameObject.activeInHierarchy)
             return;
         bool screen = t.GetComponent<FScreen>() != null || t.GetComponent<FPanel>() != null
-            || (t.parent != null && t.parent.GetComponent<FHUD>() != null && t.GetComponents<MonoBehaviour>().Length > 0);
+            || t.GetComponents<MonoBehaviour>().Any(b => b.GetType().GetMethods().Any(m => m.Name.StartsWith("Button")));
         if (screen)
         {
             text.Append(new string(' ', indent * 2)).Append(t.name).Append('\n');

@@ -41,7 +41,6 @@ public class DataTests
         Assert.Equal("60-120", FBucketer.Bucket("GameTime", 90f));
 
         // FApp.Init2
-        FDownloadManager.Init();
         FApp.HeroManager = FHeroManager.CreateFromXmlFile("Heroes");
         Assert.Equal(1, FApp.HeroManager.GetHeroByPrefab("HeroStein").ID);
         FApp.StatManager = FStatManager.CreateFromXmlFile("Stats");

@@ -209,9 +209,7 @@ public static class Program
             e.PlayerPositioningObject.transform.parent = e.AnimationObject.transform;
             GameObject trigger = Child(elevator, "Trigger");
             trigger.AddComponent<BoxCollider>().isTrigger = true;
-            FSendCollisionToParent relay = (FSendCollisionToParent)Add(trigger, typeof(FSendCollisionToParent), false);
-            relay.ParentEnterMethod = "EnterElevator";
-            relay.ParentExitMethod = "ExitElevatorLog";
+            ((FSendCollisionToParent)Add(trigger, typeof(FSendCollisionToParent), false)).ParentEnterMethod = "EnterElevator";
             Register("Prefabs/Platforms/Elevator" + side, elevator);
             Register("Prefabs/Platforms/ElevatorRoom" + side, Build("ElevatorRoom" + side, false));
         }

@@ -383,12 +383,12 @@ public static class Program
             if (fill && go != null && depth < MaxDepth && OwnerFields.Contains(field.DeclaringType.Name + "." + field.Name))
                 field.SetValue(target, Owner(go, t));
             else if (fill && go != null && depth < MaxDepth && Fillable(t))
-                field.SetValue(target, New(go, field.Name, t, depth));
+                field.SetValue(target, New(Home(target, field.Name, go), field.Name, t, depth));
             else if (fill && go != null && depth < MaxDepth && t.IsArray && Fillable(t.GetElementType()))
             {
                 Array array = Array.CreateInstance(t.GetElementType(), ArrayLength);
                 for (int i = 0; i < ArrayLength; i++)
-                    array.SetValue(New(go, field.Name + i, t.GetElementType(), depth), i);
+                    array.SetValue(New(Home(target, field.Name, go), field.Name + i, t.GetElementType(), depth), i);
                 field.SetValue(target, array);
             }
             else if (value != null || typeof(UnityEngine.Object).IsAssignableFrom(t))
@@ -405,6 +405,17 @@ public static class Program
                 field.SetValue(target, created);
             }
         }
+    }
+
+    /// <summary>Where a field's new child goes: inside the owner's panel that names it (KilledByText in
+    /// KilledByPanel), as the panels turn their own widgets on and off, else under the owner.</summary>
+    static GameObject Home(object target, string fieldName, GameObject go)
+    {
+        foreach (FieldInfo panel in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            if (panel.Name.EndsWith("Panel") && panel.Name != fieldName && fieldName.StartsWith(panel.Name.Substring(0, panel.Name.Length - 5))
+                && panel.GetValue(target) is Component c && c != null)
+                return c.gameObject;
+        return go;
     }
 
     static bool Fillable(Type t)

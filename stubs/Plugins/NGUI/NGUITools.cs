@@ -1,4 +1,4 @@
-// Stands in for NGUI 2.x's NGUITools helpers, working on the engine stand-in's objects: SetActive, AddChild,
+// Stands in for NGUI 2.x's NGUITools helpers, working on the engine stand-in's objects: SetActive (of a whole subtree), AddChild,
 // AddWidgetCollider and FindCameraForLayer. The stand-in cameras have no culling mask, so FindCameraForLayer
 // matches a camera by the layer of its GameObject. There are none of NGUITools' other helpers (sounds, widgets,
 // depth, prefabs by name).
@@ -6,10 +6,17 @@ using UnityEngine;
 
 public static class NGUITools
 {
-    /// <summary>Sets the object's own active state.</summary>
+    /// <summary>Sets the active state of the object and of all its children. The game relies on it reaching the
+    /// children: it turns a screen off with it and back on with Unity's own SetActive to get the screen with all
+    /// its children off (FGameScreen, FKilledPanel, FQuestCompleteScreen TurnOn).</summary>
     public static void SetActive(GameObject go, bool state)
     {
         go.SetActive(state);
+        Transform t = go.transform;
+        for (int i = 0; i < t.childCount; i++)
+        {
+            SetActive(t.GetChild(i).gameObject, state);
+        }
     }
 
     /// <summary>A copy of prefab placed under parent at its origin, unrotated, unscaled, on the parent's layer.</summary>

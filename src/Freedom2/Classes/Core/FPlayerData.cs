@@ -80,10 +80,6 @@ public class FPlayerData
     /// </summary>
     public string BucketedTokens { get { return FBucketer.Bucket("Tokens", Tokens); } }
 
-    public FPlayerData()
-    {
-    }
-
     /// <summary>  True when the first game's tutorial is over and the elevator's bonus cards have been taught.
     /// </summary>
     public bool IsFullTutorialComplete()

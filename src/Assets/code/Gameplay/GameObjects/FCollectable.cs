@@ -15,7 +15,6 @@ public class FCollectable : MonoBehaviour
     public int HealthPotions = 0;
     public int ExtraLives = 0;
     public float FlyTime = 0.25f;
-    public string CollectSound = null;
     public bool StayWhenCollected = false;      // Stays in place, hidden, instead of flying off and going back to the pool (a treasure chest)
 
     protected bool mDefaultIsCollectable;
@@ -104,7 +103,6 @@ public class FCollectable : MonoBehaviour
             }
         }
 
-        FApp.SoundManager.PlaySoundSetAtPoint( CollectSound, transform.position );
         GiveValue( target.GetComponent< FHero >() );
 
         if ( StayWhenCollected )

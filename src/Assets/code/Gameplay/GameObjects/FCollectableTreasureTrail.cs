@@ -8,7 +8,6 @@ using System.Collections;
 public class FCollectableTreasureTrail : FCollectable
 {
     public float Lifetime = 6.0f;
-    public string DieParticle = null;
 
     protected FTreasureTrail mTrail = null;
     protected float mTimeLeft;
@@ -86,7 +85,6 @@ public class FCollectableTreasureTrail : FCollectable
     {
         yield return new WaitForSeconds( delay );
 
-        SpawnParticle( transform.position, 1.0f, DieParticle );
         if ( !FObjectManager.ReleaseObject( gameObject ) )
         {
             Destroy( gameObject );

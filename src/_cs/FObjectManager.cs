@@ -154,7 +154,7 @@ public class FObjectManager : MonoBehaviour
 			return null;
 		}
 
-		// Copies destroyed while they were out are gone for good.
+		// Copies destroyed since they were given back are gone for good.
 		while (pool.Free.Count > 0 && pool.Free[pool.Free.Count - 1] == null)
 		{
 			pool.Free.RemoveAt(pool.Free.Count - 1);

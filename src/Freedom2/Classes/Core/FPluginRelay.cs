@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class FPluginRelay : MonoBehaviour
 {
-    public const string cObjectName = "FPluginRelay";
+    protected const string cObjectName = "FPluginRelay";
 
     protected static FPluginRelay mInstance;
     public static FPluginRelay Instance { get { return mInstance; } }

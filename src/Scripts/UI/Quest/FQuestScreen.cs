@@ -129,7 +129,7 @@ public class FQuestScreen : FScreen {
     /// <summary>
     /// Completes the current quest's task at that index with Monster Tokens
     /// </summary>
-    public void ButtonBuyTask(int index)
+    protected void ButtonBuyTask(int index)
     {
         FQuest quest = FApp.QuestManager.CurrentQuest;
         if(quest == null || index < 0 || index >= quest.Tasks.Count || !quest.Tasks[index].Purchaseable) {

@@ -30,7 +30,6 @@ public static class FAchievementManager {
   public static bool Initialized { get { return mInitialized; } }
 
   public static void Init() {
-    LoadXml("Achievements");
     mInitialized = true;
 
     // the sign-in may have finished before we were ready

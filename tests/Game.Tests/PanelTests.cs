@@ -24,6 +24,8 @@ public class PanelTests
     {
         Engine.Reset();
         FOkPanel dialog = new GameObject("OkPanel").AddComponent<FOkPanel>();
+        dialog.Dialog = new GameObject("Dialog").AddComponent<FPanel>();
+        dialog.Dialog.transform.parent = dialog.transform;
         Recipient yes = NewRecipient("Yes");
         Recipient no = NewRecipient("No");
 

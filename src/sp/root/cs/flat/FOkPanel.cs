@@ -78,14 +78,7 @@ public class FOkPanel : MonoBehaviour
     public void TurnOff()
     {
         mWaitingForAnswer = false;
-        if (Dialog != null)
-        {
-            Dialog.TurnOff("DialogFadeOutFinish", gameObject);
-        }
-        else
-        {
-            NGUITools.SetActive(gameObject, false);
-        }
+        if (Dialog != null) Dialog.TurnOff("DialogFadeOutFinish", gameObject);
         if (ScreenFade != null) ScreenFade.FadeOut();
     }
 

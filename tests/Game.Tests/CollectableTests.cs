@@ -1,16 +1,9 @@
-using System.Xml;
 using UnityEngine;
 using Xunit;
+using static TestData;
 
 public class CollectableTests
 {
-    static XmlElement Xml(string xml)
-    {
-        XmlDocument doc = new XmlDocument();
-        doc.LoadXml(xml);
-        return doc.DocumentElement;
-    }
-
     // A hero with its buffs set up (not running: its Update drives a whole world).
     static FHero NewHero(float coinMultiplier)
     {

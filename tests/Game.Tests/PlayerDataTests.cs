@@ -1,17 +1,10 @@
-using System.Xml;
 using UnityEngine;
 using Xunit;
 using PlayerPrefs = PreviewLabs.PlayerPrefs;
+using static TestData;
 
 public class PlayerDataTests
 {
-    static XmlElement Xml(string xml)
-    {
-        XmlDocument doc = new XmlDocument();
-        doc.LoadXml(xml);
-        return doc.DocumentElement;
-    }
-
     static void ClearSavedData()
     {
         Engine.Reset();

@@ -1,15 +1,8 @@
-using System.Xml;
 using Xunit;
+using static TestData;
 
 public class StatTests
 {
-    static XmlElement Xml(string xml)
-    {
-        XmlDocument doc = new XmlDocument();
-        doc.LoadXml(xml);
-        return doc.DocumentElement;
-    }
-
     static FStatManager LoadStats(string xml)
     {
         FStatManager manager = new FStatManager();

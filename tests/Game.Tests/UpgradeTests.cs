@@ -1,17 +1,10 @@
 using System.Collections.Generic;
-using System.Xml;
 using UnityEngine;
 using Xunit;
+using static TestData;
 
 public class UpgradeTests
 {
-    static XmlElement Xml(string xml)
-    {
-        XmlDocument doc = new XmlDocument();
-        doc.LoadXml(xml);
-        return doc.DocumentElement;
-    }
-
     // Two heroes (Frank = 0, Stein = 1), a Copper/Silver card chain for both and one card for each hero.
     static FUpgradeManager SetUp(int coins)
     {

@@ -98,7 +98,6 @@ public class UpgradeTests
             + "<Pack Name=\"Coins500\" Item=\"Coin\" ItemCount=\"500\" Currency=\"Money\" PlayID=\"coins_500\"/>"
             + "<Pack Name=\"Coins2000\" Item=\"Coin\" ItemCount=\"2000\" Currency=\"Money\" PlayID=\"coins_2000\"/>"
             + "</IAPPacks>"));
-        upgrades.GetUpgrade("MagnetCopper").Count = 1;
 
         Assert.Equal("Coins500", upgrades.GetPackNeededToAffordUpgrade("MagnetSilver").Name);
     }

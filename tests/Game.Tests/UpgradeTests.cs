@@ -1,17 +1,10 @@
 using System.Collections.Generic;
-using System.Xml;
 using UnityEngine;
 using Xunit;
+using static TestData;
 
 public class UpgradeTests
 {
-    static XmlElement Xml(string xml)
-    {
-        XmlDocument doc = new XmlDocument();
-        doc.LoadXml(xml);
-        return doc.DocumentElement;
-    }
-
     // Two heroes (Frank = 0, Stein = 1), a Copper/Silver card chain for both and one card for each hero.
     static FUpgradeManager SetUp(int coins)
     {
@@ -105,7 +98,6 @@ public class UpgradeTests
             + "<Pack Name=\"Coins500\" Item=\"Coin\" ItemCount=\"500\" Currency=\"Money\" PlayID=\"coins_500\"/>"
             + "<Pack Name=\"Coins2000\" Item=\"Coin\" ItemCount=\"2000\" Currency=\"Money\" PlayID=\"coins_2000\"/>"
             + "</IAPPacks>"));
-        upgrades.GetUpgrade("MagnetCopper").Count = 1;
 
         Assert.Equal("Coins500", upgrades.GetPackNeededToAffordUpgrade("MagnetSilver").Name);
     }

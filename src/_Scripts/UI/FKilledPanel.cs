@@ -562,4 +562,9 @@ public class FKilledPanel : FPanel
 	public void CallbackPOPExtraLifeCancel()
 	{
 	}
+
+	public void CallbackPOPExtraLifeStore()
+	{
+		FApp.HUD.TurnOnBonusCardScreen();
+	}
 }

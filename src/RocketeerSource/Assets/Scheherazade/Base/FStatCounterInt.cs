@@ -74,9 +74,9 @@ public class FStatCounterInt : FStat
 			return;
 		}
 
-		base.Enable();
-
 		mCount = 0;
+
+		base.Enable();
 	}
 
 	public override void Disable()

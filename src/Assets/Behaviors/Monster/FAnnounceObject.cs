@@ -94,6 +94,7 @@ public class FAnnounceObject : MonoBehaviour
 
     public virtual void OnGetObject()
     {
+        mInit = false;
         Init(false);
     }
 

@@ -144,6 +144,7 @@ public class FBonusCardPopup : MonoBehaviour
 		mUpgrade = u;
 		
 		NGUITools.SetActive(gameObject, true);
+		NGUITools.SetActive(BuyButton.gameObject, true);
 		
 		string upgradeName = mUpgrade.VisibleName;
 		
@@ -269,6 +270,7 @@ public class FBonusCardPopup : MonoBehaviour
 		mIAPPack = p;
 		
 		NGUITools.SetActive(gameObject, true);
+		NGUITools.SetActive(BuyButton.gameObject, true);
 		
 		Name.text = mIAPPack.VisibleName;
 		

@@ -129,6 +129,8 @@ public class FNewsPanel : MonoBehaviour
             if ( PrevButton != null ) NGUITools.SetActive( PrevButton, false );
         } else {
             mAboutIndex = 0;
+            if ( NextButton != null ) NGUITools.SetActive( NextButton, true );
+            if ( PrevButton != null ) NGUITools.SetActive( PrevButton, true );
         }
 
         Recipient = recip;

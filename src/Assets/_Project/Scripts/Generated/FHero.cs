@@ -1146,7 +1146,7 @@ public class FHero : MonoBehaviour
 		{
 			return false;
 		}
-		return ApplyBuffEffects(u.Name, u.Effects, spawnPoint, spawnDirection, floorIDToUse);
+		return ApplyBuffEffects(u.Name, u.Effects, spawnPoint, horizontalDirection, floorIDToUse);
 	}
 
 	public bool ApplyQuestReward(FQuestReward reward)

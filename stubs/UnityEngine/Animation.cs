@@ -76,7 +76,7 @@ namespace UnityEngine
         }
     }
 
-    public class AnimationState : TrackedReference
+    public class AnimationState
     {
         internal readonly string mName;
         float mLength = 0.5f;

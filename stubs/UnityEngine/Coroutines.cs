@@ -8,7 +8,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal readonly float mSeconds;
 
@@ -18,7 +18,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour mOwner;
         internal IEnumerator mRoutine;
@@ -29,7 +29,7 @@ namespace UnityEngine
     }
 
     /// <summary>A scene load in progress (Application.LoadLevelAdditiveAsync); done at the end of the frame.</summary>
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         internal bool mIsDone;
     }

@@ -36,11 +36,6 @@ namespace UnityEngine
         internal virtual string GetName() { return mName; }
         internal virtual void SetName(string value) { mName = value; }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().FullName + ")";
-        }
-
         static bool IsNull(Object o)
         {
             return ReferenceEquals(o, null) || o.mDestroyed;
@@ -244,15 +239,5 @@ namespace UnityEngine
             CopyFields(value, copy, map, depth + 1);
             return copy;
         }
-    }
-
-    /// <summary>Unity's base of things a script can wait for in a coroutine.</summary>
-    public class YieldInstruction
-    {
-    }
-
-    /// <summary>Base of AnimationState (a reference into an engine-owned object).</summary>
-    public class TrackedReference
-    {
     }
 }

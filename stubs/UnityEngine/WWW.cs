@@ -4,17 +4,15 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : IDisposable
+    public class WWW
     {
         static readonly HttpClient sClient = new HttpClient();
         readonly string mUrl;
         readonly Task mTask;
-        readonly CancellationTokenSource mCancel = new CancellationTokenSource();
         byte[] mBytes = new byte[0];
         string mError;
 
@@ -40,7 +38,7 @@ namespace UnityEngine
         {
             try
             {
-                using (HttpResponseMessage response = await sClient.GetAsync(mUrl, mCancel.Token))
+                using (HttpResponseMessage response = await sClient.GetAsync(mUrl))
                 {
                     mBytes = await response.Content.ReadAsByteArrayAsync();
                     if (!response.IsSuccessStatusCode)
@@ -67,12 +65,6 @@ namespace UnityEngine
                 texture.LoadImage(mBytes);
                 return texture;
             }
-        }
-
-        /// <summary>Abandons a request still running.</summary>
-        public void Dispose()
-        {
-            mCancel.Cancel();
         }
     }
 }

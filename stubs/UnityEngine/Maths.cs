@@ -174,32 +174,6 @@ namespace UnityEngine
             return Multiply(Multiply(qy, qx), qz);
         }
 
-        /// <summary>Euler angles (degrees, 0..360) that FromEuler turns back into this rotation.</summary>
-        internal Vector3 ToEuler()
-        {
-            double sinX = 2.0 * (w * x - y * z);
-            double ex, ey, ez;
-            if (Math.Abs(sinX) > 0.99999)
-            {
-                ex = Math.Sign(sinX) * Math.PI / 2;
-                ey = Math.Atan2(-2.0 * (x * z - w * y), 1.0 - 2.0 * (y * y + z * z));
-                ez = 0.0;
-            }
-            else
-            {
-                ex = Math.Asin(sinX);
-                ey = Math.Atan2(2.0 * (x * z + w * y), 1.0 - 2.0 * (x * x + y * y));
-                ez = Math.Atan2(2.0 * (x * y + w * z), 1.0 - 2.0 * (x * x + z * z));
-            }
-            return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
-        }
-
-        static float Degrees(double radians)
-        {
-            double degrees = radians * 180.0 / Math.PI % 360.0;
-            return (float)(degrees < 0 ? degrees + 360.0 : degrees);
-        }
-
         /// <summary>The shortest rotation turning direction from into direction to.</summary>
         internal static Quaternion FromToRotation(Vector3 from, Vector3 to)
         {

@@ -1,6 +1,7 @@
 // Stand-in for Unity's Transform: parent and ordered children, local position/rotation/scale and
 // the world values derived from them (translate-rotate-scale down the hierarchy, lossyScale as
 // Unity approximates it). Setting parent keeps the world position, rotation and scale.
+// eulerAngles and up can be set, not read (the game only sets them).
 // Not done: Space.World rotations, sibling-index calls, change notifications.
 using System.Collections.Generic;
 
@@ -83,7 +84,6 @@ namespace UnityEngine
 
         public Vector3 eulerAngles
         {
-            get { return rotation.ToEuler(); }
             set { rotation = Quaternion.FromEuler(value); }
         }
 
@@ -94,7 +94,6 @@ namespace UnityEngine
 
         public Vector3 up
         {
-            get { return Quaternion.Rotate(rotation, Vector3.up); }
             set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
         }
 

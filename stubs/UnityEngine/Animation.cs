@@ -86,16 +86,12 @@ namespace UnityEngine
             mName = name;
         }
 
-        public bool enabled { get; set; }
+        public bool enabled { get; internal set; }
         public float speed { get; set; } = 1f;
         public float time { get; set; }
         public float length { get { return mLength; } }
 
-        public float normalizedTime
-        {
-            get { return time / mLength; }
-            set { time = value * mLength; }
-        }
+        public float normalizedTime { get { return time / mLength; } }
 
         internal void Advance(float deltaTime)
         {

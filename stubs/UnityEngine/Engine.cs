@@ -34,7 +34,7 @@ namespace UnityEngine
         public static string ResourcesPath { get; set; } = DefaultResourcesPath;
 
         /// <summary>The project's 32 layer names (Unity's built-in ones preset); LayerMask.NameToLayer reads them.</summary>
-        public static string[] LayerNames { get; set; } = BuiltInLayers();
+        public static string[] LayerNames { get; private set; } = BuiltInLayers();
 
         /// <summary>How many errors (Debug.LogError, exceptions in scripts) were logged since the last Reset.</summary>
         public static int ErrorCount { get { return sErrorCount; } }

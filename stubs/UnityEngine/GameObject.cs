@@ -65,8 +65,8 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                if (GetComponent(require.m_Type0) == null)
-                    AddComponent(require.m_Type0);
+                if (GetComponent(require.mType) == null)
+                    AddComponent(require.mType);
             Component component = Attach((Component)Activator.CreateInstance(componentType, true));
             if (component is Behaviour)
                 Engine.Refresh((Behaviour)component);

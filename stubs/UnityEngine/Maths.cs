@@ -122,14 +122,15 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Only z: the game reads and writes nothing else (an NGUI clip range's width).</summary>
     public struct Vector4
     {
-        public float x, y, z, w;
+        public float z;
     }
 
     public struct Quaternion
     {
-        public float x, y, z, w;
+        internal float x, y, z, w;
 
         internal Quaternion(float x, float y, float z, float w)
         {
@@ -216,8 +217,8 @@ namespace UnityEngine
     /// <summary>An axis-aligned box given by its center and half-size (extents).</summary>
     public struct Bounds
     {
-        public Vector3 center { get; set; }
-        public Vector3 extents { get; set; }
+        public Vector3 center { get; private set; }
+        public Vector3 extents { get; private set; }
 
         internal Bounds(Vector3 center, Vector3 size)
         {

@@ -164,8 +164,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        internal readonly Type mType;
+        public RequireComponent(Type requiredComponent) { mType = requiredComponent; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -230,8 +230,8 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public int width { get; set; }
-        public int height { get; set; }
+        public int width { get; internal set; }
+        public int height { get; internal set; }
 
         internal Texture() { }
     }

@@ -88,7 +88,7 @@ namespace UnityEngine.SocialPlatforms
     public interface IScore
     {
         string userID { get; }
-        long value { get; set; }
+        long value { get; }
     }
 
     public interface ILeaderboard
@@ -103,13 +103,13 @@ namespace UnityEngine.SocialPlatforms
 
     public struct Range
     {
-        public int from;
-        public int count;
+        internal readonly int mFrom;
+        internal readonly int mCount;
 
         public Range(int fromValue, int valueCount)
         {
-            from = fromValue;
-            count = valueCount;
+            mFrom = fromValue;
+            mCount = valueCount;
         }
     }
 

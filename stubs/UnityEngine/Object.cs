@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Object: names, "fake null" after destruction, deferred Destroy,
 // DontDestroyOnLoad and Instantiate (clones a GameObject tree and the serialized fields of its
 // components, remapping references inside the tree). It has no native side, no asset database
-// and no serialization to disk; Instantiate of a non-GameObject object is a shallow copy.
+// and no serialization to disk; Instantiate copies GameObjects only (the game clones nothing else).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -73,14 +73,10 @@ namespace UnityEngine
             Destroy(obj);
         }
 
-        /// <summary>Keeps the object's GameObject when Application.LoadLevel clears the scene.</summary>
+        /// <summary>Keeps the GameObject (the game passes nothing else) when Application.LoadLevel clears the scene.</summary>
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject;
-            if (target is Component)
-                go = ((Component)target).gameObject;
-            if (go != null)
-                go.mDontDestroyOnLoad = true;
+            ((GameObject)target).mDontDestroyOnLoad = true;
         }
 
         public static Object Instantiate(Object original)
@@ -98,46 +94,21 @@ namespace UnityEngine
             return (T)Clone(original, false, Vector3.zero, Quaternion.identity);
         }
 
-        /// <summary>Every object of the type in the scene on an active object (no prefabs, no inactive objects).</summary>
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            List<Object> found = new List<Object>();
-            foreach (GameObject go in Engine.sSceneObjects)
-            {
-                if (go.mDestroyed || !go.activeInHierarchy)
-                    continue;
-                if (type.IsInstanceOfType(go))
-                    found.Add(go);
-                foreach (Component c in go.mComponents)
-                    if (type.IsInstanceOfType(c))
-                        found.Add(c);
-            }
-            Array result = Array.CreateInstance(type, found.Count);
-            for (int i = 0; i < found.Count; i++)
-                result.SetValue(found[i], i);
-            return (Object[])result;
-        }
-
+        /// <summary>Every component of the type on an active scene object (no prefabs, no inactive objects).</summary>
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return (T[])FindObjectsOfType(typeof(T));
+            List<T> found = new List<T>();
+            foreach (GameObject go in Engine.sSceneObjects)
+                if (!go.mDestroyed && go.activeInHierarchy)
+                    found.AddRange(go.GetComponents<T>());
+            return found.ToArray();
         }
 
         // ---- Cloning ----
 
         static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)
         {
-            GameObject source = original as GameObject;
-            if (original is Component)
-                source = ((Component)original).gameObject;
-            if (source == null)
-            {
-                Object copy = (Object)original.MemberwiseClone();
-                Engine.sAll.Add(copy);
-                copy.SetName(original.name + "(Clone)");
-                copy.mInstanceId = ++sNextId;
-                return copy;
-            }
+            GameObject source = (GameObject)original;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             List<Component> sources = new List<Component>();
             GameObject root = CloneTree(source, null, map, sources);
@@ -147,7 +118,7 @@ namespace UnityEngine
             foreach (Component c in sources)
                 CopyFields(c, map[c], map, 0);
             Engine.RefreshTree(root);
-            return map[original];
+            return root;
         }
 
         static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map, List<Component> sources)

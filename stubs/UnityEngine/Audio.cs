@@ -1,7 +1,7 @@
 // Stand-in for Unity's audio: sources and clips store what they are given and no sound is made.
 // A playing source reports isPlaying until its clip's length has passed (at its pitch, in real time)
-// or, when looping, until Stop; deactivating or disabling it stops it. A clip the host does not
-// supply lasts 0.5 s. The listener does nothing.
+// or, when looping, until Stop; deactivating or disabling it stops it. Clips (the host registers
+// them) are silent and last 0.5 s. The listener does nothing.
 namespace UnityEngine
 {
     public class AudioSource : Behaviour

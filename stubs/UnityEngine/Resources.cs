@@ -1,7 +1,8 @@
 // Stand-in for Unity's Resources: text assets are read from files (<path>.xml, else <path>.txt) under
 // Engine.ResourcesPath; prefabs and other assets are what the host registered. A typed load of an
-// unregistered texture, audio clip or material gives a blank placeholder (kept for that path);
-// anything else unknown is null. UnloadAsset frees nothing (there is no native memory).
+// unregistered texture or material gives a blank placeholder (kept for that path); anything else
+// unknown is null (the game loads audio clips untyped, so an unregistered one is null).
+// UnloadAsset frees nothing (there is no native memory).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,8 +32,6 @@ namespace UnityEngine
             }
             if (systemTypeInstance == typeof(Texture2D) || systemTypeInstance == typeof(Texture))
                 asset = new Texture2D(4, 4, TextureFormat.ARGB32, false);
-            else if (systemTypeInstance == typeof(AudioClip))
-                asset = new AudioClip();
             else if (systemTypeInstance == typeof(Material))
                 asset = new Material();
             else

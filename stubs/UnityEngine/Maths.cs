@@ -1,6 +1,7 @@
 // Stand-in for Unity's maths types: Vector2/3/4, Quaternion (Unity's Z-X-Y Euler order), Color,
 // Bounds, Mathf and Random, doing the real arithmetic. Only the members the game uses are public;
-// what the engine needs internally (quaternion products, Euler conversion) is internal.
+// what the engine needs internally (quaternion products, Euler conversion) is internal. Random
+// draws from .NET's generator: a seed does not give Unity's sequence.
 using System;
 
 namespace UnityEngine

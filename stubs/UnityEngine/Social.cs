@@ -1,7 +1,7 @@
 // Stand-in for Unity's Social API: there is no game service on this machine, so the local user is
 // never signed in. Authenticate, ReportScore and ReportProgress call back false, leaderboards load
-// an empty board (nobody signed in ever reported a score), LoadUsers returns no users, and the leaderboard and achievement UIs show
-// nothing. Callbacks run at once.
+// an empty board (nobody signed in ever reported a score), LoadUsers returns no users, and the
+// leaderboard and achievement UIs show nothing. Callbacks run at once.
 using System;
 using UnityEngine.SocialPlatforms;
 

@@ -11,7 +11,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         [SerializeField] float mOrthographicSize = 5f;
-        [SerializeField] bool mOrthographic;
         [SerializeField] CameraClearFlags mClearFlags;
 
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
@@ -29,7 +28,6 @@ namespace UnityEngine
         }
 
         public float orthographicSize { get { return mOrthographicSize; } set { mOrthographicSize = value; } }
-        public bool orthographic { get { return mOrthographic; } set { mOrthographic = value; } }
         public CameraClearFlags clearFlags { get { return mClearFlags; } set { mClearFlags = value; } }
 
         float HalfWidth { get { return mOrthographicSize * Screen.width / Screen.height; } }

@@ -75,12 +75,9 @@ namespace UnityEngine
                 MarkAsset(child.gameObject);
         }
 
-        /// <summary>A texture, audio clip, material or other asset that Resources.Load(path) returns
-        /// (named after the path's last part when it has no name, as Unity names assets after their files).</summary>
+        /// <summary>A texture, audio clip, material or other asset that Resources.Load(path) returns.</summary>
         public static void RegisterAsset(string path, Object asset)
         {
-            if (string.IsNullOrEmpty(asset.name))
-                asset.name = Path.GetFileName(path);
             sAssets[path] = asset;
         }
 

@@ -34,7 +34,7 @@ namespace UnityEngine
         public static string ResourcesPath { get; set; } = DefaultResourcesPath;
 
         /// <summary>The project's 32 layer names (Unity's built-in ones preset); LayerMask.NameToLayer reads them.</summary>
-        public static string[] LayerNames { get; set; } = BuiltInLayers();
+        public static string[] LayerNames { get; private set; } = BuiltInLayers();
 
         /// <summary>How many errors (Debug.LogError, exceptions in scripts) were logged since the last Reset.</summary>
         public static int ErrorCount { get { return sErrorCount; } }
@@ -75,12 +75,9 @@ namespace UnityEngine
                 MarkAsset(child.gameObject);
         }
 
-        /// <summary>A texture, audio clip, material or other asset that Resources.Load(path) returns
-        /// (named after the path's last part when it has no name, as Unity names assets after their files).</summary>
+        /// <summary>A texture, audio clip, material or other asset that Resources.Load(path) returns.</summary>
         public static void RegisterAsset(string path, Object asset)
         {
-            if (string.IsNullOrEmpty(asset.name))
-                asset.name = Path.GetFileName(path);
             sAssets[path] = asset;
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for Unity's maths types: Vector2/3/4, Quaternion (Unity's Z-X-Y Euler order), Color,
 // Bounds, Mathf and Random, doing the real arithmetic. Only the members the game uses are public;
-// what the engine needs internally (quaternion products, Euler conversion) is internal.
+// what the engine needs internally (quaternion products, Euler conversion) is internal. Random
+// draws from .NET's generator: a seed does not give Unity's sequence.
 using System;
 
 namespace UnityEngine
@@ -20,11 +21,6 @@ namespace UnityEngine
         public static implicit operator Vector3(Vector2 v)
         {
             return new Vector3(v.x, v.y, 0f);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
         }
     }
 
@@ -127,14 +123,15 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Only z: the game reads and writes nothing else (an NGUI clip range's width).</summary>
     public struct Vector4
     {
-        public float x, y, z, w;
+        public float z;
     }
 
     public struct Quaternion
     {
-        public float x, y, z, w;
+        internal float x, y, z, w;
 
         internal Quaternion(float x, float y, float z, float w)
         {
@@ -179,32 +176,6 @@ namespace UnityEngine
             return Multiply(Multiply(qy, qx), qz);
         }
 
-        /// <summary>Euler angles (degrees, 0..360) that FromEuler turns back into this rotation.</summary>
-        internal Vector3 ToEuler()
-        {
-            double sinX = 2.0 * (w * x - y * z);
-            double ex, ey, ez;
-            if (Math.Abs(sinX) > 0.99999)
-            {
-                ex = Math.Sign(sinX) * Math.PI / 2;
-                ey = Math.Atan2(-2.0 * (x * z - w * y), 1.0 - 2.0 * (y * y + z * z));
-                ez = 0.0;
-            }
-            else
-            {
-                ex = Math.Asin(sinX);
-                ey = Math.Atan2(2.0 * (x * z + w * y), 1.0 - 2.0 * (x * x + y * y));
-                ez = Math.Atan2(2.0 * (x * y + w * z), 1.0 - 2.0 * (x * x + z * z));
-            }
-            return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
-        }
-
-        static float Degrees(double radians)
-        {
-            double degrees = radians * 180.0 / Math.PI % 360.0;
-            return (float)(degrees < 0 ? degrees + 360.0 : degrees);
-        }
-
         /// <summary>The shortest rotation turning direction from into direction to.</summary>
         internal static Quaternion FromToRotation(Vector3 from, Vector3 to)
         {
@@ -242,18 +213,13 @@ namespace UnityEngine
         public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
         public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
-
-        public override string ToString()
-        {
-            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-        }
     }
 
     /// <summary>An axis-aligned box given by its center and half-size (extents).</summary>
     public struct Bounds
     {
-        public Vector3 center { get; set; }
-        public Vector3 extents { get; set; }
+        public Vector3 center { get; private set; }
+        public Vector3 extents { get; private set; }
 
         internal Bounds(Vector3 center, Vector3 size)
         {

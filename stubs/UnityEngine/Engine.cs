@@ -121,15 +121,17 @@ namespace UnityEngine
                     b.mStarted = true;
                     b.EngineStart();
                 }
+            // a behaviour switched on during this frame's updates waits for the next frame
+            behaviours = Array.FindAll(behaviours, b => b.mLive && b.mStarted);
             foreach (Behaviour b in behaviours)
-                if (b.mLive && b.mStarted)
+                if (b.mLive)
                     b.EngineFixedUpdate();
             foreach (Behaviour b in behaviours)
-                if (b.mLive && b.mStarted)
+                if (b.mLive)
                     b.EngineUpdate();
             Coroutines.Step();
             foreach (Behaviour b in behaviours)
-                if (b.mLive && b.mStarted)
+                if (b.mLive)
                     b.EngineLateUpdate();
             ProcessDestroys();
             ProcessLoads();

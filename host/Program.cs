@@ -52,7 +52,7 @@ public static class Program
         Engine.Step();
     }
 
-    static void Command(string[] words)
+    public static void Command(string[] words)
     {
         switch (words[0])
         {
@@ -154,6 +154,8 @@ public static class Program
         Engine.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         foreach (Layers layer in Enum.GetValues(typeof(Layers)))
             Engine.LayerNames[(int)layer] = layer.ToString();
+        // the physics settings' layer matrix: the hero's own colliders do not meet each other
+        Physics.IgnoreLayerCollision((int)Layers.Hero, (int)Layers.Hero);
         foreach (XmlElement sound in Data("SoundSets").GetElementsByTagName("Sound"))
             Engine.RegisterAsset("Sounds/" + sound.GetAttribute("Name"), new AudioClip { name = sound.GetAttribute("Name") });
         RegisterPrefabs();
@@ -205,13 +207,24 @@ public static class Program
             GameObject elevator = Build("Elevator" + side, true, typeof(FElevator));
             FElevator e = elevator.GetComponent<FElevator>();
             e.Side = side;
+            e.OpenAnim = "Open";
+            e.IdleAnim = "Idle";
+            e.AscendAnim = "Ascend";
+            e.CloseAnim = "Close";
             e.AnimationObject.AddComponent<Animation>();
+            e.AnimationObject.AddComponent<ElevatorCar>();
             e.PlayerPositioningObject.transform.parent = e.AnimationObject.transform;
-            GameObject trigger = Child(elevator, "Trigger");
+            // the car's door zone, across the lane the hero runs in (z 0)
+            GameObject trigger = Child(e.AnimationObject, "Trigger");
+            trigger.transform.localScale = new Vector3(2f, 2f, 20f);
+            trigger.transform.localPosition = new Vector3(0f, 1f, 0f);
             trigger.AddComponent<BoxCollider>().isTrigger = true;
             ((FSendCollisionToParent)Add(trigger, typeof(FSendCollisionToParent), false)).ParentEnterMethod = "EnterElevator";
             Register("Prefabs/Platforms/Elevator" + side, elevator);
-            Register("Prefabs/Platforms/ElevatorRoom" + side, Build("ElevatorRoom" + side, false));
+            // FWorld puts the room 0.75 above the floor: its floor's top is at the floor's height
+            GameObject room = Build("ElevatorRoom" + side, false);
+            Slab(room, side == FElevator.ElevatorSide.Left ? -8f : -1f, 9f, -0.75f);
+            Register("Prefabs/Platforms/ElevatorRoom" + side, room);
         }
     }
 
@@ -222,14 +235,23 @@ public static class Program
         foreach (XmlElement hero in Data("Heroes").DocumentElement.ChildNodes.OfType<XmlElement>())
         {
             GameObject prefab = Build(hero.GetAttribute("prefab"), true, typeof(CharacterController), typeof(FHero));
+            prefab.GetComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);    // feet at his position
             FHero h = prefab.GetComponent<FHero>();
+            // chosen, not known: a floor crossed in about half a minute, jumps of a few units, a quick stomp
+            h.HorizontalAcceleration = 20f;
+            h.DefaultInitialJumpVelocity = 8f;
+            h.SecondaryJumpVelocity = 12f;
+            h.StompInitialVelocity = 10f;
             h.AnimationObject.AddComponent<Animation>();
             h.AnimationObject.AddComponent<FHeroAnimObject>();
             h.StompCollider.AddComponent<CapsuleCollider>().isTrigger = true;
             h.MobCollider.AddComponent<CapsuleCollider>();
+            h.MobCollider.transform.localPosition = new Vector3(0f, 1f, 0f);
             h.StompLandEffect = "StompLandEffect";
             h.MechaStompLandEffect = "MechaStompLandEffect";
-            Child(prefab, "Collector").AddComponent<CapsuleCollider>().isTrigger = true;
+            GameObject collector = Child(prefab, "Collector");
+            collector.transform.localPosition = new Vector3(0f, 1f, 0f);
+            collector.AddComponent<CapsuleCollider>().isTrigger = true;
             foreach (XmlElement replacement in hero.GetElementsByTagName("Replacement"))
                 Child(h.AnimationObject, replacement.GetAttribute("Name"));
             heroes.Add(Register("Prefabs/Heroes/" + prefab.name, OnLayer(prefab, "Hero")));
@@ -296,6 +318,7 @@ public static class Program
                 GameObject root = new GameObject(room);
                 Child(root, "PlacementStart");
                 Child(root, "PlacementEnd").transform.localPosition = new Vector3(width, 0, 0);
+                Slab(root, 0f, width, 0f);
             });
         }
     }
@@ -320,6 +343,15 @@ public static class Program
         IEnumerable<string> nodes = floors.GetElementsByTagName("Room").OfType<XmlElement>().Select(e => e.GetAttribute("Name"));
         IEnumerable<string> requirements = floors.SelectNodes("//@Room").OfType<XmlAttribute>().Select(a => a.Value);
         return nodes.Concat(requirements).Where(n => n.Length > 0).Distinct();
+    }
+
+    /// <summary>A solid floor from x to x + width, its top at that height, across the lanes of the floor.</summary>
+    static void Slab(GameObject room, float x, float width, float top)
+    {
+        GameObject slab = Child(room, "Floor");
+        slab.transform.localPosition = new Vector3(x + width / 2, top - 0.5f, 0f);
+        slab.transform.localScale = new Vector3(width, 1f, 24f);
+        slab.AddComponent<BoxCollider>();
     }
 
     static XmlDocument Data(string name)
@@ -467,6 +499,26 @@ public static class Program
         foreach (Transform t in Tree(go.transform))
             t.gameObject.layer = LayerMask.NameToLayer(layer);
         return go;
+    }
+
+    /// <summary>What the elevator's animation does to its car: while the Ascend clip plays the car (and the hero's
+    /// positioning object in it) rises one floor; it stays up until the Idle clip, when the elevator itself has
+    /// moved to the new floor.</summary>
+    public class ElevatorCar : MonoBehaviour
+    {
+        void Update()
+        {
+            Animation animation = GetComponent<Animation>();
+            FElevator elevator = transform.parent.GetComponent<FElevator>();
+            float y = transform.localPosition.y;
+            if (animation.IsPlaying(elevator.AscendAnim))
+                y = FWorld.cFloorHeight * animation[elevator.AscendAnim].normalizedTime;
+            else if (animation.IsPlaying(elevator.IdleAnim))
+                y = 0f;
+            else if (y > 0f)
+                y = FWorld.cFloorHeight;
+            transform.localPosition = new Vector3(0f, y, 0f);
+        }
     }
 
     /// <summary>What an NGUI button message does: on a click, calls a method on a target object.</summary>

@@ -1,8 +1,8 @@
 // Not part of Unity: the part of Unity's player that the host and the tests drive. It keeps the
 // scene (objects, behaviours), the prefab/asset/scene registries, runs the frame loop
-// (input, Start, FixedUpdate, Update, coroutines, LateUpdate, destroys, scene loads) and the
+// (input, Start, FixedUpdate, trigger messages, Update, coroutines, LateUpdate, destroys, scene loads) and the
 // component lifecycle (Awake, OnEnable, OnDisable, OnDestroy). One fixed 1/60 s step per frame;
-// no rendering, physics simulation or audio output.
+// no rendering, rigidbody simulation or audio output.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -107,7 +107,7 @@ namespace UnityEngine
                 Step();
         }
 
-        /// <summary>One frame: input, Start where due, FixedUpdate, Update, coroutines, LateUpdate, destroys, scene loads.
+        /// <summary>One frame: input, Start where due, FixedUpdate, trigger messages, Update, coroutines, LateUpdate, destroys, scene loads.
         /// Objects created during the frame get their Start and Update from the next frame on.</summary>
         public static void Step()
         {
@@ -126,6 +126,7 @@ namespace UnityEngine
             foreach (Behaviour b in behaviours)
                 if (b.mLive)
                     b.EngineFixedUpdate();
+            Physics.Step();
             foreach (Behaviour b in behaviours)
                 if (b.mLive)
                     b.EngineUpdate();
@@ -152,6 +153,7 @@ namespace UnityEngine
             sScenes.Clear();
             sLoads.Clear();
             Coroutines.Clear();
+            Physics.Clear();
             Input.Clear();
             Time.Clear();
             Application.Clear();

@@ -1,29 +1,162 @@
-// Stand-in for Unity's physics: colliders, the character controller and rigidbodies store what they
-// are given; nothing is simulated. Queries find nothing (OverlapSphere is empty, no layer pair is
-// ignored), so no collision or trigger message is ever sent. CharacterController.Move moves the
-// transform by the whole motion (no collision) and is never grounded.
+// Stand-in for Unity's physics: a plain box stand-in. Each collider is its bounds box (no rotation,
+// capsules and spheres are boxes). CharacterController.Move moves up or down first, then sideways,
+// stopping at the boxes of enabled solid colliders in the way (not triggers, other controllers, the
+// mover's own children or layer pairs the matrix ignores) and reports each stop to OnControllerColliderHit;
+// it is grounded when resting on a box's top. Raycasts and sphere casts hit boxes (not one they start in),
+// OverlapSphere finds boxes within the radius. Once a frame, after FixedUpdate, OnTriggerEnter/Stay/Exit
+// go to both objects of each overlapping pair of a trigger and a collider of a character controller.
+// Not done: rigidbody simulation, collision messages, slopes, steps, rotated boxes, exits when an object
+// is switched off or destroyed (as Unity 4, the pair is dropped silently).
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public static class Physics
     {
-        public static Collider[] OverlapSphere(Vector3 position, float radius)
-        {
-            return new Collider[0];
-        }
+        internal const float ContactOffset = 0.01f;
+        internal static readonly List<Collider> sColliders = new List<Collider>();
+        static readonly bool[] sIgnored = new bool[32 * 32];
+        static HashSet<KeyValuePair<Collider, Collider>> sTouching = new HashSet<KeyValuePair<Collider, Collider>>();
 
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
-            return new RaycastHit[0];
-        }
-
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask)
-        {
-            return new RaycastHit[0];
+            sIgnored[layer1 * 32 + layer2] = ignore;
+            sIgnored[layer2 * 32 + layer1] = ignore;
         }
 
         public static bool GetIgnoreLayerCollision(int layer1, int layer2)
         {
+            return sIgnored[layer1 * 32 + layer2];
+        }
+
+        /// <summary>The colliders in the scene that take part: enabled, on an active object.</summary>
+        internal static List<Collider> Live()
+        {
+            sColliders.RemoveAll(c => c.mDestroyed);
+            return sColliders.FindAll(c => c.enabled && c.gameObject.activeInHierarchy);
+        }
+
+        /// <summary>The colliders whose box comes within the radius of the position.</summary>
+        public static Collider[] OverlapSphere(Vector3 position, float radius)
+        {
+            return Live().FindAll(c =>
+            {
+                Bounds b = c.bounds;
+                Vector3 near = new Vector3(Mathf.Clamp(position.x, b.min.x, b.max.x), Mathf.Clamp(position.y, b.min.y, b.max.y), Mathf.Clamp(position.z, b.min.z, b.max.z));
+                return (near - position).magnitude <= radius;
+            }).ToArray();
+        }
+
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
+        {
+            return SphereCastAll(origin, 0f, direction, maxDistance, layerMask);
+        }
+
+        /// <summary>The boxes (grown by the radius) that the ray meets within the distance and the mask, not
+        /// counting one it starts inside; the point is on the box's face.</summary>
+        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask)
+        {
+            Vector3 dir = Vector3.Normalize(direction);
+            float[] o = { origin.x, origin.y, origin.z }, d = { dir.x, dir.y, dir.z };
+            List<RaycastHit> hits = new List<RaycastHit>();
+            foreach (Collider c in Live())
+            {
+                if ((layerMask & (1 << c.gameObject.layer)) == 0)
+                    continue;
+                Vector3 min = c.bounds.min, max = c.bounds.max;
+                float[] lo = { min.x - radius, min.y - radius, min.z - radius }, hi = { max.x + radius, max.y + radius, max.z + radius };
+                float enter = 0f, exit = maxDistance;
+                int axis = -1;
+                for (int i = 0; i < 3 && enter <= exit; i++)
+                {
+                    if (Mathf.Abs(d[i]) < 1e-6f)
+                    {
+                        if (o[i] < lo[i] || o[i] > hi[i])
+                            enter = float.MaxValue;
+                        continue;
+                    }
+                    float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
+                    if (t1 > enter)
+                    {
+                        enter = t1;
+                        axis = i;
+                    }
+                    exit = Mathf.Min(exit, Mathf.Max(t1, t2));
+                }
+                if (axis < 0 || enter > exit)
+                    continue;
+                float[] n = new float[3];
+                n[axis] = d[axis] > 0f ? -1f : 1f;
+                Vector3 normal = new Vector3(n[0], n[1], n[2]);
+                hits.Add(new RaycastHit { point = origin + dir * enter - normal * radius, normal = normal, distance = enter, collider = c });
+            }
+            return hits.ToArray();
+        }
+
+        /// <summary>The character controller the collider belongs to (on its object or above), else null.</summary>
+        static CharacterController Controller(Collider c)
+        {
+            for (Transform t = c.transform; t != null; t = t.mParent)
+                if (t.GetComponent<CharacterController>() != null)
+                    return t.GetComponent<CharacterController>();
+            return null;
+        }
+
+        static bool Within(Transform t, Transform root)
+        {
+            for (; t != null; t = t.mParent)
+                if (t == root)
+                    return true;
             return false;
+        }
+
+        static bool Overlap(Bounds a, Bounds b)
+        {
+            return a.min.x < b.max.x && a.max.x > b.min.x && a.min.y < b.max.y && a.max.y > b.min.y && a.min.z < b.max.z && a.max.z > b.min.z;
+        }
+
+        /// <summary>The frame's trigger messages: enter for pairs that began to overlap, stay for those that go on,
+        /// exit for those that stopped while both take part.</summary>
+        internal static void Step()
+        {
+            List<Collider> live = Live();
+            HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
+            List<Collider> owned = live.FindAll(c => Controller(c) != null);
+            foreach (Collider trigger in live.FindAll(c => c.isTrigger))
+                foreach (Collider other in owned)
+                    if (other != trigger && Controller(other) != Controller(trigger) && !GetIgnoreLayerCollision(trigger.gameObject.layer, other.gameObject.layer)
+                        && !touching.Contains(new KeyValuePair<Collider, Collider>(other, trigger)) && Overlap(trigger.bounds, other.bounds))
+                        touching.Add(new KeyValuePair<Collider, Collider>(trigger, other));
+            HashSet<KeyValuePair<Collider, Collider>> before = sTouching;
+            sTouching = touching;
+            foreach (KeyValuePair<Collider, Collider> pair in touching)
+                Send(pair, before.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+            foreach (KeyValuePair<Collider, Collider> pair in before)
+                if (!touching.Contains(pair) && live.Contains(pair.Key) && live.Contains(pair.Value))
+                    Send(pair, "OnTriggerExit");
+        }
+
+        static void Send(KeyValuePair<Collider, Collider> pair, string message)
+        {
+            if (pair.Key.gameObject.activeInHierarchy && pair.Value.gameObject.activeInHierarchy)
+            {
+                pair.Key.gameObject.SendMessage(message, pair.Value, SendMessageOptions.DontRequireReceiver);
+                pair.Value.gameObject.SendMessage(message, pair.Key, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
+        /// <summary>The solid boxes a controller stops at.</summary>
+        internal static List<Collider> Solids(CharacterController mover)
+        {
+            return Live().FindAll(c => !c.isTrigger && !(c is CharacterController) && !Within(c.transform, mover.transform)
+                && !GetIgnoreLayerCollision(c.gameObject.layer, mover.gameObject.layer));
+        }
+
+        internal static void Clear()
+        {
+            sColliders.Clear();
+            sTouching.Clear();
+            System.Array.Clear(sIgnored, 0, sIgnored.Length);
         }
     }
 
@@ -41,6 +174,11 @@ namespace UnityEngine
         [SerializeField] bool mEnabled = true;
         [SerializeField] bool mIsTrigger;
 
+        internal Collider()
+        {
+            Physics.sColliders.Add(this);
+        }
+
         public bool enabled { get { return mEnabled; } set { mEnabled = value; } }
         public bool isTrigger { get { return mIsTrigger; } set { mIsTrigger = value; } }
 
@@ -56,8 +194,16 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>World-space box around the collider (a point at the object for a plain collider).</summary>
-        public Bounds bounds { get { return new Bounds(transform.position + Vector3.Scale(transform.lossyScale, LocalCenter), Vector3.Scale(transform.lossyScale, LocalSize)); } }
+        /// <summary>World-space box around the collider (a point at the object for a plain collider); a mirrored
+        /// object keeps a positive size.</summary>
+        public Bounds bounds
+        {
+            get
+            {
+                Vector3 size = Vector3.Scale(transform.lossyScale, LocalSize);
+                return new Bounds(transform.position + Vector3.Scale(transform.lossyScale, LocalCenter), new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)));
+            }
+        }
 
         internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
         internal virtual Vector3 LocalSize { get { return Vector3.zero; } }
@@ -89,17 +235,76 @@ namespace UnityEngine
         [SerializeField] float mHeight = 2f;
         const float Radius = 0.5f;
         Vector3 mVelocity;
+        bool mGrounded;
 
         public Vector3 center { get { return mCenter; } set { mCenter = value; } }
         public float height { get { return mHeight; } set { mHeight = value; } }
         public Vector3 velocity { get { return mVelocity; } }
-        public bool isGrounded { get { return false; } }
+        public bool isGrounded { get { return mGrounded; } }
 
-        /// <summary>Moves the transform by the motion (nothing blocks it) and records the velocity.</summary>
+        /// <summary>Moves up or down, then along x, then along z, each time stopping at the nearest solid box in
+        /// the way (OnControllerColliderHit goes to the object for it); records the velocity and whether the
+        /// controller now rests on a box's top.</summary>
         public void Move(Vector3 motion)
         {
-            transform.position = transform.position + motion;
-            mVelocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
+            Vector3 start = transform.position;
+            List<Collider> solids = Physics.Solids(this);
+            List<ControllerColliderHit> hits = new List<ControllerColliderHit>();
+            float[] amount = { motion.y, motion.x, motion.z };
+            int[] axes = { 1, 0, 2 };
+            for (int i = 0; i < 3; i++)
+            {
+                if (amount[i] == 0f)
+                    continue;
+                int a = axes[i];
+                float wanted = amount[i];
+                Bounds box = bounds;
+                Collider stop = null;
+                foreach (Collider c in solids)
+                {
+                    Bounds other = c.bounds;
+                    if (!Across(box, other, a))
+                        continue;
+                    float gap = wanted > 0f ? Get(other.min, a) - Get(box.max, a) : Get(other.max, a) - Get(box.min, a);
+                    if (wanted > 0f ? gap >= -Physics.ContactOffset && gap < amount[i] : gap <= Physics.ContactOffset && gap > amount[i])
+                    {
+                        amount[i] = wanted > 0f ? Mathf.Max(gap, 0f) : Mathf.Min(gap, 0f);
+                        stop = c;
+                    }
+                }
+                transform.position = transform.position + Axis(a, amount[i]);
+                if (stop != null)
+                {
+                    Vector3 normal = Axis(a, wanted > 0f ? -1f : 1f);
+                    Bounds moved = bounds;
+                    Vector3 point = moved.center - Vector3.Scale(moved.extents, normal);
+                    hits.Add(new ControllerColliderHit { collider = stop, point = point, normal = normal, moveDirection = Vector3.Normalize(motion) });
+                }
+            }
+            mVelocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
+            Bounds feet = bounds;
+            mGrounded = solids.Exists(c => Across(feet, c.bounds, 1) && Mathf.Abs(c.bounds.max.y - feet.min.y) <= Physics.ContactOffset);
+            foreach (ControllerColliderHit hit in hits)
+                SendMessage("OnControllerColliderHit", hit, SendMessageOptions.DontRequireReceiver);
+        }
+
+        /// <summary>Whether the boxes overlap on the two axes other than the one moved along.</summary>
+        static bool Across(Bounds a, Bounds b, int axis)
+        {
+            for (int i = 0; i < 3; i++)
+                if (i != axis && (Get(a.min, i) >= Get(b.max, i) || Get(a.max, i) <= Get(b.min, i)))
+                    return false;
+            return true;
+        }
+
+        static float Get(Vector3 v, int axis)
+        {
+            return axis == 0 ? v.x : axis == 1 ? v.y : v.z;
+        }
+
+        static Vector3 Axis(int axis, float value)
+        {
+            return new Vector3(axis == 0 ? value : 0f, axis == 1 ? value : 0f, axis == 2 ? value : 0f);
         }
 
         internal override Vector3 LocalCenter { get { return mCenter; } }

@@ -74,7 +74,10 @@ public static class Program
                 Engine.Step();
                 break;
             case "tap":
-                Tap();
+                Tap(words, 1);
+                break;
+            case "tap2":
+                Tap(words, 2);
                 break;
             case "key":
                 Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
@@ -84,27 +87,45 @@ public static class Program
                 Console.Write(Show());
                 break;
             default:
-                Console.WriteLine("commands: wait SECONDS | send OBJECT METHOD [ARG] | tap | key KEYCODE | show | quit");
+                Console.WriteLine("commands: wait SECONDS | send OBJECT METHOD [ARG] | tap [SECONDS | OBJECT] | tap2 | key KEYCODE | show | quit");
                 break;
         }
     }
 
-    /// <summary>A finger down and up in the middle of the screen, on what lies on top there: a full-screen
-    /// button (the story, a quest's "tap to continue", the countdown's "tap anywhere") when one is on,
-    /// else the game's world layer.</summary>
-    static void Tap()
+    /// <summary>A finger (or two) down in the middle of the screen, held for the seconds given, then up, on what lies
+    /// on top there: the named widget (which UICamera.Raycast then reports), else a full-screen button (the story, a
+    /// quest's "tap to continue", the countdown's "tap anywhere") when one is on, else the game's world layer.
+    /// NGUI's press and click arrive in the frames in which the finger is down and up.</summary>
+    static void Tap(string[] words, int fingers)
     {
+        float hold = 0f;
+        GameObject widget = null;
+        if (words.Length > 1 && !float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out hold)
+            && (widget = GameObject.Find(words[1])) == null)
+        {
+            Console.WriteLine("no object named " + words[1]);
+            return;
+        }
         ButtonMessage[] buttons = UnityEngine.Object.FindObjectsOfType<ButtonMessage>();
-        GameObject target = buttons.Length > 0 ? buttons[0].gameObject : FApp.HUD.GameScreen.WorldLayer;
-        Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2);
-        Engine.SetTouch(middle, TouchPhase.Began);
+        GameObject target = widget ?? (buttons.Length > 0 ? buttons[0].gameObject : FApp.HUD.GameScreen.WorldLayer);
+        Vector2[] points = new Vector2[fingers];
+        for (int i = 0; i < fingers; i++)
+            points[i] = new Vector2(Screen.width / 2 + 100 * i, Screen.height / 2);
+        UICamera.hoveredObject = widget;
+        Engine.SetTouch(TouchPhase.Began, points);
         Engine.Step();
         UICamera.Notify(target, "OnPress", true);
-        Engine.SetTouch(middle, TouchPhase.Ended);
+        for (float end = Time.realtimeSinceStartup + hold; Time.realtimeSinceStartup < end; )
+        {
+            Engine.SetTouch(TouchPhase.Stationary, points);
+            Engine.Step();
+        }
+        Engine.SetTouch(TouchPhase.Ended, points);
         Engine.Step();
         UICamera.Notify(target, "OnPress", false);
         UICamera.Notify(target, "OnClick", null);
         Engine.Step();
+        UICamera.hoveredObject = null;
     }
 
     static IEnumerable<Transform> Tree(Transform t)
@@ -154,8 +175,9 @@ public static class Program
         Engine.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         foreach (Layers layer in Enum.GetValues(typeof(Layers)))
             Engine.LayerNames[(int)layer] = layer.ToString();
-        // the physics settings' layer matrix: the hero's own colliders do not meet each other
+        // the physics settings' layer matrix: the hero's own colliders and the UI's do not meet him
         Physics.IgnoreLayerCollision((int)Layers.Hero, (int)Layers.Hero);
+        Physics.IgnoreLayerCollision((int)Layers.Hero, (int)Layers.UI);
         foreach (XmlElement sound in Data("SoundSets").GetElementsByTagName("Sound"))
             Engine.RegisterAsset("Sounds/" + sound.GetAttribute("Name"), new AudioClip { name = sound.GetAttribute("Name") });
         RegisterPrefabs();
@@ -181,6 +203,7 @@ public static class Program
         {
             elevatorPanel.BonusCardPanels[i].gameObject.AddComponent<Animation>();
             elevatorPanel.BonusCards[i].Index = i;
+            elevatorPanel.BonusCards[i].gameObject.AddComponent<BoxCollider>();
             elevatorPanel.BonusCards[i].transform.parent = elevatorPanel.BonusCardPanels[i].transform;
         }
         AddGridItems(h.BonusCardScreen.BonusGrid);
@@ -298,7 +321,13 @@ public static class Program
             return item;
         }
         if (name.StartsWith("Mob"))
-            return OnLayer(Build(name, false, typeof(CharacterController), typeof(Animation), typeof(FMob)), "Mob");
+        {
+            GameObject mob = OnLayer(Build(name, false, typeof(CharacterController), typeof(Animation), typeof(FMob), typeof(FTypeInfo)), "Mob");
+            FTypeArray types = ScriptableObject.CreateInstance<FTypeArray>();
+            types.SetType(FType.TypeNukeable);
+            mob.GetComponent<FTypeInfo>().ProtoTypeArray = types;
+            return mob;
+        }
         if (name.StartsWith("Crate"))
             return OnLayer(Build(name, false, typeof(BoxCollider), typeof(FStompAffected)), "StompAffected");
         return Build(name, false);

@@ -93,10 +93,10 @@ namespace UnityEngine
             Input.sPendingKeys.Add(key);
         }
 
-        /// <summary>One touch (touchCount 1, GetTouch(0)) during the next frame.</summary>
-        public static void SetTouch(Vector2 position, TouchPhase phase)
+        /// <summary>A touch for each position (touchCount, GetTouch(i)), all in that phase, during the next frame.</summary>
+        public static void SetTouch(TouchPhase phase, params Vector2[] positions)
         {
-            Input.sPendingTouch = new Touch(position, phase);
+            Input.sPendingTouches = Array.ConvertAll(positions, p => new Touch(p, phase));
         }
 
         /// <summary>Steps frames for that many seconds of unscaled time.</summary>

@@ -1,6 +1,7 @@
-// Stand-in for Unity's Input: keys and one touch that the host sets for a single frame
-// (Engine.PressKey, Engine.SetTouch). There is no mouse: buttons are up and mousePosition is zero.
-// Not done: axes, multi-touch, touches simulating the mouse.
+// Stand-in for Unity's Input: keys and touches (one finger or two) that the host sets for a single frame
+// (Engine.PressKey, Engine.SetTouch); a frame's touches stay readable until the next frame begins, when the
+// host delivers UICamera's messages for them. There is no mouse: buttons are up and mousePosition is zero.
+// Not done: axes, finger ids, touches simulating the mouse.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,17 +10,17 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> sPendingKeys = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> sKeys = new HashSet<KeyCode>();
-        internal static Touch? sPendingTouch, sTouch;
+        internal static Touch[] sPendingTouches, sTouches = new Touch[0];
 
         public static bool GetKeyDown(KeyCode key) { return sKeys.Contains(key); }
         public static bool GetKey(KeyCode key) { return sKeys.Contains(key); }
-        public static int touchCount { get { return sTouch.HasValue ? 1 : 0; } }
+        public static int touchCount { get { return sTouches.Length; } }
 
         public static Touch GetTouch(int index)
         {
-            if (index != 0 || !sTouch.HasValue)
+            if (index < 0 || index >= sTouches.Length)
                 throw new System.ArgumentException("Index out of bounds.");
-            return sTouch.Value;
+            return sTouches[index];
         }
 
         public static Vector3 mousePosition { get { return Vector3.zero; } }
@@ -31,20 +32,20 @@ namespace UnityEngine
         {
             sKeys.UnionWith(sPendingKeys);
             sPendingKeys.Clear();
-            sTouch = sPendingTouch;
-            sPendingTouch = null;
+            sTouches = sPendingTouches ?? new Touch[0];
+            sPendingTouches = null;
         }
 
         internal static void EndFrame()
         {
             sKeys.Clear();
-            sTouch = null;
         }
 
         internal static void Clear()
         {
             sPendingKeys.Clear();
-            sPendingTouch = null;
+            sPendingTouches = null;
+            sTouches = new Touch[0];
             EndFrame();
         }
     }

@@ -76,9 +76,9 @@ namespace UnityEngine
                         continue;
                     }
                     float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-                    if (t1 > enter)
+                    if (Mathf.Min(t1, t2) > enter)
                     {
-                        enter = t1;
+                        enter = Mathf.Min(t1, t2);
                         axis = i;
                     }
                     exit = Mathf.Min(exit, Mathf.Max(t1, t2));

@@ -6,8 +6,8 @@ public class HostTests
 {
     class Buckets : FBucketer { public static void Clear() { mBucketInfos.Clear(); } }
 
-    /// <summary>A new player's game started through the host, as `dotnet run --project host` does.</summary>
-    static void Boot()
+    /// <summary>A new player's game (owning the cards given) started through the host, as `dotnet run --project host` does.</summary>
+    static void Boot(string cards = "")
     {
         Engine.Reset();
         foreach (FieldInfo field in typeof(FApp).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -16,6 +16,7 @@ public class HostTests
         typeof(FApp).GetField("mNeedsInit2", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
         Buckets.Clear();
         PreviewLabs.PlayerPrefs.DeleteAll();
+        PreviewLabs.PlayerPrefs.SetString("PlayerData.Upgrades", cards);
 
         Program.RegisterAll();
         Program.Start();
@@ -39,17 +40,23 @@ public class HostTests
         Assert.Equal(0, Engine.ErrorCount);
     }
 
-    [Fact]
-    public void ARunCrossesTheFloorRidesTheElevatorAndGoesOnOnTheNextFloor()
+    /// <summary>Play, the story, then the countdown's "tap anywhere": the run is on.</summary>
+    static FHero StartRun()
     {
-        Boot();
         Do("send MainMenu ButtonPlay");
         Do("wait 5");
         Do("tap");          // the story
         Do("wait 1");
         Do("tap");          // tap anywhere to play
         Do("wait 3");
-        FHero hero = FApp.Hero;
+        return FApp.Hero;
+    }
+
+    [Fact]
+    public void ARunCrossesTheFloorRidesTheElevatorWithTheCardTouchedAndGoesOnOnTheNextFloor()
+    {
+        Boot("PowerJolt=1/SpeedCopper=1/MagnetCopper=1/");
+        FHero hero = StartRun();
         Assert.True(hero.Grounded && hero.Moving);
         Assert.Equal(0f, hero.transform.position.y, 3);
 
@@ -60,12 +67,55 @@ public class HostTests
         Assert.Equal(0, hero.FloorID);
 
         Do("send OkPanel ButtonOk");
+        Do("tap BonusCards1");
+        string touched = panel.BonusCards[1].Upgrade.VisibleName;
+        Assert.Equal(touched, panel.CardName.text);
         Do("send ElevatorPanel ButtonConfirm");
+        Assert.Equal(touched, FApp.UpgradeManager.GetUpgrade(panel.Result).VisibleName);
         Do("wait 3");
         Assert.Equal(1, hero.FloorID);
         Assert.Equal(FWorld.cFloorHeight, hero.transform.position.y, 3);
         Assert.True(hero.Moving && hero.HorizontalDirection.x < 0);
         Assert.Equal(3, FApp.World.Floors.Count);
         Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    static float Peak(int frames)
+    {
+        float peak = 0f;
+        for (int i = 0; i < frames; i++, Engine.Step())
+            peak = Mathf.Max(peak, FApp.Hero.transform.position.y);
+        return peak;
+    }
+
+    [Fact]
+    public void ATapJumpsAndAHeldTapJumpsHigher()
+    {
+        Boot();
+        StartRun();
+        Do("tap");
+        float tap = Peak(120);
+        Do("tap 0.4");
+        float held = Peak(120);
+        Assert.True(tap > 1f && held > tap);
+        Assert.True(FApp.Hero.Grounded);
+    }
+
+    [Fact]
+    public void ATwoFingerTapFiresTheElectroBombAtAMobAhead()
+    {
+        Boot();
+        FHero hero = StartRun();
+        FApp.World.UseBoost(FApp.BoostManager.GetBoost("BoostNuke"), null);
+        // a spider where a room's spawn point would put one
+        GameObject mob = FObjectManager.GetObject("MobSpider");
+        mob.transform.parent = FApp.World.GetHeroFloor().FloorObject.transform;
+        mob.transform.position = hero.transform.position + new Vector3(8f, 0f, 0f);
+
+        Do("tap2");
+        Assert.Equal(0, hero.NukeCharges);
+        Assert.True(mob.GetComponent<FMob>().MarkedForNuke);
+        Engine.Step();
+        Assert.True(Time.timeScale < 1f);
     }
 }

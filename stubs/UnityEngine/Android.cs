@@ -1,7 +1,9 @@
 // Stand-in for Unity's Android Java bridge. This is not an Android device: no Java class exists,
 // so calls do nothing and log nothing; a call returning a Java object gives a new stand-in object,
-// any other result is the type's default (false, 0, null); raw JNI handles are zero.
+// any other result is the type's default (false, 0, null); raw JNI handles are zero. The one answer
+// given is the activity's IsInternetReachable: this machine's network state (any interface up).
 using System;
+using System.Net.NetworkInformation;
 
 namespace UnityEngine
 {
@@ -15,7 +17,12 @@ namespace UnityEngine
         }
 
         public void CallStatic(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return Result<T>(); }
+        public T Call<T>(string methodName, params object[] args)
+        {
+            if (methodName == "IsInternetReachable")
+                return (T)(object)NetworkInterface.GetIsNetworkAvailable();
+            return Result<T>();
+        }
         public T CallStatic<T>(string methodName, params object[] args) { return Result<T>(); }
         public T GetStatic<T>(string fieldName) { return Result<T>(); }
         public IntPtr GetRawClass() { return IntPtr.Zero; }

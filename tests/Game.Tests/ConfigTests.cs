@@ -26,4 +26,28 @@ public class ConfigTests
         }
         Assert.Equal(3, FAdManager.NumSessionsBeforeAds);
     }
+
+    [Fact]
+    public void TheMusicSwitchIsWrittenToTheUserConfigAndReadAtTheNextStart()
+    {
+        Engine.Reset();
+        Program.RegisterAll();
+        File.WriteAllText(FApp.UserConfigFilename, "NumSessionsBeforeAds = 7\n");
+        FApp.SoundManager = FSoundManager.CreateFromXmlFile("SoundSets");
+        try
+        {
+            FApp.ParseConfigs();
+            new GameObject("OptionScreen").AddComponent<FOptionScreen>().ButtonMusic();   // Music: Off
+
+            FApp.ParseConfigs();                                                         // as at the next start
+            FApp.SoundManager.PlayMusic("MainMenuTheme");
+            Assert.False(FApp.SoundManager.IsMusicPlaying());
+            Assert.Equal(7, FAdManager.NumSessionsBeforeAds);                            // the player's other line kept
+        }
+        finally
+        {
+            File.Delete(FApp.UserConfigFilename);
+            FApp.ParseConfigs();
+        }
+    }
 }

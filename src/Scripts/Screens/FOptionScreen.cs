@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -39,6 +41,22 @@ public class FOptionScreen : FScreen
 			// in a game the options are reached from the pause bar
 			FApp.SoundManager.PlayMusic(FApp.World == null ? "MainMenuTheme" : "PauseTheme");
 		}
+
+		// the player's own config keeps the switch for the next start: its other lines stay, the music line is replaced
+		List<string> lines = new List<string>();
+		if(File.Exists(FApp.UserConfigFilename))
+		{
+			foreach(string line in File.ReadAllLines(FApp.UserConfigFilename))
+			{
+				if(line.Split('=')[0].Trim().TrimStart('-').Trim() != "Music")
+				{
+					lines.Add(line);
+				}
+			}
+		}
+		lines.Add(FConfig.Music ? "Music" : "-Music");
+		File.WriteAllLines(FApp.UserConfigFilename, lines.ToArray());
+		FApp.ConfigSaved();
 		SyncMusic();
 	}
 

@@ -54,6 +54,12 @@ public class DataTests
         FApp.UpgradeManager = FUpgradeManager.CreateFromXmlFile("Upgrades");
         Assert.Equal(2, FApp.UpgradeManager.GetUpgrade("MagnetGold").GetUpgradeLevel());
         Assert.False(FApp.UpgradeManager.GetUpgrade("MechaLegs").ValidForHero(FApp.HeroManager.GetHeroByName("Stein").ID));
+        List<string> cards = new List<string>();
+        FApp.UpgradeManager.GetBonusScreenUpgrades(0, cards);
+        FApp.UpgradeManager.GetBonusScreenUpgrades(1, cards);
+        foreach (string card in cards) // the store re-syncs a bought tier's cell by its SortKey: a card's tiers share it
+            for (FUpgrade tier = FApp.UpgradeManager.GetUpgrade(card); tier.Children.Count > 0; tier = tier.Children[0])
+                Assert.Equal(tier.SortKey, tier.Children[0].SortKey);
         FApp.BuffManager = FBuffManager.CreateFromXmlFile("Buffs");
         Assert.Equal(2, FApp.BuffManager.GetBuff("Slime").Effects.Count);
         FApp.SoundManager = FSoundManager.CreateFromXmlFile("SoundSets");

@@ -1,4 +1,5 @@
-// Stands in for NGUI 2.x's NGUITools helpers, working on the engine stand-in's objects: SetActive (of a whole subtree), AddChild,
+// Stands in for NGUI 2.x's NGUITools helpers, working on the engine stand-in's objects: SetActive (as NGUI 2.x under
+// Unity 4's nested active state: on reaches the children only when none of them is on; off is the object alone), AddChild,
 // AddWidgetCollider and FindCameraForLayer. The stand-in cameras have no culling mask, so FindCameraForLayer
 // matches a camera by the layer of its GameObject. There are none of NGUITools' other helpers (sounds, widgets,
 // depth, prefabs by name).
@@ -6,16 +7,26 @@ using UnityEngine;
 
 public static class NGUITools
 {
-    /// <summary>Sets the active state of the object and of all its children. The game relies on it reaching the
-    /// children: it turns a screen off with it and back on with Unity's own SetActive to get the screen with all
-    /// its children off (FGameScreen, FKilledPanel, FQuestCompleteScreen TurnOn).</summary>
+    /// <summary>Switching on: the object, and its children (each the same way) only when none of them is on.
+    /// Switching off: the object alone; its children keep their own states.</summary>
     public static void SetActive(GameObject go, bool state)
     {
         go.SetActive(state);
         Transform t = go.transform;
+        if (!state)
+        {
+            return;
+        }
         for (int i = 0; i < t.childCount; i++)
         {
-            SetActive(t.GetChild(i).gameObject, state);
+            if (t.GetChild(i).gameObject.activeSelf)
+            {
+                return;
+            }
+        }
+        for (int i = 0; i < t.childCount; i++)
+        {
+            SetActive(t.GetChild(i).gameObject, true);
         }
     }
 

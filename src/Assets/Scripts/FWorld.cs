@@ -250,6 +250,10 @@ public class FWorld : MonoBehaviour
         }
 
         FApp.HUD.AddScreen(FApp.HUD.GameScreen, false, true);
+        // turning the screen off and on leaves its panels as they were: none of the last run's bars stays on
+        FApp.HUD.GameScreen.HideQuestSummaryBar();
+        FApp.HUD.GameScreen.HideKilledBar();
+        FApp.HUD.GameScreen.HideButtonBar();
         
         if (FApp.CurrentPlayerData.ShowStoryIntro)
         {

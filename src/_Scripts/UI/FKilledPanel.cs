@@ -369,6 +369,9 @@ public class FKilledPanel : FPanel
 		NGUITools.SetActive(gameObject, false);
 		gameObject.SetActive(true);
 
+		// switching the panel off and on keeps its panels as they were: the last death's floor panel goes off
+		FloorReachedPanel.TurnOffImmediate();
+
 		if (ScreenFade != null)
 		{
 			if (ScreenFade.gameObject.activeSelf == false)

@@ -185,6 +185,7 @@ public static class Program
         AddGridItems(game.StartingCardPanel.BonusGrid);
         ItemPrefab(h.StatScreen.StatGridItem, typeof(FStatScreenEntry));
         ItemPrefab(h.NewsPanel.NewsGridItemPrefab, typeof(FNewsPanelItem));
+        hud.AddComponent<Woken>().Panels = Tree(hud.transform).Where(t => t.GetComponent<FPanel>() != null && !t.gameObject.activeSelf).Select(t => t.gameObject).ToArray();
         Register("Prefabs/HUD", hud);
 
         Register("Prefabs/Pool", BuildPool());
@@ -467,6 +468,27 @@ public static class Program
         foreach (Transform t in Tree(go.transform))
             t.gameObject.layer = LayerMask.NameToLayer(layer);
         return go;
+    }
+
+    /// <summary>What the HUD's scene gives its panels: in the game they have woken (Awake, Start) before the code
+    /// first turns them on. On the HUD's root, ahead of its panels' behaviours, it switches the hidden panels on
+    /// in its Start, so that theirs run in the same frame, and off again in its Update, before theirs.</summary>
+    public class Woken : MonoBehaviour
+    {
+        public GameObject[] Panels;
+
+        void Start()
+        {
+            foreach (GameObject panel in Panels)
+                panel.SetActive(true);
+        }
+
+        void Update()
+        {
+            foreach (GameObject panel in Panels)
+                panel.SetActive(false);
+            Destroy(this);
+        }
     }
 
     /// <summary>What an NGUI button message does: on a click, calls a method on a target object.</summary>

@@ -18,7 +18,7 @@ public static class Program
     // code sets at run time (left empty): never filled with a new child.
     static readonly HashSet<string> OwnerFields = new HashSet<string> {
         "FBonusGridItem.BonusScreen", "FBonusGridItem.StartingCardPanel", "FBonusCardPopup.BonusScreen",
-        "FCountdownPanel.Recipient", "FNewsPanel.Recipient", "FPOPPanel.Recipient", "FScreen.InitialFocusObject" };
+        "FCountdownPanel.Recipient", "FNewsPanel.Recipient", "FNewsPanelItem.NewsPanel", "FPOPPanel.Recipient", "FScreen.InitialFocusObject" };
     const int ArrayLength = 4;      // bonus cards, quest tasks, tabs, boosts, prize icons
     const int GridItems = 60;       // items of the store's and the starting card's grids
     const int MaxDepth = 8;
@@ -181,6 +181,18 @@ public static class Program
             elevatorPanel.BonusCards[i].Index = i;
             elevatorPanel.BonusCards[i].transform.parent = elevatorPanel.BonusCardPanels[i].transform;
         }
+        // widgets inside what the code shows and hides them with: the death screen's buttons (the lives owned on
+        // Continue), the announcement's texts, the notification counts, a boost's price on its Buy button
+        FKilledPanel killed = game.KilledBar;
+        Into(killed.KilledByPanel.gameObject, killed.ContinueButton, killed.FinishButton);
+        Into(killed.ContinueButton, killed.LifeZapText);
+        Into(game.AnnounceWindow, game.AnnounceWindowTitle, game.AnnounceWindowSubTitle, game.AnnounceWindowText);
+        Into(h.MainMenu.NewsNotif, h.MainMenu.NewsNotifCount);
+        Into(h.MainMenu.StoreNotif, h.MainMenu.StoreNotifCount);
+        Into(game.ButtonBar.StoreNotif, game.ButtonBar.StoreNotifCount);
+        Into(game.ButtonBar.ExtraLifeBar.StoreNotif, game.ButtonBar.ExtraLifeBar.StoreNotifText);
+        foreach (FBoostPanelEntry boost in game.BoostPanel.Boosts)
+            Into(boost.Buy, boost.CostText, boost.CostIcon);
         AddGridItems(h.BonusCardScreen.BonusGrid);
         AddGridItems(game.StartingCardPanel.BonusGrid);
         ItemPrefab(h.StatScreen.StatGridItem, typeof(FStatScreenEntry));
@@ -446,6 +458,12 @@ public static class Program
         if (typeof(FStoryImagePanel).IsAssignableFrom(t) || typeof(FAdPanel).IsAssignableFrom(t))
             Child(child, "Texture").AddComponent<UITexture>().material = (Material)Resources.Load("UI/Blank", typeof(Material));
         return Add(child, t, true, depth + 1);
+    }
+
+    static void Into(GameObject parent, params UnityEngine.Object[] widgets)
+    {
+        foreach (UnityEngine.Object widget in widgets)
+            (widget as GameObject ?? ((Component)widget).gameObject).transform.parent = parent.transform;
     }
 
     static void AddGridItems(UIGrid grid)

@@ -193,6 +193,11 @@ public static class Program
         Into(game.ButtonBar.ExtraLifeBar.StoreNotif, game.ButtonBar.ExtraLifeBar.StoreNotifText);
         foreach (FBoostPanelEntry boost in game.BoostPanel.Boosts)
             Into(boost.Buy, boost.CostText, boost.CostIcon);
+        // the loading screen's tip: its label's Start fills it once the rooms are loaded, so the screen (saved
+        // off) is first switched on by the code
+        UILabel tip = Child(h.LoadScreen.gameObject, "TipText").AddComponent<UILabel>();
+        ((FGetTipText)Add(tip.gameObject, typeof(FGetTipText), false)).Label = tip;
+        h.LoadScreen.gameObject.SetActive(false);
         AddGridItems(h.BonusCardScreen.BonusGrid);
         AddGridItems(game.StartingCardPanel.BonusGrid);
         ItemPrefab(h.StatScreen.StatGridItem, typeof(FStatScreenEntry));

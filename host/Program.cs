@@ -215,6 +215,13 @@ public static class Program
         camera.tag = "MainCamera";
         Register("Prefabs/Main Camera", camera);
 
+        // the atlas and font of each resolution (blank), as FAtlasSelector loads them
+        foreach (string mode in new[] { "SD", "HD", "HD2" })
+        {
+            Register("UI/" + mode + "/GameAtlas", Build("GameAtlas", false, typeof(UIAtlas)));
+            Register("UI/" + mode + "/GameFont", Build("GameFont", false, typeof(UIFont)));
+        }
+
         Register("Prefabs/Misc/AudioListener", Build("AudioListener", false, typeof(AudioListener), typeof(FAudioListener)));
         Register("Prefabs/Misc/zzzzzzAudioHelper", Build("zzzzzzAudioHelper", false, typeof(AudioSource), typeof(FAudioHelper)));
 
@@ -302,7 +309,7 @@ public static class Program
 
     static void RegisterScenes()
     {
-        Engine.RegisterScene(FirstScene, () => Bootstrap(false));
+        Engine.RegisterScene(FirstScene, () => { AtlasSelector(); Bootstrap(false); });
         Engine.RegisterScene("testgenerate2", () => Bootstrap(true));
         Engine.RegisterScene("RoomCompositeScene", () => Build("RoomContainer", false, typeof(FRoomComposite)).SetActive(true));
         Engine.RegisterScene("BackgroundNightSky", () => Build("BackgroundSkyCamera", false, typeof(Camera)).SetActive(true));
@@ -328,6 +335,17 @@ public static class Program
         bootstrap.GotoMainMenu = !generate;
         if (!generate)
             bootstrap.Sky = string.Empty;
+        go.SetActive(true);
+    }
+
+    /// <summary>The first scene's atlas selector: SD up to 480 pixels wide, HD above (HD2 above 1024, its own default).</summary>
+    static void AtlasSelector()
+    {
+        GameObject go = Build("AtlasSelector", true, typeof(FAtlasSelector));
+        FAtlasSelector selector = go.GetComponent<FAtlasSelector>();
+        selector.HDCutoffWidth = 480;
+        selector.GameSDAtlas = selector.GameHDAtlas = selector.GameHD2Atlas = "GameAtlas";
+        selector.GameSDFont = selector.GameHDFont = selector.GameHD2Font = "GameFont";
         go.SetActive(true);
     }
 

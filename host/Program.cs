@@ -18,7 +18,7 @@ public static class Program
     // code sets at run time (left empty): never filled with a new child.
     static readonly HashSet<string> OwnerFields = new HashSet<string> {
         "FBonusGridItem.BonusScreen", "FBonusGridItem.StartingCardPanel", "FBonusCardPopup.BonusScreen",
-        "FCountdownPanel.Recipient", "FNewsPanel.Recipient", "FPOPPanel.Recipient", "FScreen.InitialFocusObject" };
+        "FCountdownPanel.Recipient", "FNewsPanel.Recipient", "FNewsPanelItem.NewsPanel", "FPOPPanel.Recipient", "FScreen.InitialFocusObject" };
     const int ArrayLength = 4;      // bonus cards, quest tasks, tabs, boosts, prize icons
     const int GridItems = 60;       // items of the store's and the starting card's grids
     const int MaxDepth = 8;
@@ -206,10 +206,28 @@ public static class Program
             elevatorPanel.BonusCards[i].gameObject.AddComponent<BoxCollider>();
             elevatorPanel.BonusCards[i].transform.parent = elevatorPanel.BonusCardPanels[i].transform;
         }
+        // widgets inside what the code shows and hides them with: the death screen's buttons (the lives owned on
+        // Continue), the announcement's texts, the notification counts, a boost's price on its Buy button
+        FKilledPanel killed = game.KilledBar;
+        Into(killed.KilledByPanel.gameObject, killed.ContinueButton, killed.FinishButton);
+        Into(killed.ContinueButton, killed.LifeZapText);
+        Into(game.AnnounceWindow, game.AnnounceWindowTitle, game.AnnounceWindowSubTitle, game.AnnounceWindowText);
+        Into(h.MainMenu.NewsNotif, h.MainMenu.NewsNotifCount);
+        Into(h.MainMenu.StoreNotif, h.MainMenu.StoreNotifCount);
+        Into(game.ButtonBar.StoreNotif, game.ButtonBar.StoreNotifCount);
+        Into(game.ButtonBar.ExtraLifeBar.StoreNotif, game.ButtonBar.ExtraLifeBar.StoreNotifText);
+        foreach (FBoostPanelEntry boost in game.BoostPanel.Boosts)
+            Into(boost.Buy, boost.CostText, boost.CostIcon);
+        // the loading screen's tip: its label's Start fills it once the rooms are loaded, so the screen (saved
+        // off) is first switched on by the code
+        UILabel tip = Child(h.LoadScreen.gameObject, "TipText").AddComponent<UILabel>();
+        ((FGetTipText)Add(tip.gameObject, typeof(FGetTipText), false)).Label = tip;
+        h.LoadScreen.gameObject.SetActive(false);
         AddGridItems(h.BonusCardScreen.BonusGrid);
         AddGridItems(game.StartingCardPanel.BonusGrid);
         ItemPrefab(h.StatScreen.StatGridItem, typeof(FStatScreenEntry));
         ItemPrefab(h.NewsPanel.NewsGridItemPrefab, typeof(FNewsPanelItem));
+        hud.AddComponent<Woken>().Panels = Tree(hud.transform).Where(t => t.GetComponent<FPanel>() != null && !t.gameObject.activeSelf).Select(t => t.gameObject).ToArray();
         Register("Prefabs/HUD", hud);
 
         Register("Prefabs/Pool", BuildPool());
@@ -221,6 +239,13 @@ public static class Program
         GameObject camera = Build("Main Camera", false, typeof(Camera), typeof(FCamera));
         camera.tag = "MainCamera";
         Register("Prefabs/Main Camera", camera);
+
+        // the atlas and font of each resolution (blank), as FAtlasSelector loads them
+        foreach (string mode in new[] { "SD", "HD", "HD2" })
+        {
+            Register("UI/" + mode + "/GameAtlas", Build("GameAtlas", false, typeof(UIAtlas)));
+            Register("UI/" + mode + "/GameFont", Build("GameFont", false, typeof(UIFont)));
+        }
 
         Register("Prefabs/Misc/AudioListener", Build("AudioListener", false, typeof(AudioListener), typeof(FAudioListener)));
         Register("Prefabs/Misc/zzzzzzAudioHelper", Build("zzzzzzAudioHelper", false, typeof(AudioSource), typeof(FAudioHelper)));
@@ -335,7 +360,7 @@ public static class Program
 
     static void RegisterScenes()
     {
-        Engine.RegisterScene(FirstScene, () => Bootstrap(false));
+        Engine.RegisterScene(FirstScene, () => { AtlasSelector(); Bootstrap(false); });
         Engine.RegisterScene("testgenerate2", () => Bootstrap(true));
         Engine.RegisterScene("RoomCompositeScene", () => Build("RoomContainer", false, typeof(FRoomComposite)).SetActive(true));
         Engine.RegisterScene("BackgroundNightSky", () => Build("BackgroundSkyCamera", false, typeof(Camera)).SetActive(true));
@@ -362,6 +387,17 @@ public static class Program
         bootstrap.GotoMainMenu = !generate;
         if (!generate)
             bootstrap.Sky = string.Empty;
+        go.SetActive(true);
+    }
+
+    /// <summary>The first scene's atlas selector: SD up to 480 pixels wide, HD above (HD2 above 1024, its own default).</summary>
+    static void AtlasSelector()
+    {
+        GameObject go = Build("AtlasSelector", true, typeof(FAtlasSelector));
+        FAtlasSelector selector = go.GetComponent<FAtlasSelector>();
+        selector.HDCutoffWidth = 480;
+        selector.GameSDAtlas = selector.GameHDAtlas = selector.GameHD2Atlas = "GameAtlas";
+        selector.GameSDFont = selector.GameHDFont = selector.GameHD2Font = "GameFont";
         go.SetActive(true);
     }
 
@@ -508,6 +544,12 @@ public static class Program
         return Add(child, t, true, depth + 1);
     }
 
+    static void Into(GameObject parent, params UnityEngine.Object[] widgets)
+    {
+        foreach (UnityEngine.Object widget in widgets)
+            (widget as GameObject ?? ((Component)widget).gameObject).transform.parent = parent.transform;
+    }
+
     static void AddGridItems(UIGrid grid)
     {
         for (int i = 0; i < GridItems; i++)
@@ -547,6 +589,27 @@ public static class Program
             else if (y > 0f)
                 y = FWorld.cFloorHeight;
             transform.localPosition = new Vector3(0f, y, 0f);
+        }
+    }
+
+    /// <summary>What the HUD's scene gives its panels: in the game they have woken (Awake, Start) before the code
+    /// first turns them on. On the HUD's root, ahead of its panels' behaviours, it switches the hidden panels on
+    /// in its Start, so that theirs run in the same frame, and off again in its Update, before theirs.</summary>
+    public class Woken : MonoBehaviour
+    {
+        public GameObject[] Panels;
+
+        void Start()
+        {
+            foreach (GameObject panel in Panels)
+                panel.SetActive(true);
+        }
+
+        void Update()
+        {
+            foreach (GameObject panel in Panels)
+                panel.SetActive(false);
+            Destroy(this);
         }
     }
 

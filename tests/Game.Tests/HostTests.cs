@@ -118,4 +118,27 @@ public class HostTests
         Engine.Step();
         Assert.True(Time.timeScale < 1f);
     }
+
+    [Fact]
+    public void TheDeathScreenIsStillUpAfterAStoreVisitFromIt()
+    {
+        Boot();
+        FApp.CurrentPlayerData.FirstGameTutorial = false;   // past the tutorial and the story, a death offers to continue
+        FApp.CurrentPlayerData.ShowStoryIntro = false;
+        FApp.HUD.MainMenu.ButtonPlay();
+        Engine.Run(6);
+        FApp.HUD.GameScreen.CountdownPanel.ButtonInput();
+        FApp.Hero.QueueDamage(1000f);
+        Engine.Run(3);
+        Assert.True(FApp.HUD.GameScreen.KilledBar.On);
+
+        FApp.HUD.GameScreen.ButtonResourceStore();          // Yes on "You need an Extra Life Zap"
+        Engine.Run(1);
+        FApp.HUD.BonusCardScreen.ButtonBack();
+        Engine.Run(1);
+
+        Assert.True(FApp.HUD.GameScreen.KilledBar.On);
+        Assert.True(FApp.World.PendingOver);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
 }

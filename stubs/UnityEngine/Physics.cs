@@ -110,29 +110,40 @@ namespace UnityEngine
             return false;
         }
 
-        static bool Overlap(Bounds a, Bounds b)
+        /// <summary>Whether the boxes overlap on every axis but the one given (-1: on all three).</summary>
+        internal static bool Across(Bounds a, Bounds b, int axis)
         {
-            return a.min.x < b.max.x && a.max.x > b.min.x && a.min.y < b.max.y && a.max.y > b.min.y && a.min.z < b.max.z && a.max.z > b.min.z;
+            for (int i = 0; i < 3; i++)
+                if (i != axis && (Get(a.min, i) >= Get(b.max, i) || Get(a.max, i) <= Get(b.min, i)))
+                    return false;
+            return true;
+        }
+
+        internal static float Get(Vector3 v, int axis)
+        {
+            return axis == 0 ? v.x : axis == 1 ? v.y : v.z;
         }
 
         /// <summary>The frame's trigger messages: enter for pairs that began to overlap, stay for those that go on,
         /// exit for those that stopped while both take part.</summary>
         internal static void Step()
         {
-            List<Collider> live = Live();
+            Dictionary<Collider, CharacterController> owners = new Dictionary<Collider, CharacterController>();
+            foreach (Collider c in Live())
+                owners[c] = Controller(c);
             HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
-            List<Collider> owned = live.FindAll(c => Controller(c) != null);
-            foreach (Collider trigger in live.FindAll(c => c.isTrigger))
-                foreach (Collider other in owned)
-                    if (other != trigger && Controller(other) != Controller(trigger) && !GetIgnoreLayerCollision(trigger.gameObject.layer, other.gameObject.layer)
-                        && !touching.Contains(new KeyValuePair<Collider, Collider>(other, trigger)) && Overlap(trigger.bounds, other.bounds))
-                        touching.Add(new KeyValuePair<Collider, Collider>(trigger, other));
+            foreach (Collider trigger in owners.Keys)
+                if (trigger.isTrigger)
+                    foreach (KeyValuePair<Collider, CharacterController> other in owners)
+                        if (other.Value != null && other.Value != owners[trigger] && !GetIgnoreLayerCollision(trigger.gameObject.layer, other.Key.gameObject.layer)
+                            && !touching.Contains(new KeyValuePair<Collider, Collider>(other.Key, trigger)) && Across(trigger.bounds, other.Key.bounds, -1))
+                            touching.Add(new KeyValuePair<Collider, Collider>(trigger, other.Key));
             HashSet<KeyValuePair<Collider, Collider>> before = sTouching;
             sTouching = touching;
             foreach (KeyValuePair<Collider, Collider> pair in touching)
                 Send(pair, before.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
             foreach (KeyValuePair<Collider, Collider> pair in before)
-                if (!touching.Contains(pair) && live.Contains(pair.Key) && live.Contains(pair.Value))
+                if (!touching.Contains(pair) && owners.ContainsKey(pair.Key) && owners.ContainsKey(pair.Value))
                     Send(pair, "OnTriggerExit");
         }
 
@@ -263,9 +274,9 @@ namespace UnityEngine
                 foreach (Collider c in solids)
                 {
                     Bounds other = c.bounds;
-                    if (!Across(box, other, a))
+                    if (!Physics.Across(box, other, a))
                         continue;
-                    float gap = wanted > 0f ? Get(other.min, a) - Get(box.max, a) : Get(other.max, a) - Get(box.min, a);
+                    float gap = wanted > 0f ? Physics.Get(other.min, a) - Physics.Get(box.max, a) : Physics.Get(other.max, a) - Physics.Get(box.min, a);
                     if (wanted > 0f ? gap >= -Physics.ContactOffset && gap < amount[i] : gap <= Physics.ContactOffset && gap > amount[i])
                     {
                         amount[i] = wanted > 0f ? Mathf.Max(gap, 0f) : Mathf.Min(gap, 0f);
@@ -283,23 +294,9 @@ namespace UnityEngine
             }
             mVelocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
             Bounds feet = bounds;
-            mGrounded = solids.Exists(c => Across(feet, c.bounds, 1) && Mathf.Abs(c.bounds.max.y - feet.min.y) <= Physics.ContactOffset);
+            mGrounded = solids.Exists(c => Physics.Across(feet, c.bounds, 1) && Mathf.Abs(c.bounds.max.y - feet.min.y) <= Physics.ContactOffset);
             foreach (ControllerColliderHit hit in hits)
                 SendMessage("OnControllerColliderHit", hit, SendMessageOptions.DontRequireReceiver);
-        }
-
-        /// <summary>Whether the boxes overlap on the two axes other than the one moved along.</summary>
-        static bool Across(Bounds a, Bounds b, int axis)
-        {
-            for (int i = 0; i < 3; i++)
-                if (i != axis && (Get(a.min, i) >= Get(b.max, i) || Get(a.max, i) <= Get(b.min, i)))
-                    return false;
-            return true;
-        }
-
-        static float Get(Vector3 v, int axis)
-        {
-            return axis == 0 ? v.x : axis == 1 ? v.y : v.z;
         }
 
         static Vector3 Axis(int axis, float value)

@@ -97,8 +97,11 @@ namespace UnityEngine
         static CharacterController Controller(Collider c)
         {
             for (Transform t = c.transform; t != null; t = t.mParent)
-                if (t.GetComponent<CharacterController>() != null)
-                    return t.GetComponent<CharacterController>();
+            {
+                CharacterController controller = t.GetComponent<CharacterController>();
+                if (controller != null)
+                    return controller;
+            }
             return null;
         }
 

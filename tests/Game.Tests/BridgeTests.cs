@@ -72,4 +72,18 @@ public class BridgeTests
         Assert.True(FNewsManager.NewPopup);
         Assert.True(FNewsManager.GetItem("42").HasMoreInfo);
     }
+
+    [Fact]
+    public void ADownloadFromTheWebTellsItsURL()
+    {
+        Engine.Reset();
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);   // a port nobody answers on: the download fails
+        probe.Start();
+        string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/ads/house_ad.png";
+        probe.Stop();
+
+        FDownloadEntry entry = FDownloadManager.DownloadURL(url, false, false, -1);
+
+        Assert.Equal(url, entry.URL);
+    }
 }

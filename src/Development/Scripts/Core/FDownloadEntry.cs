@@ -31,7 +31,7 @@ public class FDownloadEntry : MonoBehaviour
 	/// OriginalURL, but will very likely end in "file://..." in the event the requested file is already in the cache.</returns>
 	public string	URL
 	{
-		get { return (mDownloader.url); }
+		get { return ( FromCache ? mDownloader.url : mOriginalURL ); }
 	}
 	
 	/// <returns>The time-to-live when this entry will be saved to cache, or 0 if this is a cache hit (-1 if it should not be cached).  If it will

@@ -93,4 +93,14 @@ public class DataTests
 
         Assert.Equal(0, Engine.ErrorCount);
     }
+
+    [Fact]
+    public void ThresholdsInTenthsFromZeroToOneEndAtOne()
+    {
+        FBucketInfo tenths = new FBucketInfo();
+        Assert.True(tenths.LoadXml(TestData.Xml("<Bucket><Thresholds Start=\"0\" End=\"1\" Increment=\"0.1\"/></Bucket>")));
+
+        Assert.Equal(11, tenths.Thresholds.Count);
+        Assert.Equal("> 1", tenths.Bucket(1.05f));
+    }
 }

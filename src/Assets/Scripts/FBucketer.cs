@@ -42,8 +42,8 @@ public class FBucketInfo
 				if(float.TryParse(elem.GetAttribute("Increment"), out incre)== false)
 					continue;
 
-				for(float cur = start; cur <= end; cur += incre)
-					Thresholds.Add(cur);
+				for(int i = 0; start + i * incre <= end; ++i)
+					Thresholds.Add(start + i * incre);
 			}
 		}
 

@@ -98,7 +98,7 @@ internal class FConfig
                 {
                     // string
                     int endIdx;
-                    if (rhs[rhs.Length - 1] == '"')
+                    if (rhs.Length > 1 && rhs[rhs.Length - 1] == '"')
                     {
                         endIdx = rhs.Length - 2;
                     }

@@ -284,6 +284,7 @@ public class FApp {
 	public static void CloseLog() {
 		if (mInstance.mLogFile != null) {
 			mInstance.mLogFile.Close();
+			mInstance.mLogFile = null;
 		}
 	}
 	
@@ -312,9 +313,10 @@ public class FApp {
         string name = LogFileName;
         if (name == null) { return null; }
         FileStream stream = new FileStream(name, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-        StreamReader reader = new StreamReader(stream);
-        string fileContents = reader.ReadToEnd();
-        return fileContents;
+        using (StreamReader reader = new StreamReader(stream)) {
+            string fileContents = reader.ReadToEnd();
+            return fileContents;
+        }
     }
 
     public static void ParseConfigs() {
@@ -326,8 +328,9 @@ public class FApp {
         Debug.Log("User config location: " + UserConfigFilename);
 
         if (File.Exists(UserConfigFilename)) {
-            StreamReader reader = new StreamReader(UserConfigFilename);
-            FConfig.ProcessString(reader.ReadToEnd());
+            using (StreamReader reader = new StreamReader(UserConfigFilename)) {
+                FConfig.ProcessString(reader.ReadToEnd());
+            }
         }
     }
     
@@ -381,9 +384,10 @@ public class FApp {
      *  NOTE: This function appears to only work on Android.
      */
     public static bool IsInternetReachable() {
-        AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-        return jo.Call<bool>("IsInternetReachable");
+        using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity")) {
+            return jo.Call<bool>("IsInternetReachable");
+        }
     }
 
     public static void TrackScreenView(string screenName) {

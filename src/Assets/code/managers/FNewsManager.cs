@@ -55,13 +55,12 @@ public class FNewsManager
 		if ( sinceLastRequest.TotalSeconds < cSecondsBetweenRequests )
             return;
 
-		mNewsRequestedTime = DateTime.Now;
-
 		if ( !force ) {
 			TimeSpan sinceLastUpdate = DateTime.Now.Subtract( mNewsUpdatedTime );
 			if ( sinceLastUpdate.TotalMinutes < cMinutesBetweenUpdates )
                 return;
 		}
+		mNewsRequestedTime = DateTime.Now;
 		FPluginRelay.Instance.RequestNews();
 	}
 
@@ -81,7 +80,8 @@ public class FNewsManager
         if ( titleList.Length != itemCount ||
 			 textList.Length  != itemCount ||
 			 popupList.Length != itemCount ||
-			 linkList.Length  != itemCount ) {
+			 linkList.Length  != itemCount ||
+			 usageList.Length != itemCount ) {
 			UnityEngine.Debug.LogError( "invalid news data" );
             return;
         }
@@ -126,11 +126,13 @@ public class FNewsManager
         var result = JSON.Instance.Parse( newsJSON ) as Dictionary<string, object>;
         if ( result == null ) return;
 
-        var newsList = result[ "News" ] as List<object>;
+        object news;
+        result.TryGetValue( "News", out news );
+        var newsList = news as List<object>;
         if ( newsList == null ) return;
 
         foreach ( Dictionary<string, object> dict in newsList ) {
-            string usage = dict[ "Usage" ] as string;
+            string usage = dict.GetStringValue( "Usage" );
 UnityEngine.Debug.Log( "news item usage: " + usage );
             if ( usage == "news" || usage == "news2" ) {
                 FNewsItem item = new FNewsItem();

@@ -102,7 +102,10 @@ public class FDownloadCacheEntry
 		Created		= DateTime.FromFileTimeUtc( ticks );
         
 		// TTL
-		TTL = FParse.Long( root.GetAttribute( "TTL" ), -1 );
+		if( float.TryParse( root.GetAttribute( "TTL" ), out TTL ) == false )
+		{
+			TTL = -1;
+		}
 
 		return ( true );
 	}

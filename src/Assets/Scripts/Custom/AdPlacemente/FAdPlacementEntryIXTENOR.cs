@@ -44,10 +44,10 @@ public class FAdPlacementEntryIXTENOR : FAdPlacementEntry
         if (mDownloadEntry == null)
         {
             mDownloadEntry = FDownloadManager.DownloadURL(mProviderPlacement, true, true, cAdCacheTTL);
-            mDownloadEntry.Failed += LoadFromCacheFailed;
         }
 
         mDownloadEntry.Succeeded += LoadFromCacheSucceeded;
+        mDownloadEntry.Failed += LoadFromCacheFailed;
 
         FApp.HUD.TurnOnAdPanel();
         FApp.HUD.AdPanel.Setup(this);

@@ -86,7 +86,7 @@ public class FSoundSetEntry
     public bool LoadXml( XmlElement xmlRoot )
     {
         string name = xmlRoot.GetAttribute( "Name" );
-        if( name == null )
+        if( string.IsNullOrEmpty( name ) )
         {
             return false;
         }

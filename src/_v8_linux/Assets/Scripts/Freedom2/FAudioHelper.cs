@@ -110,7 +110,7 @@ public class FAudioHelper : MonoBehaviour
 
 	protected IEnumerator WaitThenRelease()
 	{
-		float waitTime = GetComponent<AudioSource>().clip.length + 0.1f;
+		float waitTime = GetComponent<AudioSource>().clip.length / GetComponent<AudioSource>().pitch + 0.1f;
 		yield return new WaitForSeconds(waitTime);	// clean up when we're done :)
 		Release();
 	}

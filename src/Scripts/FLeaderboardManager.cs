@@ -19,6 +19,7 @@ public class FLeaderboardManager {
   protected static void ProcessAuth(bool success) {
     if (!success) {
       Debug.Log("FLeaderboardManager did not authenticate.");
+      return;
     }
     Debug.Log("FLeaderboard manager authenticated as: " + Social.localUser.userName);
 

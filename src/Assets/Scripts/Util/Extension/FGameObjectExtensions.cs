@@ -170,7 +170,7 @@ public static class FGameObjectExtensions
         {
             renderer.materials = prefab.GetComponent<Renderer>().sharedMaterials;
         }
-        for (int i = 0; i < obj.transform.childCount; i++)
+        for (int i = 0; i < obj.transform.childCount && i < prefab.transform.childCount; i++)
         {
             GameObject child = obj.transform.GetChild(i).gameObject;
             GameObject prefabChild = prefab.transform.GetChild(i).gameObject;

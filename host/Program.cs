@@ -57,9 +57,14 @@ public static class Program
         switch (words[0])
         {
             case "wait":
-                Engine.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+                float seconds;
+                if (words.Length < 2 || !float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
+                    goto default;
+                Engine.Run(seconds);
                 break;
             case "send":
+                if (words.Length < 3)
+                    goto default;
                 GameObject target = GameObject.Find(words[1]);
                 if (target == null)
                     Console.WriteLine("no object named " + words[1]);
@@ -80,7 +85,10 @@ public static class Program
                 Tap(words, 2);
                 break;
             case "key":
-                Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+                KeyCode key;
+                if (words.Length < 2 || !Enum.TryParse(words[1], true, out key))
+                    goto default;
+                Engine.PressKey(key);
                 Engine.Step();
                 break;
             case "show":

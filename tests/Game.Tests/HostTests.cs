@@ -141,4 +141,20 @@ public class HostTests
         Assert.True(FApp.World.PendingOver);
         Assert.Equal(0, Engine.ErrorCount);
     }
+
+    [Fact]
+    public void AFloorHiddenAboveTheStartShowsWhenTheElevatorActivatesIt()
+    {
+        Boot();
+        StartRun();
+        FWorld world = FApp.World;
+        world.GenerateFloor(2);
+        world.TestGenerateLevel = false;    // a level laid out by hand: the hero's floor and the next are on at the start
+        world.ActivateInitialFloors();
+        Assert.False(world.GetFloor(2).FloorObject.activeSelf);
+
+        world.ActivateFloor(2);             // what the elevator does two floors below it
+
+        Assert.True(world.GetFloor(2).FloorObject.activeSelf);
+    }
 }

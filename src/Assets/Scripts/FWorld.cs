@@ -972,8 +972,7 @@ public class FWorld : MonoBehaviour
         FFloor floor = GetFloor(id);
         if (floor != null && floor.FloorObject != null)
         {
-            Destroy(floor.FloorObject);
-            floor.FloorObject = null;
+            floor.FloorObject.SetActive(false);
         }
     }
     

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
 using Xunit;
+using static TestData;
 
 public class DataTests
 {
@@ -92,5 +93,24 @@ public class DataTests
         Assert.True(FApp.FloorDescriptionManager.GetTagID("SkeletonFloor") >= 0);
 
         Assert.Equal(0, Engine.ErrorCount);
+    }
+
+    [Fact]
+    public void ARoomsEnableListSwitchesThoseChildrenOfACopyOn()
+    {
+        Engine.Reset();
+        FApp.FloorDescriptionManager = new FFloorDescriptionManager();
+        FRoomInfo info = new FRoomInfo();
+        Assert.True(info.LoadXml(Xml("<Room Name=\"Room_Spiders_112\"><Enable Name=\"Spider\"/><Disable Name=\"Crate\"/></Room>")));
+        GameObject room = new GameObject("Room_Spiders_112");
+        GameObject spider = new GameObject("Spider");
+        spider.transform.parent = room.transform;
+        spider.SetActive(false);
+        new GameObject("Crate").transform.parent = room.transform;
+
+        info.ProcessInstantiatedRoom(room);
+
+        Assert.True(spider.activeSelf);
+        Assert.False(room.transform.Find("Crate").gameObject.activeSelf);
     }
 }

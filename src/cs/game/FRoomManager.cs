@@ -27,15 +27,15 @@ public class FRoomInfo
             if(node.NodeType != XmlNodeType.Element) continue;
             XmlElement e = node as XmlElement;
             
-            if(e.Name == "Disable")
+            if(e.Name == "Disable" || e.Name == "Enable")
             {
                 string v = e.GetAttribute("Name");
                 if(string.IsNullOrEmpty(v))
                 {
-                    Debug.LogError("Missing name for disable node");
+                    Debug.LogError("Missing name for " + e.Name.ToLower() + " node");
                     continue;
                 }
-                DisableNames.Add(v);
+                (e.Name == "Disable" ? DisableNames : EnableNames).Add(v);
             }
 
         }

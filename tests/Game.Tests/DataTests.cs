@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using Xunit;
@@ -112,5 +113,22 @@ public class DataTests
 
         Assert.True(spider.activeSelf);
         Assert.False(room.transform.Find("Crate").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AnEffectsAmountReadsTheSameOnADeviceThatWritesDecimalCommas()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            FBuffEffect effect = new FBuffEffect();
+            Assert.True(effect.ParseEffectNode(Xml("<Effect Variable=\"CollectionRadius\" Op=\"Mul\" Amount=\"1.5\"/>")));
+            Assert.Equal(1.5f, effect.Amount);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }

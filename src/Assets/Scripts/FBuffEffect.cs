@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -81,7 +82,7 @@ public class FBuffEffect
 		if(root.HasAttribute("PiggyBank"))
 		{
 			mType = EffectType.PiggyBank;
-			if(float.TryParse(root.GetAttribute("Amount"), out mAmount) == false)
+			if(float.TryParse(root.GetAttribute("Amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out mAmount) == false)
 				return false;
 			return true;
 		}
@@ -95,7 +96,7 @@ public class FBuffEffect
 		if(root.HasAttribute("Coin"))
 		{
 			mType = EffectType.Coin;
-			if(float.TryParse(root.GetAttribute("Amount"), out mAmount) == false)
+			if(float.TryParse(root.GetAttribute("Amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out mAmount) == false)
 				return false;
 			return true;
 		}
@@ -103,7 +104,7 @@ public class FBuffEffect
 		if(root.HasAttribute("Token"))
 		{
 			mType = EffectType.Token;
-			if(float.TryParse(root.GetAttribute("Amount"), out mAmount) == false)
+			if(float.TryParse(root.GetAttribute("Amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out mAmount) == false)
 				return false;
 			return true;
 		}
@@ -111,7 +112,7 @@ public class FBuffEffect
 		if(root.HasAttribute("BoostRetaliate"))
 		{
 			mType = EffectType.BoostRetaliate;
-			if(float.TryParse(root.GetAttribute("Amount"), out mAmount) == false)
+			if(float.TryParse(root.GetAttribute("Amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out mAmount) == false)
 				return false;
 			return true;
 		}
@@ -119,7 +120,7 @@ public class FBuffEffect
 		if(root.HasAttribute("BoostNuke"))
 		{
 			mType = EffectType.BoostNuke;
-			if(float.TryParse(root.GetAttribute("Amount"), out mAmount) == false)
+			if(float.TryParse(root.GetAttribute("Amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out mAmount) == false)
 				return false;
 			return true;
 		}
@@ -127,7 +128,7 @@ public class FBuffEffect
 		if(root.HasAttribute("BoostStartingCard"))
 		{
 			mType = EffectType.BoostStartingCard;
-			if(float.TryParse(root.GetAttribute("Amount"), out mAmount) == false)
+			if(float.TryParse(root.GetAttribute("Amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out mAmount) == false)
 				return false;
 			return true;
 		}
@@ -135,7 +136,7 @@ public class FBuffEffect
 		if(root.HasAttribute("Hitpoints"))
 		{
 			mType = EffectType.Hitpoints;
-			if(float.TryParse(root.GetAttribute("Amount"), out mAmount) == false)
+			if(float.TryParse(root.GetAttribute("Amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out mAmount) == false)
 				return false;
 			return true;
 		}
@@ -148,7 +149,7 @@ public class FBuffEffect
 				return false;
 
 			mType = EffectType.ReplaceObject;
-			if(float.TryParse(root.GetAttribute("YOffset"), out mReplaceYOffset) == false)
+			if(float.TryParse(root.GetAttribute("YOffset"), NumberStyles.Float, CultureInfo.InvariantCulture, out mReplaceYOffset) == false)
 				mReplaceYOffset = 0.0f;
 
 			return true;
@@ -158,7 +159,7 @@ public class FBuffEffect
 		if(String.IsNullOrEmpty(mUpgrade) == false)
 		{
 			mType = EffectType.AddUpgrade;
-			if(float.TryParse(root.GetAttribute("Amount"), out mAmount) == false)
+			if(float.TryParse(root.GetAttribute("Amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out mAmount) == false)
 				mAmount = 1.0f;
 			return true;
 		}
@@ -166,7 +167,7 @@ public class FBuffEffect
 		if(root.HasAttribute("ExtraLife"))
 		{
 			mType = EffectType.ExtraLife;
-			if(float.TryParse(root.GetAttribute("Amount"), out mAmount) == false)
+			if(float.TryParse(root.GetAttribute("Amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out mAmount) == false)
 				return false;
 			return true;
 		}
@@ -174,7 +175,7 @@ public class FBuffEffect
 		if(root.HasAttribute("ExtraLifeConsumable"))
 		{
 			mType = EffectType.ExtraLifeConsumable;
-			if(float.TryParse(root.GetAttribute("Amount"), out mAmount) == false)
+			if(float.TryParse(root.GetAttribute("Amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out mAmount) == false)
 				return false;
 			return true;
 		}
@@ -182,7 +183,7 @@ public class FBuffEffect
 		if(root.HasAttribute("HealthPotionConsumable"))
 		{
 			mType = EffectType.HealthPotionConsumable;
-			if(float.TryParse(root.GetAttribute("Amount"), out mAmount) == false)
+			if(float.TryParse(root.GetAttribute("Amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out mAmount) == false)
 				return false;
 			return true;
 		}
@@ -190,7 +191,7 @@ public class FBuffEffect
 		if(root.HasAttribute("FireArmor"))
 		{
 			mType = EffectType.FireArmor;
-			if(float.TryParse(root.GetAttribute("Amount"), out mAmount) == false)
+			if(float.TryParse(root.GetAttribute("Amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out mAmount) == false)
 				return false;
 			return true;
 		}
@@ -213,7 +214,7 @@ public class FBuffEffect
 			mNewObject = root.GetAttribute("NewObject");
 			if(mNewObject == null || mNewObject.Length <= 0)
 				return false;
-			if(float.TryParse(root.GetAttribute("Amount"), out mAmount) == false)
+			if(float.TryParse(root.GetAttribute("Amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out mAmount) == false)
 				mAmount = 1.0f;
 
 			mType = EffectType.ReplaceLoot;
@@ -248,9 +249,9 @@ public class FBuffEffect
 			mOperation = Op.cBaseAdd;
 		else 
 			return false;
-		if(float.TryParse(root.GetAttribute("Amount"), out mAmount) == false)
+		if(float.TryParse(root.GetAttribute("Amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out mAmount) == false)
 			return false;
-		if(float.TryParse(root.GetAttribute("Length"), out mLength) == false)
+		if(float.TryParse(root.GetAttribute("Length"), NumberStyles.Float, CultureInfo.InvariantCulture, out mLength) == false)
 			mLength = 0.0f;
 
 		return true;

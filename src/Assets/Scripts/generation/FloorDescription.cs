@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 
@@ -503,7 +504,7 @@ public class FFloorNodeListEntryHeroHealth : FFloorNodeListEntry
 		)
 	{
 		float Percent;
-		if(Single.TryParse(root.GetAttribute("HealthPercent"), out Percent))
+		if(Single.TryParse(root.GetAttribute("HealthPercent"), NumberStyles.Float, CultureInfo.InvariantCulture, out Percent))
 		{
 			HealthRatio = Percent * 0.01f;
 		}

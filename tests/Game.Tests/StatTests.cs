@@ -75,4 +75,18 @@ public class StatTests
 
         Assert.Equal(8, ((FStatCounterInt)FApp.StatManager.GetStat("LifetimeCoins")).Count);
     }
+
+    [Fact]
+    public void AQuestTaskWhoseSecondStatDidNotLoadCountsItsFirst()
+    {
+        UnityEngine.Engine.Reset();
+        FApp.StatManager = LoadStats("<Stats><Stat Name=\"LifetimeGameTime\" Type=\"CounterFloat\" Action=\"AddTime\" State=\"Active\"/></Stats>");
+        FQuestTask task = new FQuestTask();
+        task.LoadXml(Xml("<Task Name=\"Ch2Floors\"><Stat Type=\"CounterInt\" Action=\"AddFloor\" MaxCount=\"2\"/><Stat Type=\"CounterInteger\"/></Task>"));
+
+        task.Enable();
+        FApp.StatManager.Event(null, FStat.StatAction.AddFloor, 1);
+
+        Assert.Equal(0.5f, task.GetProgress());
+    }
 }

@@ -148,12 +148,12 @@ public class FQuestTask
                 if(stat != null)
                 {
                     stat.QuestTask = this;
+                    mStats.Add(stat);
                 }
                 else
                 {
                     UnityEngine.Debug.LogError("Stat for QuestTask '" + mName + "' did not load.");
                 }
-                mStats.Add(stat);
             }
         }
         return true;

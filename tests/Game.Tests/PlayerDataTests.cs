@@ -5,6 +5,8 @@ using static TestData;
 
 public class PlayerDataTests
 {
+    class Tips : FTipManager { public static void Load(string xml) { mTips.Clear(); LoadXml(Xml(xml)); } }
+
     static void ClearSavedData()
     {
         Engine.Reset();
@@ -120,5 +122,21 @@ public class PlayerDataTests
         Assert.Equal(1, player.GetBoostCount(nuke));
         Assert.True(player.PayForBoost(nuke));
         Assert.False(player.PayForBoost(nuke));
+    }
+
+    [Fact]
+    public void ATipPlaceSavedBeforeTheTipsFileShrankStartsOverAtTheFirstTip()
+    {
+        ClearSavedData();
+        FPlayerData player = NewSession();
+        Tips.Load("<Tips><Tip>One</Tip><Tip>Two</Tip><Tip>Three</Tip></Tips>");
+        FTipManager.GetNextTip();
+        FTipManager.GetNextTip();   // saves the place: the third tip
+
+        Tips.Load("<Tips><Tip>One</Tip><Tip>Two</Tip></Tips>");
+        player = NewSession();
+        player.Load();
+
+        Assert.Equal("One", FTipManager.GetNextTip());
     }
 }

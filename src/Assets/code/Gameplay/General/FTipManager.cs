@@ -81,6 +81,7 @@ public class FTipManager
             return null;
         }
 
+        mCurrentIndex %= mTips.Count;
         string output = mTips[ mCurrentIndex ].Text;
         ++mCurrentIndex;
         if ( mCurrentIndex >= mTips.Count )

@@ -131,4 +131,18 @@ public class DataTests
             CultureInfo.CurrentCulture = culture;
         }
     }
+
+    [Fact]
+    public void AMissingQuestsFileOrAQuestNamedTwiceLeavesAWorkingQuestList()
+    {
+        Engine.Reset();
+        FQuestManager none = FQuestManager.CreateFromXmlFile("NoSuchQuests");
+        none.PickCurrentQuest();
+        Assert.Null(none.GetQuest("Chapter1"));
+
+        FQuestManager quests = new FQuestManager();
+        Assert.False(quests.LoadXml(Xml("<Quests><Quest Name=\"Chapter1\"/><Quest Name=\"Chapter1\"/><Quest Name=\"Chapter2\"/></Quests>")));
+        Assert.Equal(2, quests.NumberQuests);
+        Assert.Equal(1, quests.GetQuest("Chapter2").ID);
+    }
 }

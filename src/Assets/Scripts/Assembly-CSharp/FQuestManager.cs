@@ -4,8 +4,8 @@ using UnityEngine;
 
 public class FQuestManager 
 {
-	protected List<FQuest> mQuests;
-	protected Dictionary<string, FQuest> mQuestDictionary;
+	protected List<FQuest> mQuests = new List<FQuest>();
+	protected Dictionary<string, FQuest> mQuestDictionary = new Dictionary<string, FQuest>();
 	
 	protected int mNextID;
 	
@@ -74,7 +74,7 @@ public class FQuestManager
 				newQuest.ID = mNextID;
 				
 				bool loaded = newQuest.LoadXml(node as XmlElement);
-				if (loaded)
+				if (loaded && !mQuestDictionary.ContainsKey(newQuest.Name))
 				{
 					mQuests.Add(newQuest);
 					mQuestDictionary.Add(newQuest.Name, newQuest);

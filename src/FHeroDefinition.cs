@@ -148,7 +148,7 @@ public class FPart
     				continue;
     			}
     			
-    			mParts.Add(part.Name, part);
+    			mParts[part.Name] = part;
     		}
         }
         

@@ -17,5 +17,6 @@ public class FFloorDefinition : MonoBehaviour
 		if ( mApplied )
 			return;
 		FApp.World.AllocateFloors( this );
+		mApplied = true;
 	}
 }

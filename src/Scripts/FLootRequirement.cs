@@ -313,7 +313,7 @@ public class FLootRequirementHeroBuff : FLootRequirement {
 
     // get the buff name
     BuffName = root.GetAttribute("Buff");
-    if (BuffName == null) {
+    if (string.IsNullOrEmpty(BuffName)) {
       Debug.LogError("Missing buff name in hero buff requirement");
       return false;
     }

@@ -39,8 +39,8 @@ public class FLootTargetInfo : MonoBehaviour
 	
 	private void Awake ()
 	{
-		if(OffsetMin.x > cMinQuantum || OffsetMin.y > cMinQuantum || OffsetMin.z > cMinQuantum ||
-		   OffsetMax.x > cMinQuantum || OffsetMax.y > cMinQuantum || OffsetMax.z > cMinQuantum)
+		if(Mathf.Abs(OffsetMin.x) > cMinQuantum || Mathf.Abs(OffsetMin.y) > cMinQuantum || Mathf.Abs(OffsetMin.z) > cMinQuantum ||
+		   Mathf.Abs(OffsetMax.x) > cMinQuantum || Mathf.Abs(OffsetMax.y) > cMinQuantum || Mathf.Abs(OffsetMax.z) > cMinQuantum)
 		{
 			mHasOffset = true;
 		}

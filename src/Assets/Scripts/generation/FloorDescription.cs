@@ -766,7 +766,7 @@ public class FFloorNodeInclude : FFloorNode
 
 		IncludeName = root.GetAttribute("Floor");
 
-		if (IncludeName == null)
+		if (string.IsNullOrEmpty(IncludeName))
 		{
 			Debug.LogError("no floor specified to include");
 			return false;
@@ -1315,14 +1315,14 @@ public class FFloorRequirementPlayerDataKey : FFloorRequirement
 		}
 
 		KeyName = root.GetAttribute("Key");
-		if (KeyName == null)
+		if (string.IsNullOrEmpty(KeyName))
 		{
 			Debug.LogError("Missing key name in floor requirement");
 			return false;
 		}
 
 		KeyValue = root.GetAttribute("Value");
-		if (KeyValue == null)
+		if (!root.HasAttribute("Value"))
 		{
 			Debug.LogError("Missing key value in floor requirement");
 			return false;

@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using Xunit;
+using static TestData;
 
 public class DataTests
 {
@@ -98,9 +100,59 @@ public class DataTests
     public void ThresholdsInTenthsFromZeroToOneEndAtOne()
     {
         FBucketInfo tenths = new FBucketInfo();
-        Assert.True(tenths.LoadXml(TestData.Xml("<Bucket><Thresholds Start=\"0\" End=\"1\" Increment=\"0.1\"/></Bucket>")));
+        Assert.True(tenths.LoadXml(Xml("<Bucket><Thresholds Start=\"0\" End=\"1\" Increment=\"0.1\"/></Bucket>")));
 
         Assert.Equal(11, tenths.Thresholds.Count);
         Assert.Equal("> 1", tenths.Bucket(1.05f));
+    }
+
+    [Fact]
+    public void ARoomsEnableListSwitchesThoseChildrenOfACopyOn()
+    {
+        Engine.Reset();
+        FApp.FloorDescriptionManager = new FFloorDescriptionManager();
+        FRoomInfo info = new FRoomInfo();
+        Assert.True(info.LoadXml(Xml("<Room Name=\"Room_Spiders_112\"><Enable Name=\"Spider\"/><Disable Name=\"Crate\"/></Room>")));
+        GameObject room = new GameObject("Room_Spiders_112");
+        GameObject spider = new GameObject("Spider");
+        spider.transform.parent = room.transform;
+        spider.SetActive(false);
+        new GameObject("Crate").transform.parent = room.transform;
+
+        info.ProcessInstantiatedRoom(room);
+
+        Assert.True(spider.activeSelf);
+        Assert.False(room.transform.Find("Crate").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AnEffectsAmountReadsTheSameOnADeviceThatWritesDecimalCommas()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            FBuffEffect effect = new FBuffEffect();
+            Assert.True(effect.ParseEffectNode(Xml("<Effect Variable=\"CollectionRadius\" Op=\"Mul\" Amount=\"1.5\"/>")));
+            Assert.Equal(1.5f, effect.Amount);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void AMissingQuestsFileOrAQuestNamedTwiceLeavesAWorkingQuestList()
+    {
+        Engine.Reset();
+        FQuestManager none = FQuestManager.CreateFromXmlFile("NoSuchQuests");
+        none.PickCurrentQuest();
+        Assert.Null(none.GetQuest("Chapter1"));
+
+        FQuestManager quests = new FQuestManager();
+        Assert.False(quests.LoadXml(Xml("<Quests><Quest Name=\"Chapter1\"/><Quest Name=\"Chapter1\"/><Quest Name=\"Chapter2\"/></Quests>")));
+        Assert.Equal(2, quests.NumberQuests);
+        Assert.Equal(1, quests.GetQuest("Chapter2").ID);
     }
 }

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 
@@ -503,7 +504,7 @@ public class FFloorNodeListEntryHeroHealth : FFloorNodeListEntry
 		)
 	{
 		float Percent;
-		if(Single.TryParse(root.GetAttribute("HealthPercent"), out Percent))
+		if(Single.TryParse(root.GetAttribute("HealthPercent"), NumberStyles.Float, CultureInfo.InvariantCulture, out Percent))
 		{
 			HealthRatio = Percent * 0.01f;
 		}
@@ -765,7 +766,7 @@ public class FFloorNodeInclude : FFloorNode
 
 		IncludeName = root.GetAttribute("Floor");
 
-		if (IncludeName == null)
+		if (string.IsNullOrEmpty(IncludeName))
 		{
 			Debug.LogError("no floor specified to include");
 			return false;
@@ -1314,14 +1315,14 @@ public class FFloorRequirementPlayerDataKey : FFloorRequirement
 		}
 
 		KeyName = root.GetAttribute("Key");
-		if (KeyName == null)
+		if (string.IsNullOrEmpty(KeyName))
 		{
 			Debug.LogError("Missing key name in floor requirement");
 			return false;
 		}
 
 		KeyValue = root.GetAttribute("Value");
-		if (KeyValue == null)
+		if (!root.HasAttribute("Value"))
 		{
 			Debug.LogError("Missing key value in floor requirement");
 			return false;

@@ -14,18 +14,34 @@ public class PanelTests
         }
     }
 
+    // Answers by asking again on the dialog that called it back
+    public class Asker : MonoBehaviour
+    {
+        public void Answer(GameObject dialog)
+        {
+            dialog.GetComponent<FOkPanel>().TurnOnOk("Sure?", "Really leave?", null, string.Empty);
+        }
+    }
+
     static Recipient NewRecipient(string name)
     {
         return new GameObject(name).AddComponent<Recipient>();
     }
 
-    [Fact]
-    public void YesNoDialogCallsTheYesRecipientOnceAndNotTheNoOne()
+    /// <summary>A message dialog with its dialog panel, on a fresh engine</summary>
+    static FOkPanel NewDialog()
     {
         Engine.Reset();
         FOkPanel dialog = new GameObject("OkPanel").AddComponent<FOkPanel>();
         dialog.Dialog = new GameObject("Dialog").AddComponent<FPanel>();
         dialog.Dialog.transform.parent = dialog.transform;
+        return dialog;
+    }
+
+    [Fact]
+    public void YesNoDialogCallsTheYesRecipientOnceAndNotTheNoOne()
+    {
+        FOkPanel dialog = NewDialog();
         Recipient yes = NewRecipient("Yes");
         Recipient no = NewRecipient("No");
 
@@ -70,5 +86,22 @@ public class PanelTests
 
         Assert.Equal(1, target.Calls);
         Assert.True(panel.On);
+    }
+
+    [Fact]
+    public void AnAnswerThatAsksAgainOnTheSameDialogLeavesItOpenAndWaiting()
+    {
+        FOkPanel dialog = NewDialog();
+        Asker asker = new GameObject("Asker").AddComponent<Asker>();
+        Recipient no = NewRecipient("No");
+
+        dialog.TurnOnYesNo("Leaving?", "Do you really want to Exit?", asker.gameObject, "Answer", no.gameObject, "Answer");
+        dialog.gameObject.SendMessage("ButtonYes");
+        Engine.Run(1f);
+        Assert.True(dialog.Open);
+
+        dialog.gameObject.SendMessage("ButtonOk");
+        Engine.Run(1f);
+        Assert.False(dialog.Open);
     }
 }

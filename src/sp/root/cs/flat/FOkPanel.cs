@@ -116,7 +116,7 @@ public class FOkPanel : MonoBehaviour
         mWaitingForAnswer = true;
     }
 
-    // Calls back the recipient of the pressed button (only the first press counts) and closes the dialog
+    // Closes the dialog and calls back the recipient of the pressed button (only the first press counts), which may open the next message
     protected void Answer(GameObject recip, string recipMethod, Action action)
     {
         if (!mWaitingForAnswer)
@@ -124,6 +124,7 @@ public class FOkPanel : MonoBehaviour
             return;
         }
         mWaitingForAnswer = false;
+        TurnOff();
 
         if (recip != null && !string.IsNullOrEmpty(recipMethod))
         {
@@ -133,6 +134,5 @@ public class FOkPanel : MonoBehaviour
         {
             action();
         }
-        TurnOff();
     }
 }

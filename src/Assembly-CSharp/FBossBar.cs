@@ -37,7 +37,7 @@ public class FBossBar : FPanel
 
 	private void Update()
 	{
-		if(BossHealth != null && HealthBar.activeInHierarchy == true)
+		if(BossHealth != null && (HealthBar == null || HealthBar.activeInHierarchy == true))
 		{
 			if(mBossMob != null)
 			{

@@ -104,4 +104,18 @@ public class PanelTests
         Engine.Run(1f);
         Assert.False(dialog.Open);
     }
+
+    [Fact]
+    public void BossBarWithoutAHealthBarObjectEmptiesItsSliderWhenTheBossIsGone()
+    {
+        Engine.Reset();
+        FBossBar bar = new GameObject("BossBar").AddComponent<FBossBar>();
+        bar.BossHealth = new GameObject("BossHealth").AddComponent<UISlider>();
+        bar.BossHealth.sliderValue = 1f;
+
+        Engine.Run(0.1f);
+
+        Assert.Equal(0f, bar.BossHealth.sliderValue);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
 }

@@ -118,4 +118,20 @@ public class PanelTests
         Assert.Equal(0f, bar.BossHealth.sliderValue);
         Assert.Equal(0, Engine.ErrorCount);
     }
+
+    [Fact]
+    public void AThrobAfterAnEndedOneAnimatesAgain()
+    {
+        Engine.Reset();
+        FThrob throb = new GameObject("CoinSprite").AddComponent<FThrob>();
+        Engine.Step();
+        throb.ThrobPingPong(new Vector3(2f, 2f, 2f), 0.5f, 1);
+        Engine.Run(1f);
+        Assert.Equal(1f, throb.transform.localScale.x, 3);
+
+        throb.ThrobPingPong(new Vector3(2f, 2f, 2f), 0.5f, 1);
+        Engine.Run(0.2f);
+
+        Assert.True(throb.transform.localScale.x > 1.5f);
+    }
 }

@@ -148,7 +148,8 @@ public class FThrob : MonoBehaviour
             return;
         }
 
-        // Set up our parameters
+        // Set up our parameters (Update switched us off when the last throb ended)
+        enabled = true;
         mMode = Modes.PingPong;
         mTargets[ 0 ] = mOriginalScale;
         mTargets[ 1 ] = target;

@@ -134,4 +134,20 @@ public class PanelTests
 
         Assert.True(throb.transform.localScale.x > 1.5f);
     }
+
+    [Fact]
+    public void ACounterGivenAFarGoalMidwayReachesItInTheTimeAsked()
+    {
+        Engine.Reset();
+        FPinballText counter = new GameObject("CoinLabel").AddComponent<FPinballText>();
+        Engine.Step();
+        counter.SetNumber(10, 1f);
+        Engine.Run(0.5f);
+
+        counter.AddNumber(990, 1f);
+        Engine.Run(1.1f);
+
+        Assert.Equal(1000, counter.Number);
+        Assert.True(counter.Done);
+    }
 }

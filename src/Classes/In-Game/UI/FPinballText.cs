@@ -162,7 +162,7 @@ public class FPinballText : MonoBehaviour
 			return;
 		}
 		
-		if (this.Paused)
+		if (this.Paused || this.Mode == Modes.Pause)
 		{
 			return;
 		}
@@ -325,8 +325,8 @@ public class FPinballText : MonoBehaviour
 			this.Mode = Modes.None;
 		}
 		
-		// Mode changed
-		if (this.Mode != modeCached)
+		// Mode changed, or a new goal to animate to
+		if (this.Mode != modeCached || this.Mode != Modes.None)
 		{
 			switch(this.Mode)
 			{

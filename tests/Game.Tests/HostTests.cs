@@ -141,4 +141,20 @@ public class HostTests
         Assert.True(FApp.World.PendingOver);
         Assert.Equal(0, Engine.ErrorCount);
     }
+
+    [Fact]
+    public void TheBombReadySignStaysUpWhenFullPowerComesSoonAfterPartPower()
+    {
+        Boot();
+        StartRun();
+        FGameScreen game = FApp.HUD.GameScreen;
+
+        game.TurnOnNukePanel(75);
+        Do("wait 1");
+        game.TurnOnNukePanel(100);
+        Do("wait 2");
+
+        Assert.True(game.NukeReadyObject.activeSelf);
+        Assert.False(game.NukeProgressObject.activeSelf);
+    }
 }

@@ -1199,6 +1199,7 @@ public class FGameScreen : FScreen
 	{
 		yield return new WaitForSeconds(delay);
 
-		TurnOffNukePanel();
+		// the progress text only: the ready sign stays until the bomb is used
+		NGUITools.SetActive(NukeProgressObject, false);
 	}
 }

@@ -157,4 +157,22 @@ public class HostTests
         Assert.True(game.NukeReadyObject.activeSelf);
         Assert.False(game.NukeProgressObject.activeSelf);
     }
+
+    [Fact]
+    public void TheQuestCompleteScreenWithoutAStoryPanelGoesOnToTheNextQuestAndCloses()
+    {
+        Boot();
+        FQuestCompleteScreen screen = FApp.HUD.QuestCompleteScreen;
+        screen.StoryPanel = null;
+
+        screen.TurnOn(FApp.QuestManager.CurrentQuest);
+        for (int i = 0; i < 20 && screen.On; i++)
+        {
+            Do("wait 1");
+            screen.ButtonTap();
+        }
+
+        Assert.True(screen.Off);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
 }

@@ -160,6 +160,11 @@ public class FQuestCompleteScreen : FScreen
 					StoryText.text = mNextQuest.StoryText;
 				}
 			}
+			else
+			{
+				// no story panel to call back: go on next frame
+				mTimer = Time.deltaTime;
+			}
 			break;
 		case States.StoryWait:
 			// only update if quest screen on top
@@ -211,6 +216,10 @@ public class FQuestCompleteScreen : FScreen
 			if (StoryPanel != null)
 			{
 				StoryPanel.TurnOff("StateFinished", gameObject);
+			}
+			else
+			{
+				mTimer = Time.deltaTime;
 			}
 			break;
 		case States.Done:

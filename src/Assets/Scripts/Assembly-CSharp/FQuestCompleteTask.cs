@@ -80,11 +80,17 @@ public class FQuestCompleteTask : FPanel
 	
 	public override void TurnOff()
 	{
-		InParticles.Stop();
-		InParticles.Clear();
+		if (InParticles != null)
+		{
+			InParticles.Stop();
+			InParticles.Clear();
+		}
 		
-		FlourishParticles.Stop();
-		FlourishParticles.Clear();
+		if (FlourishParticles != null)
+		{
+			FlourishParticles.Stop();
+			FlourishParticles.Clear();
+		}
 		
 		base.TurnOff();
 	}

@@ -161,7 +161,7 @@ public class FNewsPanel : MonoBehaviour
             if ( item.gameObject.activeSelf == false ) NGUITools.SetActive( item.gameObject, true );
             item.SyncNews( newsItems[index], index );
             index++;
-            if ( index >= mNewsGridItems.Count ) {
+            if ( index >= mNewsGridItems.Count && index < newsItems.Count ) {
                 Debug.LogError("NewsGrid does not have enough items to show all news items; add more.");
                 break;
             }
@@ -204,7 +204,7 @@ public class FNewsPanel : MonoBehaviour
             if ( item.gameObject.activeSelf == false ) NGUITools.SetActive( item.gameObject, true );
             item.SyncNugget( mNuggets[index], index );
             index++;
-            if ( index >= mNewsGridItems.Count ) {
+            if ( index >= mNewsGridItems.Count && index < mNuggets.Count ) {
                 Debug.LogError( "NewsGrid does not have enough items to show all Nuggets of category '" + category + "'; allocate more.");
                 break;
             }

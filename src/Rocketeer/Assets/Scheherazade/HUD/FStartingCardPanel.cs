@@ -100,6 +100,12 @@ public class FStartingCardPanel : FPanel
 				continue;
 			}
 
+			if( cardIndex >= mBonusGridItems.Count )
+			{
+				Debug.LogError( "Starting Card Grid does not have enough items to show all upgrades; add more." );
+				break;
+			}
+
 			FBonusGridItem gridItem = mBonusGridItems[cardIndex];
 			if( gridItem == null )
 			{
@@ -114,11 +120,6 @@ public class FStartingCardPanel : FPanel
 			gridItem.SyncQuickBonus( u );
 
 			cardIndex++;
-			if( cardIndex >= mBonusGridItems.Count )
-			{
-				Debug.LogError( "Starting Card Grid does not have enough items to show all upgrades; add more." );
-				break;
-			}
 		}
 
 		// Any remaining grid items are not active for this hero (card count is out of sync with menu) so deactivate them.

@@ -288,6 +288,7 @@ public class FButtonBar : FPanel
                 }
                 else
                 {
+                    NGUITools.SetActive(this.NukeProgressObject, true);
                     int nukeStompTarget = Mathf.CeilToInt(FApp.Hero.NumberNukeStomps / FApp.Hero.NukeStompTarget * 100f);
                     this.NukeProgressText.text = string.Concat("Bomb Power at ", nukeStompTarget, "%");
                 }

@@ -815,7 +815,10 @@ public class FElevatorPanel : FPanel
     	
     	mTeachingElevator = false;
     	
-    	PlayNextCardAnimation();
+    	if ( !PlayNextCardAnimation() )
+    	{
+    		BonusCardAnimationComplete();
+    	}
     }
     
     public void SyncPiggyBank()
@@ -1284,6 +1287,8 @@ public class FElevatorPanel : FPanel
     	FApp.SoundManager.PlaySoundSet( "BuySuccess" );
     	
     	SyncHealthPotions();
+    	
+    	SyncGummieBank();
     }
     
     public void ButtonBonusCard( GameObject sender )

@@ -157,4 +157,38 @@ public class HostTests
 
         Assert.True(world.GetFloor(2).FloorObject.activeSelf);
     }
+
+    [Fact]
+    public void TheBombReadySignStaysUpWhenFullPowerComesSoonAfterPartPower()
+    {
+        Boot();
+        StartRun();
+        FGameScreen game = FApp.HUD.GameScreen;
+
+        game.TurnOnNukePanel(75);
+        Do("wait 1");
+        game.TurnOnNukePanel(100);
+        Do("wait 2");
+
+        Assert.True(game.NukeReadyObject.activeSelf);
+        Assert.False(game.NukeProgressObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheQuestCompleteScreenWithoutAStoryPanelGoesOnToTheNextQuestAndCloses()
+    {
+        Boot();
+        FQuestCompleteScreen screen = FApp.HUD.QuestCompleteScreen;
+        screen.StoryPanel = null;
+
+        screen.TurnOn(FApp.QuestManager.CurrentQuest);
+        for (int i = 0; i < 20 && screen.On; i++)
+        {
+            Do("wait 1");
+            screen.ButtonTap();
+        }
+
+        Assert.True(screen.Off);
+        Assert.Equal(0, Engine.ErrorCount);
+    }
 }

@@ -141,4 +141,27 @@ public class HostTests
         Assert.True(FApp.World.PendingOver);
         Assert.Equal(0, Engine.ErrorCount);
     }
+
+    [Fact]
+    public void ATeleporterTurnedOffDuringItsFlyOverStillPutsTheHeroAtItsTarget()
+    {
+        Boot();
+        FHero hero = StartRun();
+        GameObject target = new GameObject("TeleportTarget");
+        target.transform.position = hero.transform.position + new Vector3(20f, 0f, 0f);
+        FTeleporter teleporter = new GameObject("Teleporter").AddComponent<FTeleporter>();
+        teleporter.TeleportLocation = target.transform;
+        Engine.Step();
+
+        teleporter.TriggerEnter(hero.gameObject);
+        Engine.Step();
+        Assert.Equal(FTeleporter.States.WaitingForCamera, teleporter.State);
+        teleporter.TurnOff();      // e.g. the room's last mob dies while the camera flies over
+        Engine.Run(3);
+
+        Assert.False(hero.ExternallyControlled);
+        Assert.True(FApp.World.CountingTime);
+        Assert.True(hero.transform.position.x > target.transform.position.x - 1f);
+        Assert.Equal(FTeleporter.States.WaitingToSpawnLoot, teleporter.State);
+    }
 }

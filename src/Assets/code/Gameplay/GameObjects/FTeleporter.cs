@@ -331,6 +331,11 @@ public class FTeleporter : MonoBehaviour
     //-----------------------------------------------------------------------------
     public void TurnOff()
     {
+        // Mid fly-over: end the teleport first, else nothing would end it
+        if ( mState == States.WaitingForCamera )
+        {
+            TeleportEnd();
+        }
         if ( mState != States.Off )
         {
             mState = States.WaitingToSpawnLoot;

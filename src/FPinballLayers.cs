@@ -32,7 +32,7 @@ public enum Layers
 	TransparentFX = 1,
 
 	/// <summary>
-	/// Ignore raycast layer
+	/// Ignore raycast layer (Unity's "Ignore Raycast": no enum name holds a space, so Init maps it)
 	/// </summary>
 	IgnoreRaycast = 2,
 
@@ -293,7 +293,7 @@ public class FPhysicsLayers
 		// Fetch the layer mapping
 		for (int i = 0; i < total; ++i)
 		{
-			mLayerIndices[i] = LayerMask.NameToLayer(layers[i]);
+			mLayerIndices[i] = LayerMask.NameToLayer((Layers)i == Layers.IgnoreRaycast ? "Ignore Raycast" : layers[i]);
 		}
 		
 		// Up to 32 layers according to documentation.

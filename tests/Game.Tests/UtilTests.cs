@@ -47,4 +47,14 @@ public class UtilTests
         Assert.Equal(Enumerable.Range(5, 10), list.Skip(5).Take(10).OrderBy(i => i));
         Assert.NotEqual(Enumerable.Range(5, 10), list.Skip(5).Take(10));
     }
+
+    [Fact]
+    public void PhysicsLayersMapIgnoreRaycastToUnitysBuiltInLayer()
+    {
+        UnityEngine.Engine.Reset();
+        FPhysicsLayers.Init();
+
+        Assert.Equal(1 << 2, FPhysicsLayers.GetLayerMask(Layers.IgnoreRaycast));
+        Assert.Equal(FPhysicsLayers.GetLayerCollisionMaskByIndex(2), FPhysicsLayers.GetLayerCollisionMask(Layers.IgnoreRaycast));
+    }
 }

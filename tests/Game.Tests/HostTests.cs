@@ -164,4 +164,23 @@ public class HostTests
         Assert.True(hero.transform.position.x > target.transform.position.x - 1f);
         Assert.Equal(FTeleporter.States.WaitingToSpawnLoot, teleporter.State);
     }
+
+    [Fact]
+    public void AMobsFireballTrackingTheHeroAtHisHeightStaysWhereItIsWhileTheGameIsPaused()
+    {
+        Boot();
+        FHero hero = StartRun();
+        FProjectile fireball = FObjectManager.GetObject("Fireball").GetComponent<FProjectile>();
+        fireball.Mob = FObjectManager.GetObject("MobSpider").GetComponent<FMob>();
+        fireball.SetDirection(true);
+        Engine.Step();
+        Vector3 tracking = hero.transform.position + hero.GetComponent<CharacterController>().center - new Vector3(fireball.TrackXOffset, 0f, 0f);
+        fireball.transform.position = tracking;
+
+        Do("send GameScreen ButtonMenu");
+        Engine.Step();
+
+        Assert.True(FApp.World.Paused);
+        Assert.Equal(tracking, fireball.transform.position);
+    }
 }

@@ -159,7 +159,7 @@ public class FProjectile : MonoBehaviour
 					float distanceToHero = Mathf.Abs(targetPos.y - gameObject.transform.position.y);
 					
                     //slide towards hero's y for some time
-                    float newY = Mathf.Lerp(gameObject.transform.position.y, targetPos.y, 5.0f * deltaTime / distanceToHero);
+                    float newY = Mathf.Lerp(gameObject.transform.position.y, targetPos.y, 5.0f * deltaTime / Mathf.Max(distanceToHero, FUtil.Epsilon));
                     //stay offsetted from hero
                     if (mToRight)
                     {

@@ -81,4 +81,24 @@ public class CollectableTests
         Engine.Step();
         Assert.Null(rock.GetComponent<FParabolicMotion>());
     }
+
+    [Fact]
+    public void AnAggregatorSendsItsCompletionOnceThoughMoreOfItsObjectsAreCollected()
+    {
+        Engine.Reset();
+        GameObject[] coins = { new GameObject("Coin1"), new GameObject("Coin2"), new GameObject("Coin3") };
+        PanelTests.Recipient door = new GameObject("Door").AddComponent<PanelTests.Recipient>();
+        FGameplayEventAggregator aggregator = new GameObject("Aggregator").AddComponent<FGameplayEventAggregator>();
+        aggregator.Objects = coins;
+        aggregator.TriggerMode = FGameplayEventAggregator.TriggerModes.Collect;
+        aggregator.CompleteCount = 2;
+        aggregator.Recipient = door.gameObject;
+        aggregator.RecipientMethod = "Answer";
+        Engine.Step();
+
+        foreach (GameObject coin in coins)
+            coin.GetComponent<FGameplayEventHandler>().OnCollect(coin);
+
+        Assert.Equal(1, door.Calls);
+    }
 }

@@ -93,12 +93,34 @@ public class FGameplayEventAggregator : MonoBehaviour
                 base.gameObject.SendMessage(this.RecipientMethod);
             }
             base.enabled = false;
+            this.RemoveHandlers();
             this.mProgress = 1f;
             return;
         }
         if (this.CompleteCount > 0)
         {
             this.mProgress = (float)(this.mOriginalCount - this.mObjects.Count) / (float)this.CompleteCount;
+        }
+    }
+
+    private void OnDestroy()
+    {
+        this.RemoveHandlers();
+    }
+
+    // Takes this off the events of the watched objects, which outlive its completion and itself
+    private void RemoveHandlers()
+    {
+        for (int i = 0; i < this.Objects.Length; i++)
+        {
+            FGameplayEventHandler handler = this.Objects[i] != null ? this.Objects[i].GetComponent<FGameplayEventHandler>() : null;
+            if (handler != null)
+            {
+                handler.Kill -= new FGameplayEventHandler.EventHandlerObject(this.Killed);
+                handler.Collect -= new FGameplayEventHandler.EventHandlerObject(this.Collected);
+                handler.Replace -= new FGameplayEventHandler.EventHandlerObject(this.Killed);
+                handler.Replace -= new FGameplayEventHandler.EventHandlerObject(this.Collected);
+            }
         }
     }
 

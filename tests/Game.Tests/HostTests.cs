@@ -183,4 +183,32 @@ public class HostTests
         Assert.True(FApp.World.Paused);
         Assert.Equal(tracking, fireball.transform.position);
     }
+
+    [Fact]
+    public void AJumpShowsTheJumpAnimationUntilItEndsThenJumpIdleForTheHeroAndForAMob()
+    {
+        Boot();
+        FHero hero = StartRun();
+        hero.JumpAnim = "Jump";
+        hero.JumpIdleAnim = "JumpIdle";
+        GameObject mob = FObjectManager.GetObject("MobSpider");
+        mob.transform.parent = FApp.World.GetHeroFloor().FloorObject.transform;
+        mob.transform.position = hero.transform.position + new Vector3(12f, 0f, 0f);
+        mob.GetComponent<FMob>().Jump = FMob.JumpModes.Timed;
+        mob.GetComponent<FMob>().JumpIdleAnim = "JumpIdle";
+        mob.SendMessage("OnBecameVisible");    // what its renderer gets, on screen
+
+        Do("tap");
+        for (int i = 0; i < 10; i++)
+            Engine.Step();
+
+        Assert.False(hero.Grounded);
+        Assert.True(hero.AnimationObject.GetComponent<Animation>().IsPlaying("Jump"));
+        Assert.False(mob.GetComponent<CharacterController>().isGrounded);
+        Assert.True(mob.GetComponent<Animation>().IsPlaying("Jump"));
+        for (int i = 0; i < 25; i++)
+            Engine.Step();
+        Assert.False(mob.GetComponent<CharacterController>().isGrounded);
+        Assert.True(mob.GetComponent<Animation>().IsPlaying("JumpIdle"));
+    }
 }

@@ -917,7 +917,7 @@ public class FMob : MonoBehaviour
 			{
 				if(mAnimState == AnimStates.Jump)
 				{
-					if(AnimationObject.GetComponent<Animation>() == null || !AnimationObject.HasAnimEnded(JumpAnim, 0.01f))
+					if(AnimationObject.GetComponent<Animation>() == null || AnimationObject.HasAnimEnded(JumpAnim, 0.01f))
 					{
 						PlayJumpIdleAnim();
 					}

@@ -1547,7 +1547,7 @@ public class FHero : MonoBehaviour
 			if (mAnimState == AnimStates.Jump)
 			{
 				if (AnimationObject.GetComponent<Animation>() == null ||
-					!AnimationObject.HasAnimEnded(JumpAnim, 0.01f))
+					AnimationObject.HasAnimEnded(JumpAnim, 0.01f))
 				{
 					PlayJumpIdleAnim();
 				}

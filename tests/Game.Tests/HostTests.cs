@@ -211,4 +211,25 @@ public class HostTests
         Assert.False(mob.GetComponent<CharacterController>().isGrounded);
         Assert.True(mob.GetComponent<Animation>().IsPlaying("JumpIdle"));
     }
+
+    [Fact]
+    public void AMobDestroyedWhenNotVisibleLivesUntilItHasBeenSeenAndLeftTheScreen()
+    {
+        Boot();
+        FHero hero = StartRun();
+        GameObject mob = FObjectManager.GetObject("MobSpider");
+        mob.transform.parent = FApp.World.GetHeroFloor().FloorObject.transform;
+        mob.transform.position = hero.transform.position + new Vector3(12f, 0f, 0f);
+        mob.GetComponent<FMob>().DestroyWhenNotVisible = true;
+        Engine.Step();
+        Engine.Step();
+        Assert.True(mob != null);
+
+        mob.SendMessage("OnBecameVisible");         // what its renderer gets from the camera
+        Engine.Step();
+        Assert.True(mob != null);
+        mob.SendMessage("OnBecameInvisible");
+        Engine.Step();
+        Assert.True(mob == null);
+    }
 }

@@ -173,6 +173,7 @@ public class FMob : MonoBehaviour
 	protected float					mRemainingLifespan;
 	
 	protected bool					mVisible;
+	protected bool					mWasVisible;	// DestroyWhenNotVisible waits until it has been seen
 	
 	protected bool					mHeroInTargetVolume;
 	protected float					mPatrolPauseTimer;
@@ -429,7 +430,7 @@ public class FMob : MonoBehaviour
 				Destroy(gameObject);
 			}
 		}
-		if(DestroyWhenNotVisible && !mVisible)
+		if(DestroyWhenNotVisible && mWasVisible && !mVisible)
 		{
 			Destroy(gameObject);
 		}
@@ -1906,6 +1907,7 @@ public class FMob : MonoBehaviour
 	private void OnBecameVisible()
 	{
 		mVisible = true;
+		mWasVisible = true;
 	}
 	
 	// volume projectile mob

@@ -232,4 +232,25 @@ public class HostTests
         Engine.Step();
         Assert.True(mob == null);
     }
+
+    [Fact]
+    public void AFireballThatDiedFacingLeftComesBackFromThePoolWholeAndFacingTheWayItIsSent()
+    {
+        Boot();
+        StartRun();
+        FProjectile fireball = FObjectManager.GetObject("Fireball").GetComponent<FProjectile>();
+        GameObject flame = new GameObject("Flame");
+        flame.AddComponent<MeshRenderer>();
+        flame.transform.parent = fireball.transform;
+        fireball.SetDirection(false);
+        fireball.StartCoroutine(fireball.PlayDeathEffect());
+        Engine.Run(6);
+        Assert.False(fireball.gameObject.activeSelf);
+
+        Assert.Same(fireball.gameObject, FObjectManager.GetObject("Fireball"));
+        fireball.SetDirection(true);
+
+        Assert.True(fireball.transform.localScale.x > 0f);
+        Assert.True(flame.GetComponent<Renderer>().enabled);
+    }
 }

@@ -53,6 +53,7 @@ public class FProjectile : MonoBehaviour
 
     private void Awake()
     {
+        mOriginalScaleX = transform.localScale.x;
         Init();
 
         FObjectManagerEventHandler ev = FObjectManager.GetEventHandler(this.gameObject);
@@ -67,7 +68,6 @@ public class FProjectile : MonoBehaviour
         mState = State.PreTrack;
 
         Mob = null;
-        mOriginalScaleX = transform.localScale.x;
 
         PlayPreLaunchAnim();
     }
@@ -216,6 +216,13 @@ public class FProjectile : MonoBehaviour
         Init();
         if (gameObject.GetComponent<Renderer>() != null)
             gameObject.GetComponent<Renderer>().enabled = true;
+
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            Renderer childRenderer = transform.GetChild(i).GetComponent<Renderer>();
+            if (childRenderer != null)
+                childRenderer.enabled = true;
+        }
     }
     public void OnReleaseObject()
     {

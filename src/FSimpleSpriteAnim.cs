@@ -147,7 +147,7 @@ public class FSimpleSpriteAnim : ScriptableObject
 
     public int GetFrameForWrappedTime( float wrappedTime )
     {
-        int frame = (int)Mathf.Round( wrappedTime * mRecipTotalTime * (NumFrames-1) );
+        int frame = (int)( wrappedTime * mRecipTotalTime * NumFrames ) % NumFrames;
         return frame;
     }
 

@@ -57,4 +57,20 @@ public class UtilTests
         Assert.Equal(1 << 2, FPhysicsLayers.GetLayerMask(Layers.IgnoreRaycast));
         Assert.Equal(FPhysicsLayers.GetLayerCollisionMaskByIndex(2), FPhysicsLayers.GetLayerCollisionMask(Layers.IgnoreRaycast));
     }
+
+    [Fact]
+    public void ASpriteAnimationShowsEachFrameForAnEqualShareOfItsLoop()
+    {
+        UnityEngine.Engine.Reset();
+        FSimpleSpriteAnim anim = UnityEngine.ScriptableObject.CreateInstance<FSimpleSpriteAnim>();
+        anim.NumFrames = 4;
+        anim.FramesPerSecond = 4f;
+        anim.UpdateInfo();
+
+        int[] shown = new int[4];
+        for (int i = 0; i < 200; i++)
+            shown[anim.GetFrameForWrappedTime(anim.GetWrappedTime(i / 100f))]++;
+
+        Assert.Equal(new[] { 50, 50, 50, 50 }, shown);
+    }
 }

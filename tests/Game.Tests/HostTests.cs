@@ -253,4 +253,30 @@ public class HostTests
         Assert.True(fireball.transform.localScale.x > 0f);
         Assert.True(flame.GetComponent<Renderer>().enabled);
     }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AHeroHitHeadOnByAFireballIsKnockedBackWhicheverWayHeRuns(bool runningLeft)
+    {
+        Boot();
+        FHero hero = StartRun();
+        if (runningLeft)
+        {
+            hero.ImmediateLowLeveDirectionChange();
+            Engine.Run(1);
+        }
+        FProjectile fireball = FObjectManager.GetObject("Fireball").GetComponent<FProjectile>();
+        fireball.SetDirection(runningLeft);
+        fireball.Damage = 0.01f;
+        fireball.HeroStunVelocity = new Vector3(-20f, 0f, 0f);
+        fireball.Launch();
+        float x = hero.transform.position.x;
+
+        fireball.SendMessage("OnTriggerEnter", hero.GetComponent<CharacterController>(), SendMessageOptions.RequireReceiver);
+        Engine.Run(0.3f);
+
+        Assert.True(hero.Stunned);
+        Assert.True((hero.transform.position.x - x) * hero.HorizontalDirection.x < -1f);
+    }
 }

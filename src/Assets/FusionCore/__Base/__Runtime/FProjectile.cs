@@ -296,8 +296,8 @@ public class FProjectile : MonoBehaviour
                     {
                         if (Mathf.Sign(hero.HorizontalDirection.x) != Mathf.Sign(mTargetVector.x))
                         {
+                            // the hero's stun velocity is along his run: HeroStunVelocity pushes him back whichever way he faces
                             Vector3 v = HeroStunVelocity;
-                            v.x *= hero.HorizontalDirection.x;
                             hero.QueueStun(HeroStunTime, false, true, v);
                         }
 

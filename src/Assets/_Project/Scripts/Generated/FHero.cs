@@ -1146,7 +1146,7 @@ public class FHero : MonoBehaviour
 		{
 			return false;
 		}
-		return ApplyBuffEffects(u.Name, u.Effects, spawnPoint, horizontalDirection, floorIDToUse);
+		return ApplyBuffEffects(u.Name, u.Effects, spawnPoint, spawnDirection, floorIDToUse);
 	}
 
 	public bool ApplyQuestReward(FQuestReward reward)
@@ -2348,7 +2348,7 @@ public class FHero : MonoBehaviour
 		//	Otherwise, we can clobber the knockback multiplier and such.
 		if (!stunned)
 		{
-			if (mAnimState != FHero.AnimStates.Knockback ||
+			if (mAnimState != FHero.AnimStates.Knockback &&
 				mAnimState != FHero.AnimStates.Pain)
 			{
 				PlayKnockbackAnim(knockbackAnimSpeed);
@@ -2745,7 +2745,7 @@ public class FHero : MonoBehaviour
 		{
 			effect = StompLandEffect;
 		}
-		if (StompLandEffect != null)
+		if (effect != null)
 		{
 			GameObject particle = FObjectManager.GetObject(effect);
 			if (particle != null)

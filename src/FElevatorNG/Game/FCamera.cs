@@ -73,7 +73,6 @@ public class FCamera : MonoBehaviour
         {
             this.FindMinMaxX();
             this.CalculateAdjustedFocusOffset();
-            this.mFirstUpdate = false;
         }
         if (FApp.HUD != null && FApp.HUD.GameScreen != null && FApp.HUD.GameScreen.Announcement != null)
         {

@@ -389,7 +389,7 @@ public class FTeleporter : MonoBehaviour
         mInRoom = false;
 
         // Spawn a ton of stuff
-        if ( mSpawnLootCounter < LootSpawnLimit && mLootTable != null && LootTarget != null )
+        if ( mSpawnLootCounter < LootSpawnLimit && mLootTable != null && LootTarget != null && FApp.Hero != null )
         {
             FUtil.SpawnAutoMagnetLoot( LootTarget.position, FApp.Hero.gameObject, mLootTable );
             FObjectManager.Spawn( LootFX, LootTarget.position, true, null );

@@ -111,7 +111,7 @@ public class FGibInfo
 		{
 			position	+= GibCenterOffset;
             position.z = 1.8f;
-			Gizmos.DrawWireCube(position, new Vector3(GibStartRadiusX, GibStartRadiusY, 0));
+			Gizmos.DrawWireCube(position, new Vector3(2 * GibStartRadiusX, 2 * GibStartRadiusY, 0));
 		}
 	}
 }

@@ -75,7 +75,7 @@ public class FBlobShadowController : MonoBehaviour
 			if(mag < 0.001f) {
 				mTargetNormal = Vector3.up;
 			} else {
-				mTargetNormal *= mag;
+				mTargetNormal /= mag;
 			}
 			
 			if(mirrored != mMirrored) {

@@ -191,4 +191,142 @@ public class HostTests
         Assert.True(screen.Off);
         Assert.Equal(0, Engine.ErrorCount);
     }
+
+    [Fact]
+    public void ATeleporterTurnedOffDuringItsFlyOverStillPutsTheHeroAtItsTarget()
+    {
+        Boot();
+        FHero hero = StartRun();
+        GameObject target = new GameObject("TeleportTarget");
+        target.transform.position = hero.transform.position + new Vector3(20f, 0f, 0f);
+        FTeleporter teleporter = new GameObject("Teleporter").AddComponent<FTeleporter>();
+        teleporter.TeleportLocation = target.transform;
+        Engine.Step();
+
+        teleporter.TriggerEnter(hero.gameObject);
+        Engine.Step();
+        Assert.Equal(FTeleporter.States.WaitingForCamera, teleporter.State);
+        teleporter.TurnOff();      // e.g. the room's last mob dies while the camera flies over
+        Engine.Run(3);
+
+        Assert.False(hero.ExternallyControlled);
+        Assert.True(FApp.World.CountingTime);
+        Assert.True(hero.transform.position.x > target.transform.position.x - 1f);
+        Assert.Equal(FTeleporter.States.WaitingToSpawnLoot, teleporter.State);
+    }
+
+    [Fact]
+    public void AMobsFireballTrackingTheHeroAtHisHeightStaysWhereItIsWhileTheGameIsPaused()
+    {
+        Boot();
+        FHero hero = StartRun();
+        FProjectile fireball = FObjectManager.GetObject("Fireball").GetComponent<FProjectile>();
+        fireball.Mob = FObjectManager.GetObject("MobSpider").GetComponent<FMob>();
+        fireball.SetDirection(true);
+        Engine.Step();
+        Vector3 tracking = hero.transform.position + hero.GetComponent<CharacterController>().center - new Vector3(fireball.TrackXOffset, 0f, 0f);
+        fireball.transform.position = tracking;
+
+        Do("send GameScreen ButtonMenu");
+        Engine.Step();
+
+        Assert.True(FApp.World.Paused);
+        Assert.Equal(tracking, fireball.transform.position);
+    }
+
+    [Fact]
+    public void AJumpShowsTheJumpAnimationUntilItEndsThenJumpIdleForTheHeroAndForAMob()
+    {
+        Boot();
+        FHero hero = StartRun();
+        hero.JumpAnim = "Jump";
+        hero.JumpIdleAnim = "JumpIdle";
+        GameObject mob = FObjectManager.GetObject("MobSpider");
+        mob.transform.parent = FApp.World.GetHeroFloor().FloorObject.transform;
+        mob.transform.position = hero.transform.position + new Vector3(12f, 0f, 0f);
+        mob.GetComponent<FMob>().Jump = FMob.JumpModes.Timed;
+        mob.GetComponent<FMob>().JumpIdleAnim = "JumpIdle";
+        mob.SendMessage("OnBecameVisible");    // what its renderer gets, on screen
+
+        Do("tap");
+        for (int i = 0; i < 10; i++)
+            Engine.Step();
+
+        Assert.False(hero.Grounded);
+        Assert.True(hero.AnimationObject.GetComponent<Animation>().IsPlaying("Jump"));
+        Assert.False(mob.GetComponent<CharacterController>().isGrounded);
+        Assert.True(mob.GetComponent<Animation>().IsPlaying("Jump"));
+        for (int i = 0; i < 25; i++)
+            Engine.Step();
+        Assert.False(mob.GetComponent<CharacterController>().isGrounded);
+        Assert.True(mob.GetComponent<Animation>().IsPlaying("JumpIdle"));
+    }
+
+    [Fact]
+    public void AMobDestroyedWhenNotVisibleLivesUntilItHasBeenSeenAndLeftTheScreen()
+    {
+        Boot();
+        FHero hero = StartRun();
+        GameObject mob = FObjectManager.GetObject("MobSpider");
+        mob.transform.parent = FApp.World.GetHeroFloor().FloorObject.transform;
+        mob.transform.position = hero.transform.position + new Vector3(12f, 0f, 0f);
+        mob.GetComponent<FMob>().DestroyWhenNotVisible = true;
+        Engine.Step();
+        Engine.Step();
+        Assert.True(mob != null);
+
+        mob.SendMessage("OnBecameVisible");         // what its renderer gets from the camera
+        Engine.Step();
+        Assert.True(mob != null);
+        mob.SendMessage("OnBecameInvisible");
+        Engine.Step();
+        Assert.True(mob == null);
+    }
+
+    [Fact]
+    public void AFireballThatDiedFacingLeftComesBackFromThePoolWholeAndFacingTheWayItIsSent()
+    {
+        Boot();
+        StartRun();
+        FProjectile fireball = FObjectManager.GetObject("Fireball").GetComponent<FProjectile>();
+        GameObject flame = new GameObject("Flame");
+        flame.AddComponent<MeshRenderer>();
+        flame.transform.parent = fireball.transform;
+        fireball.SetDirection(false);
+        fireball.StartCoroutine(fireball.PlayDeathEffect());
+        Engine.Run(6);
+        Assert.False(fireball.gameObject.activeSelf);
+
+        Assert.Same(fireball.gameObject, FObjectManager.GetObject("Fireball"));
+        fireball.SetDirection(true);
+
+        Assert.True(fireball.transform.localScale.x > 0f);
+        Assert.True(flame.GetComponent<Renderer>().enabled);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AHeroHitHeadOnByAFireballIsKnockedBackWhicheverWayHeRuns(bool runningLeft)
+    {
+        Boot();
+        FHero hero = StartRun();
+        if (runningLeft)
+        {
+            hero.ImmediateLowLeveDirectionChange();
+            Engine.Run(1);
+        }
+        FProjectile fireball = FObjectManager.GetObject("Fireball").GetComponent<FProjectile>();
+        fireball.SetDirection(runningLeft);
+        fireball.Damage = 0.01f;
+        fireball.HeroStunVelocity = new Vector3(-20f, 0f, 0f);
+        fireball.Launch();
+        float x = hero.transform.position.x;
+
+        fireball.SendMessage("OnTriggerEnter", hero.GetComponent<CharacterController>(), SendMessageOptions.RequireReceiver);
+        Engine.Run(0.3f);
+
+        Assert.True(hero.Stunned);
+        Assert.True((hero.transform.position.x - x) * hero.HorizontalDirection.x < -1f);
+    }
 }

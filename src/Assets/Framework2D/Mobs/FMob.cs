@@ -173,6 +173,7 @@ public class FMob : MonoBehaviour
 	protected float					mRemainingLifespan;
 	
 	protected bool					mVisible;
+	protected bool					mWasVisible;	// DestroyWhenNotVisible waits until it has been seen
 	
 	protected bool					mHeroInTargetVolume;
 	protected float					mPatrolPauseTimer;
@@ -429,7 +430,7 @@ public class FMob : MonoBehaviour
 				Destroy(gameObject);
 			}
 		}
-		if(DestroyWhenNotVisible && !mVisible)
+		if(DestroyWhenNotVisible && mWasVisible && !mVisible)
 		{
 			Destroy(gameObject);
 		}
@@ -917,7 +918,7 @@ public class FMob : MonoBehaviour
 			{
 				if(mAnimState == AnimStates.Jump)
 				{
-					if(AnimationObject.GetComponent<Animation>() == null || !AnimationObject.HasAnimEnded(JumpAnim, 0.01f))
+					if(AnimationObject.GetComponent<Animation>() == null || AnimationObject.HasAnimEnded(JumpAnim, 0.01f))
 					{
 						PlayJumpIdleAnim();
 					}
@@ -1906,6 +1907,7 @@ public class FMob : MonoBehaviour
 	private void OnBecameVisible()
 	{
 		mVisible = true;
+		mWasVisible = true;
 	}
 	
 	// volume projectile mob

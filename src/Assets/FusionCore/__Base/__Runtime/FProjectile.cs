@@ -53,6 +53,7 @@ public class FProjectile : MonoBehaviour
 
     private void Awake()
     {
+        mOriginalScaleX = transform.localScale.x;
         Init();
 
         FObjectManagerEventHandler ev = FObjectManager.GetEventHandler(this.gameObject);
@@ -67,7 +68,6 @@ public class FProjectile : MonoBehaviour
         mState = State.PreTrack;
 
         Mob = null;
-        mOriginalScaleX = transform.localScale.x;
 
         PlayPreLaunchAnim();
     }
@@ -159,7 +159,7 @@ public class FProjectile : MonoBehaviour
 					float distanceToHero = Mathf.Abs(targetPos.y - gameObject.transform.position.y);
 					
                     //slide towards hero's y for some time
-                    float newY = Mathf.Lerp(gameObject.transform.position.y, targetPos.y, 5.0f * deltaTime / distanceToHero);
+                    float newY = Mathf.Lerp(gameObject.transform.position.y, targetPos.y, 5.0f * deltaTime / Mathf.Max(distanceToHero, FUtil.Epsilon));
                     //stay offsetted from hero
                     if (mToRight)
                     {
@@ -216,6 +216,13 @@ public class FProjectile : MonoBehaviour
         Init();
         if (gameObject.GetComponent<Renderer>() != null)
             gameObject.GetComponent<Renderer>().enabled = true;
+
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            Renderer childRenderer = transform.GetChild(i).GetComponent<Renderer>();
+            if (childRenderer != null)
+                childRenderer.enabled = true;
+        }
     }
     public void OnReleaseObject()
     {
@@ -289,8 +296,8 @@ public class FProjectile : MonoBehaviour
                     {
                         if (Mathf.Sign(hero.HorizontalDirection.x) != Mathf.Sign(mTargetVector.x))
                         {
+                            // the hero's stun velocity is along his run: HeroStunVelocity pushes him back whichever way he faces
                             Vector3 v = HeroStunVelocity;
-                            v.x *= hero.HorizontalDirection.x;
                             hero.QueueStun(HeroStunTime, false, true, v);
                         }
 

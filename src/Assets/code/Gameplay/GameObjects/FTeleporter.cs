@@ -331,6 +331,11 @@ public class FTeleporter : MonoBehaviour
     //-----------------------------------------------------------------------------
     public void TurnOff()
     {
+        // Mid fly-over: end the teleport first, else nothing would end it
+        if ( mState == States.WaitingForCamera )
+        {
+            TeleportEnd();
+        }
         if ( mState != States.Off )
         {
             mState = States.WaitingToSpawnLoot;
@@ -384,7 +389,7 @@ public class FTeleporter : MonoBehaviour
         mInRoom = false;
 
         // Spawn a ton of stuff
-        if ( mSpawnLootCounter < LootSpawnLimit && mLootTable != null && LootTarget != null )
+        if ( mSpawnLootCounter < LootSpawnLimit && mLootTable != null && LootTarget != null && FApp.Hero != null )
         {
             FUtil.SpawnAutoMagnetLoot( LootTarget.position, FApp.Hero.gameObject, mLootTable );
             FObjectManager.Spawn( LootFX, LootTarget.position, true, null );

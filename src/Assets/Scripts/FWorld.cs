@@ -972,7 +972,17 @@ public class FWorld : MonoBehaviour
         FFloor floor = GetFloor(id);
         if (floor != null && floor.FloorObject != null)
         {
-            floor.FloorObject.SetActive(false);
+            if (TestGenerateLevel)
+            {
+                // a generated floor is left behind for good
+                Destroy(floor.FloorObject);
+                floor.FloorObject = null;
+            }
+            else
+            {
+                // a laid-out floor may be activated again
+                floor.FloorObject.SetActive(false);
+            }
         }
     }
     

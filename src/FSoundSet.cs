@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 public class FSoundSet
@@ -26,7 +27,7 @@ public class FSoundSet
         FUtil.EnumTryParse<SelectType>( xmlRoot.GetAttribute( "SelectType" ), ref mSelectType );
 
         float temp;
-        if( float.TryParse( xmlRoot.GetAttribute( "MinTimeBetweenPlays" ), out temp ) )
+        if( float.TryParse( xmlRoot.GetAttribute( "MinTimeBetweenPlays" ), NumberStyles.Float, CultureInfo.InvariantCulture, out temp ) )
         {
             MinTimeBetweenPlays = temp;
         }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 
 public class FSoundPlaybackInfo
@@ -17,16 +18,16 @@ public class FSoundPlaybackInfo
     {
         float temp;
 
-        if( float.TryParse( xmlRoot.GetAttribute( "Volume" ), out temp ) )
+        if( float.TryParse( xmlRoot.GetAttribute( "Volume" ), NumberStyles.Float, CultureInfo.InvariantCulture, out temp ) )
         {
             MinVolume = temp;
             MaxVolume = temp;
         }
-        if( float.TryParse( xmlRoot.GetAttribute( "MinVolume" ), out temp ) )
+        if( float.TryParse( xmlRoot.GetAttribute( "MinVolume" ), NumberStyles.Float, CultureInfo.InvariantCulture, out temp ) )
         {
             MinVolume = temp;
         }
-        if( float.TryParse( xmlRoot.GetAttribute( "MaxVolume" ), out temp ) )
+        if( float.TryParse( xmlRoot.GetAttribute( "MaxVolume" ), NumberStyles.Float, CultureInfo.InvariantCulture, out temp ) )
         {
             MaxVolume = temp;
         }
@@ -35,16 +36,16 @@ public class FSoundPlaybackInfo
             FUtil.Swap( ref MinVolume, ref MaxVolume );
         }
 
-        if( float.TryParse( xmlRoot.GetAttribute( "Pitch" ), out temp ) )
+        if( float.TryParse( xmlRoot.GetAttribute( "Pitch" ), NumberStyles.Float, CultureInfo.InvariantCulture, out temp ) )
         {
             MinPitch = temp;
             MaxPitch = temp;
         }
-        if( float.TryParse( xmlRoot.GetAttribute( "MinPitch" ), out temp ) )
+        if( float.TryParse( xmlRoot.GetAttribute( "MinPitch" ), NumberStyles.Float, CultureInfo.InvariantCulture, out temp ) )
         {
             MinPitch = temp;
         }
-        if( float.TryParse( xmlRoot.GetAttribute( "MaxPitch" ), out temp ) )
+        if( float.TryParse( xmlRoot.GetAttribute( "MaxPitch" ), NumberStyles.Float, CultureInfo.InvariantCulture, out temp ) )
         {
             MaxPitch = temp;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -55,7 +56,7 @@ public static class FAchievementManager {
         achievement.Name = element.GetAttribute("Name");
         achievement.Stat = element.GetAttribute("Stat");
         achievement.Quest = element.GetAttribute("Quest");
-        float.TryParse(element.GetAttribute("Threshold"), out achievement.Threshold);
+        float.TryParse(element.GetAttribute("Threshold"), NumberStyles.Float, CultureInfo.InvariantCulture, out achievement.Threshold);
         mAchievements.Add(achievement);
       }
     } catch (Exception e) {

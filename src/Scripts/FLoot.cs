@@ -3,6 +3,7 @@ using UnityEngine.Audio;
 
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 // base loot node
@@ -356,7 +357,7 @@ public class FLootNodeListEntryHeroHealth : FLootNodeListEntry {
   public override bool LoadXml(XmlElement root) {
     // read as percentage
     float healthPercent = 0.0f;
-    if (float.TryParse(root.GetAttribute("HealthPercent"), out healthPercent)) {
+    if (float.TryParse(root.GetAttribute("HealthPercent"), NumberStyles.Float, CultureInfo.InvariantCulture, out healthPercent)) {
       // convert from a percentage into a 0-1 range number
       HealthRatio = healthPercent * 0.01f;
     } else {

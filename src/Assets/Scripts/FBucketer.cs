@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -21,7 +22,7 @@ public class FBucketInfo
 			if(elem.Name == "Threshold")
 			{
 				float val = 0.0f;
-				if(float.TryParse(elem.GetAttribute("Value"), out val)== false)
+				if(float.TryParse(elem.GetAttribute("Value"), NumberStyles.Float, CultureInfo.InvariantCulture, out val)== false)
 				{
 					Debug.LogError("invalid bucket threshold value");
 					continue;
@@ -31,15 +32,15 @@ public class FBucketInfo
 			else if(elem.Name == "Thresholds")
 			{
 				float start = 0.0f;
-				if(float.TryParse(elem.GetAttribute("Start"), out start)== false)
+				if(float.TryParse(elem.GetAttribute("Start"), NumberStyles.Float, CultureInfo.InvariantCulture, out start)== false)
 					continue;
 
 				float end = 0.0f;
-				if(float.TryParse(elem.GetAttribute("End"), out end)== false)
+				if(float.TryParse(elem.GetAttribute("End"), NumberStyles.Float, CultureInfo.InvariantCulture, out end)== false)
 					continue;
 
 				float incre = 0.0f;
-				if(float.TryParse(elem.GetAttribute("Increment"), out incre)== false)
+				if(float.TryParse(elem.GetAttribute("Increment"), NumberStyles.Float, CultureInfo.InvariantCulture, out incre)== false)
 					continue;
 
 				for(int i = 0; start + i * incre <= end; ++i)

@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Globalization;
 using UnityEngine;
 
 internal class FConfig
@@ -110,7 +111,7 @@ internal class FConfig
 
                     foundForSet = Set<string>(lhs, rhs);
                 }
-                else if (float.TryParse(rhs, out floatVal))
+                else if (float.TryParse(rhs, NumberStyles.Float, CultureInfo.InvariantCulture, out floatVal))
                 {
                     // float
                     foundForSet = Set<float>(lhs, floatVal);

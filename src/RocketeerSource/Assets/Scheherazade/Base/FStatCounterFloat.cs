@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -42,13 +43,13 @@ public class FStatCounterFloat : FStat
 		mType = StatType.CounterFloat;
 		
 		// StartCount
-		if( ! float.TryParse( root.GetAttribute( "StartCount" ), out mCount ) )
+		if( ! float.TryParse( root.GetAttribute( "StartCount" ), NumberStyles.Float, CultureInfo.InvariantCulture, out mCount ) )
 		{
 			mCount = 0f;
 		}
 
 		// MaxCount
-		if( ! float.TryParse( root.GetAttribute( "MaxCount" ), out mMaxCount ) )
+		if( ! float.TryParse( root.GetAttribute( "MaxCount" ), NumberStyles.Float, CultureInfo.InvariantCulture, out mMaxCount ) )
 		{
 			mMaxCount = -1;
 		}

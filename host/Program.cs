@@ -71,8 +71,8 @@ public static class Program
                 else if (words.Length > 3)
                 {
                     string arg = string.Join(" ", words.Skip(3));
-                    bool flag;
-                    target.SendMessage(words[2], bool.TryParse(arg, out flag) ? (object)flag : arg);
+                    bool boolArg;
+                    target.SendMessage(words[2], bool.TryParse(arg, out boolArg) ? (object)boolArg : arg);
                 }
                 else
                     target.SendMessage(words[2]);
@@ -491,10 +491,10 @@ public static class Program
                 field.SetValue(target, New(Home(target, field.Name, go), field.Name, t, depth));
             else if (fill && go != null && depth < MaxDepth && t.IsArray && Fillable(t.GetElementType()))
             {
-                Array array = Array.CreateInstance(t.GetElementType(), ArrayLength);
+                Array children = Array.CreateInstance(t.GetElementType(), ArrayLength);
                 for (int i = 0; i < ArrayLength; i++)
-                    array.SetValue(New(Home(target, field.Name, go), field.Name + i, t.GetElementType(), depth), i);
-                field.SetValue(target, array);
+                    children.SetValue(New(Home(target, field.Name, go), field.Name + i, t.GetElementType(), depth), i);
+                field.SetValue(target, children);
             }
             else if (value != null || typeof(UnityEngine.Object).IsAssignableFrom(t))
                 continue;

@@ -181,11 +181,11 @@ namespace UnityEngine
         {
             if (value == null || value is string || value.GetType().IsValueType)
                 return value;
-            Object obj = value as Object;
-            if (!ReferenceEquals(obj, null))
+            Object unityObject = value as Object;
+            if (!ReferenceEquals(unityObject, null))
             {
                 Object mapped;
-                return map.TryGetValue(obj, out mapped) ? mapped : obj;
+                return map.TryGetValue(unityObject, out mapped) ? mapped : unityObject;
             }
             Type type = value.GetType();
             if (value is Array)

@@ -522,7 +522,7 @@ public class FGameScreen : FScreen
 		System.IO.File.Delete(path);	
 
 		FApp.HUD.HUDCamera.enabled = false;
-		ScreenCapture.CaptureScreenshot("temp.png");
+		Application.CaptureScreenshot("temp.png");
 		
 		float startTime = Time.realtimeSinceStartup;
 		while (true)

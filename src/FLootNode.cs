@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Audio;
 
 using System.Collections;
 using System.Collections.Generic;

@@ -72,8 +72,8 @@ public class FButtonBar : FPanel
     {
         if (this.mAdTimer > 0f)
         {
-            float single = Time.realtimeSinceStartup - this.mAdTimer;
-            if (single > 0.25f && (FApp.HUD.GameScreen.KilledBar == null || FApp.HUD.GameScreen.KilledBar.Off || FApp.HUD.GameScreen.KilledBar.CanShowAd()))
+            float elapsed = Time.realtimeSinceStartup - this.mAdTimer;
+            if (elapsed > cSecondsBeforeShowingAd && (FApp.HUD.GameScreen.KilledBar == null || FApp.HUD.GameScreen.KilledBar.Off || FApp.HUD.GameScreen.KilledBar.CanShowAd()))
             {
                 FAdManager.PossiblyShowAd();
                 this.mAdTimer = -1f;

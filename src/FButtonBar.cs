@@ -253,10 +253,10 @@ public class FButtonBar : FPanel
             }
             this.ScreenFade.FadeIn();
         }
-        int num = -1;
+        int floorNumber = -1;
         if (FApp.Hero != null)
         {
-            num = FApp.Hero.FloorID + 1;
+            floorNumber = FApp.Hero.FloorID + 1;
         }
         if (this.Mode == FButtonBar.Modes.Pause)
         {
@@ -264,10 +264,9 @@ public class FButtonBar : FPanel
             if (this.PauseText != null)
             {
                 this.PauseText.text = "Game Paused";
-                if (num > -1)
+                if (floorNumber > -1)
                 {
-                    UILabel pauseText = this.PauseText;
-                    pauseText.text = string.Concat(pauseText.text, " on Floor ", num);
+                    this.PauseText.text = string.Concat(this.PauseText.text, " on Floor ", floorNumber);
                 }
             }
             if (this.DeathText != null)
@@ -289,8 +288,8 @@ public class FButtonBar : FPanel
                 else
                 {
                     NGUITools.SetActive(this.NukeProgressObject, true);
-                    int nukeStompTarget = Mathf.CeilToInt(FApp.Hero.NumberNukeStomps / FApp.Hero.NukeStompTarget * 100f);
-                    this.NukeProgressText.text = string.Concat("Bomb Power at ", nukeStompTarget, "%");
+                    int bombPowerPercent = Mathf.CeilToInt(FApp.Hero.NumberNukeStomps / FApp.Hero.NukeStompTarget * 100f);
+                    this.NukeProgressText.text = string.Concat("Bomb Power at ", bombPowerPercent, "%");
                 }
             }
         }

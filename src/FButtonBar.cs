@@ -162,7 +162,7 @@ public class FButtonBar : FPanel
         base.TurnOff();
         if (this.ScreenFade != null)
         {
-            NGUITools.SetActive((this.ScreenFade as Component).gameObject, false);
+            NGUITools.SetActive(this.ScreenFade.gameObject, false);
         }
     }
 
@@ -170,7 +170,7 @@ public class FButtonBar : FPanel
     {
         if (this.DebugInfo != null)
         {
-            NGUITools.SetActive((this.DebugInfo as Component).gameObject, false);
+            NGUITools.SetActive(this.DebugInfo.gameObject, false);
         }
         if (this.DebugReportBug != null)
         {
@@ -182,7 +182,7 @@ public class FButtonBar : FPanel
     {
         if (this.DebugInfo != null)
         {
-            NGUITools.SetActive((this.DebugInfo as Component).gameObject, true);
+            NGUITools.SetActive(this.DebugInfo.gameObject, true);
         }
         if (this.DebugReportBug != null)
         {
@@ -297,7 +297,7 @@ public class FButtonBar : FPanel
         {
             if (this.PauseTextPanel != null)
             {
-                NGUITools.SetActive((this.PauseTextPanel as Component).gameObject, false);
+                NGUITools.SetActive(this.PauseTextPanel.gameObject, false);
             }
             if (this.DeathText != null)
             {

@@ -94,7 +94,7 @@ public class FButtonBar : FPanel
         }
         else if (this.Mode == FButtonBar.Modes.Death)
         {
-            this.FinishGame2();
+            this.FinishGame();
             FApp.SoundManager.PlaySoundSet("UI_InfoMenu_MainMenu");
             FApp.HUD.GameScreen.ButtonMainMenu();
         }
@@ -113,7 +113,7 @@ public class FButtonBar : FPanel
         }
         else if (this.Mode == FButtonBar.Modes.Death)
         {
-            this.FinishGame2();
+            this.FinishGame();
             FApp.SoundManager.PlaySoundSet("UI_InfoMenu_Resume");
             FApp.HUD.GameScreen.ButtonRetryLevel();
             FApp.StatManager.Event(null, FStat.StatAction.GameStart, 1);
@@ -190,7 +190,7 @@ public class FButtonBar : FPanel
         }
     }
 
-    public void FinishGame2()
+    public void FinishGame()
     {
         if (this.Mode != FButtonBar.Modes.Death || FApp.World == null)
         {

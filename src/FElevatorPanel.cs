@@ -1160,9 +1160,9 @@ public class FElevatorPanel : FPanel
     
     protected void Reshuffle( bool checkForNewCards = false )
     {
-    	int num = FApp.Hero.NumberBonusCards;
+    	int numberCards = FApp.Hero.NumberBonusCards;
     	
-		for ( int i = 0; i < num; i++ )
+		for ( int i = 0; i < numberCards; i++ )
 		{
 			if ( BonusCards[ i ] != null && BonusCards[ i ].Upgrade != null )
 			{

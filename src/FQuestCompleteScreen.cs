@@ -93,7 +93,7 @@ public class FQuestCompleteScreen : FScreen
 			{
 				mTimer = 0;
 				mHasNewState = true;
-				mNewState = (States)((int)mState + 1);
+				mNewState = mState + 1;
 				ActivateNextState();
 			}
 		}
@@ -341,7 +341,7 @@ public class FQuestCompleteScreen : FScreen
 		}
 		else
 		{
-			mNewState = (States)((int)mState + 1);
+			mNewState = mState + 1;
 		}
 		mHasNewState = true;
 	}

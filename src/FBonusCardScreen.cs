@@ -44,7 +44,7 @@ public class FBonusCardScreen : FScreen
 	
 	protected FIAPPack				mPopupIAPPack;
 	
-	protected List<String>			mTemp;
+	protected List<String>			mUpgradeNames;
 	
 	protected bool					mDoElevatorReshuffle;
 	
@@ -81,7 +81,7 @@ public class FBonusCardScreen : FScreen
 	
 		FindGridItems();
 		
-		mTemp = new List<String>();
+		mUpgradeNames = new List<String>();
 		
 		mClippingSet = false;
 		
@@ -407,18 +407,18 @@ public class FBonusCardScreen : FScreen
 		
 		// Get the screen upgrades for the current player
 		
-		mTemp.Clear();
+		mUpgradeNames.Clear();
 		
-		FApp.UpgradeManager.GetBonusScreenUpgrades(hd.ID, mTemp);
+		FApp.UpgradeManager.GetBonusScreenUpgrades(hd.ID, mUpgradeNames);
 		
 		// For each one, find a matching GameObject in the grid, activate
 		// it, and sync the data
 		
 		int totalSynced = 0;
 		
-		for(int i = 0; i < mTemp.Count; i++)
+		for(int i = 0; i < mUpgradeNames.Count; i++)
 		{
-			FUpgrade u = FApp.UpgradeManager.GetUpgrade(mTemp[i]);
+			FUpgrade u = FApp.UpgradeManager.GetUpgrade(mUpgradeNames[i]);
 			
 			if(u == null)
 			{

@@ -11,13 +11,13 @@ public class FStartingCardPanel : FPanel
 	public float NormalFadeAlpha = 0.3f;
 
 	protected List<FBonusGridItem> mBonusGridItems;
-	protected List<string> mTemp;
+	protected List<string> mUpgradeNames;
 
 	// Use this for initialization
 	void Start () {
 	
 		FindGridItems();
-		mTemp = new List<string>();
+		mUpgradeNames = new List<string>();
 	}
 	
 	// Update is called once per frame
@@ -78,13 +78,13 @@ public class FStartingCardPanel : FPanel
 
 
 		// Sync up the cards for the given hero.
-		mTemp.Clear();
-		FApp.UpgradeManager.GetBonusScreenUpgrades( heroDef.ID, mTemp );
+		mUpgradeNames.Clear();
+		FApp.UpgradeManager.GetBonusScreenUpgrades( heroDef.ID, mUpgradeNames );
 
 		int cardIndex = 0;
-		for( int i = 0; i < mTemp.Count; i++ )
+		for( int i = 0; i < mUpgradeNames.Count; i++ )
 		{
-			FUpgrade u = FApp.UpgradeManager.GetUpgrade( mTemp[i] );
+			FUpgrade u = FApp.UpgradeManager.GetUpgrade( mUpgradeNames[i] );
 			if( u == null )
 			{
 				continue;

@@ -139,7 +139,7 @@ public class FBossBar : FPanel
 		}
 	}
 
-	public void TurnOn(GameObject boss, string icon, string text, string text2)
+	public void TurnOn(GameObject boss, string icon, string text, string statusText)
 	{
 		if(gameObject.activeInHierarchy == true)
 			return;
@@ -179,7 +179,7 @@ public class FBossBar : FPanel
 
 		if(StatusText != null)
 		{
-			StatusText.text = text2;
+			StatusText.text = statusText;
 		}
 
 		StatusMode = StatusModes.None;

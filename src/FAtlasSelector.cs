@@ -26,11 +26,11 @@ public class FAtlasSelector : MonoBehaviour
 	{
 		if(!EnableSetInEditor && Application.isEditor) { return; }
 
-		int ScreenWidth = Screen.width;
-        if(ScreenWidth > HD2CutoffWidth) {
+		int screenWidth = Screen.width;
+        if(screenWidth > HD2CutoffWidth) {
             SelectHD2Atlases();
             FApp.ResolutionMode = FApp.ResolutionModes.HD2;
-        } else if (ScreenWidth > HDCutoffWidth) {
+        } else if (screenWidth > HDCutoffWidth) {
             SelectHDAtlases();
             FApp.ResolutionMode = FApp.ResolutionModes.HD;
         } else {

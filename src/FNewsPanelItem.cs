@@ -16,21 +16,21 @@ public class FNewsPanelItem : MonoBehaviour
         }
     }    
 
-    public void SyncNews( FNewsItem i, int index ) 
+    public void SyncNews( FNewsItem newsItem, int index ) 
     {
-        mNewsItem = i;
+        mNewsItem = newsItem;
         name = "NewsItem" + string.Format( "{0:00}", index );
         if ( Title != null ) {
-            Title.text = i.Title;
+            Title.text = newsItem.Title;
             Title.color = Color.green;
         }
         if ( Text != null ) {
-            Text.text = i.Text;
+            Text.text = newsItem.Text;
             Text.color = Color.white;
         }
 		NGUITools.AddWidgetCollider( gameObject );
         if ( MoreInfoButton != null ) {
-            NGUITools.SetActive( MoreInfoButton, i.HasMoreInfo );
+            NGUITools.SetActive( MoreInfoButton, newsItem.HasMoreInfo );
         }
     }
 

@@ -38,7 +38,7 @@ public class FMemDebug
 			totalPixels += img.width * img.height;
 		}
 		
-		FApp.Log("Total pixel count: " + totalPixels + " -- ~" + ((float)(totalPixels * 4) / 1024.0f / 1024.0f) + " MB if all uncompressed/no mips", false, false);
+		FApp.Log("Total pixel count: " + totalPixels + " -- ~" + (totalPixels * 4 / 1024.0f / 1024.0f) + " MB if all uncompressed/no mips", false, false);
 		FApp.Log("==================================================================", false, false);
 	}
 	

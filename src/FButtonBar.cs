@@ -72,8 +72,8 @@ public class FButtonBar : FPanel
     {
         if (this.mAdTimer > 0f)
         {
-            float single = Time.realtimeSinceStartup - this.mAdTimer;
-            if (single > 0.25f && (FApp.HUD.GameScreen.KilledBar == null || FApp.HUD.GameScreen.KilledBar.Off || FApp.HUD.GameScreen.KilledBar.CanShowAd()))
+            float elapsed = Time.realtimeSinceStartup - this.mAdTimer;
+            if (elapsed > cSecondsBeforeShowingAd && (FApp.HUD.GameScreen.KilledBar == null || FApp.HUD.GameScreen.KilledBar.Off || FApp.HUD.GameScreen.KilledBar.CanShowAd()))
             {
                 FAdManager.PossiblyShowAd();
                 this.mAdTimer = -1f;
@@ -94,7 +94,7 @@ public class FButtonBar : FPanel
         }
         else if (this.Mode == FButtonBar.Modes.Death)
         {
-            this.FinishGame2();
+            this.FinishGame();
             FApp.SoundManager.PlaySoundSet("UI_InfoMenu_MainMenu");
             FApp.HUD.GameScreen.ButtonMainMenu();
         }
@@ -113,7 +113,7 @@ public class FButtonBar : FPanel
         }
         else if (this.Mode == FButtonBar.Modes.Death)
         {
-            this.FinishGame2();
+            this.FinishGame();
             FApp.SoundManager.PlaySoundSet("UI_InfoMenu_Resume");
             FApp.HUD.GameScreen.ButtonRetryLevel();
             FApp.StatManager.Event(null, FStat.StatAction.GameStart, 1);
@@ -162,7 +162,7 @@ public class FButtonBar : FPanel
         base.TurnOff();
         if (this.ScreenFade != null)
         {
-            NGUITools.SetActive((this.ScreenFade as Component).gameObject, false);
+            NGUITools.SetActive(this.ScreenFade.gameObject, false);
         }
     }
 
@@ -170,7 +170,7 @@ public class FButtonBar : FPanel
     {
         if (this.DebugInfo != null)
         {
-            NGUITools.SetActive((this.DebugInfo as Component).gameObject, false);
+            NGUITools.SetActive(this.DebugInfo.gameObject, false);
         }
         if (this.DebugReportBug != null)
         {
@@ -182,7 +182,7 @@ public class FButtonBar : FPanel
     {
         if (this.DebugInfo != null)
         {
-            NGUITools.SetActive((this.DebugInfo as Component).gameObject, true);
+            NGUITools.SetActive(this.DebugInfo.gameObject, true);
         }
         if (this.DebugReportBug != null)
         {
@@ -190,7 +190,7 @@ public class FButtonBar : FPanel
         }
     }
 
-    public void FinishGame2()
+    public void FinishGame()
     {
         if (this.Mode != FButtonBar.Modes.Death || FApp.World == null)
         {
@@ -253,10 +253,10 @@ public class FButtonBar : FPanel
             }
             this.ScreenFade.FadeIn();
         }
-        int num = -1;
+        int floorNumber = -1;
         if (FApp.Hero != null)
         {
-            num = FApp.Hero.FloorID + 1;
+            floorNumber = FApp.Hero.FloorID + 1;
         }
         if (this.Mode == FButtonBar.Modes.Pause)
         {
@@ -264,10 +264,9 @@ public class FButtonBar : FPanel
             if (this.PauseText != null)
             {
                 this.PauseText.text = "Game Paused";
-                if (num > -1)
+                if (floorNumber > -1)
                 {
-                    UILabel pauseText = this.PauseText;
-                    pauseText.text = string.Concat(pauseText.text, " on Floor ", num);
+                    this.PauseText.text = string.Concat(this.PauseText.text, " on Floor ", floorNumber);
                 }
             }
             if (this.DeathText != null)
@@ -289,8 +288,8 @@ public class FButtonBar : FPanel
                 else
                 {
                     NGUITools.SetActive(this.NukeProgressObject, true);
-                    int nukeStompTarget = Mathf.CeilToInt(FApp.Hero.NumberNukeStomps / FApp.Hero.NukeStompTarget * 100f);
-                    this.NukeProgressText.text = string.Concat("Bomb Power at ", nukeStompTarget, "%");
+                    int bombPowerPercent = Mathf.CeilToInt(FApp.Hero.NumberNukeStomps / FApp.Hero.NukeStompTarget * 100f);
+                    this.NukeProgressText.text = string.Concat("Bomb Power at ", bombPowerPercent, "%");
                 }
             }
         }
@@ -298,7 +297,7 @@ public class FButtonBar : FPanel
         {
             if (this.PauseTextPanel != null)
             {
-                NGUITools.SetActive((this.PauseTextPanel as Component).gameObject, false);
+                NGUITools.SetActive(this.PauseTextPanel.gameObject, false);
             }
             if (this.DeathText != null)
             {

@@ -79,7 +79,7 @@ public class FGameScreen : FScreen
 	{
 		mOriginalHealthBarScale = HealthBar.gameObject.transform.localScale;
 
-		mHealthBarForeground = HealthBar.foreground.gameObject.GetComponent<UIFilledSprite>() as UIFilledSprite;
+		mHealthBarForeground = HealthBar.foreground.gameObject.GetComponent<UIFilledSprite>();
 		if (mHealthBarForeground != null)
 		{
 			mOriginalHealthBarColor = mHealthBarForeground.color;
@@ -106,17 +106,17 @@ public class FGameScreen : FScreen
 
 		if (MenuButton != null)
 		{
-			mMenuButtonCycleImage = MenuButton.GetComponentInChildren<FUICycleImage>() as FUICycleImage;
+			mMenuButtonCycleImage = MenuButton.GetComponentInChildren<FUICycleImage>();
 		}
 
 		if (CoinSprite != null)
 		{
-			mCoinThrob = CoinSprite.GetComponent<FThrob>() as FThrob;
+			mCoinThrob = CoinSprite.GetComponent<FThrob>();
 		}
 
 		if (CoinLabel != null)
 		{
-			mCoinPinball = CoinLabel.GetComponent<FPinballText>() as FPinballText;
+			mCoinPinball = CoinLabel.GetComponent<FPinballText>();
 		}
 	}
 

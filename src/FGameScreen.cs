@@ -208,8 +208,7 @@ public class FGameScreen : FScreen
 		else //paused
 		{
 			//health bar
-			float barSliderValue = Mathf.SmoothDamp(HealthBar.sliderValue, FApp.Hero.Health, ref mHealthBarVelocity, HealthBarDamping, float.PositiveInfinity, Time.deltaTime);
-			HealthBar.sliderValue = barSliderValue;
+			HealthBar.sliderValue = Mathf.SmoothDamp(HealthBar.sliderValue, FApp.Hero.Health, ref mHealthBarVelocity, HealthBarDamping, float.PositiveInfinity, Time.deltaTime);
 		}
 	}
 
@@ -221,8 +220,7 @@ public class FGameScreen : FScreen
 		}
 
 		//health bar
-		float barSliderValue = Mathf.SmoothDamp(HealthBar.sliderValue, FApp.Hero.Health, ref mHealthBarVelocity, HealthBarDamping, float.PositiveInfinity, Time.deltaTime);
-		HealthBar.sliderValue = barSliderValue;
+		HealthBar.sliderValue = Mathf.SmoothDamp(HealthBar.sliderValue, FApp.Hero.Health, ref mHealthBarVelocity, HealthBarDamping, float.PositiveInfinity, Time.deltaTime);
 
 		if (HealthBarText != null)
 		{

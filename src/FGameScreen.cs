@@ -536,7 +536,7 @@ public class FGameScreen : FScreen
 			}
 			catch
 			{
-				//don'float do anything on exception, file not available yet
+				//don't do anything on exception, file not available yet
 			}
 
 			yield return null;

@@ -13,7 +13,7 @@ public class FFPSGraph : MonoBehaviour
         this.mGraph = base.gameObject.AddComponent<LineRenderer>();
         this.mGraph.transform.localPosition = new Vector3(0f, 0f, 1f);
         this.mGraph.useWorldSpace = false;
-        this.mGraph.SetWidth(0.008f, 0.008f);
+        this.mGraph.SetWidth(cLineWidth, cLineWidth);
         this.mGraph.SetColors(this.cColor, this.cColor);
         Material material = Resources.Load("White", typeof(Material)) as Material;
         this.mGraph.material = material;

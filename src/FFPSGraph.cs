@@ -15,8 +15,7 @@ public class FFPSGraph : MonoBehaviour
         this.mGraph.useWorldSpace = false;
         this.mGraph.SetWidth(cLineWidth, cLineWidth);
         this.mGraph.SetColors(this.cColor, this.cColor);
-        Material material = Resources.Load("White", typeof(Material)) as Material;
-        this.mGraph.material = material;
+        this.mGraph.material = Resources.Load("White", typeof(Material)) as Material;
         this.mLastTime = Time.realtimeSinceStartup;
     }
 
@@ -24,8 +23,7 @@ public class FFPSGraph : MonoBehaviour
     {
         float frameTime = Time.realtimeSinceStartup - this.mLastTime;
         this.mLastTime = Time.realtimeSinceStartup;
-        float sample = frameTime;
-        this.mFrameTimes.Put(sample);
+        this.mFrameTimes.Put(frameTime);
         float maxTime = 0f;
         this.mGraph.SetVertexCount(this.mFrameTimes.Size);
         int index = 0;
@@ -35,7 +33,7 @@ public class FFPSGraph : MonoBehaviour
             {
                 maxTime = time;
             }
-            this.mGraph.SetPosition(index, new Vector3((float)index * 3f, time * 5000f, -1999f));
+            this.mGraph.SetPosition(index, new Vector3(index * 3f, time * 5000f, -1999f));
             index++;
         }
     }

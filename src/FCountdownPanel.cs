@@ -365,9 +365,7 @@ public class FCountdownPanel : FPanel
         }
         else
         {
-            string counts = seconds.ToString();
-
-            CountdownText.text = counts;
+            CountdownText.text = seconds.ToString();
         }
 
         CountdownText.transform.localScale = CountdownTextSuperSize;

@@ -118,8 +118,7 @@ public class FMainMenu : FScreen
 		{
 			if(FApp.QuestManager.CurrentQuest != null)
 			{
-				string txt = FUtil.BalancedWordWrap(FApp.QuestManager.CurrentQuest.ChapterName + ": " + FApp.QuestManager.CurrentQuest.VisibleName, 2);
-				CurrentQuest.text = txt;
+				CurrentQuest.text = FUtil.BalancedWordWrap(FApp.QuestManager.CurrentQuest.ChapterName + ": " + FApp.QuestManager.CurrentQuest.VisibleName, 2);
 			}
 			else
 			{

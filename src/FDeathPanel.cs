@@ -329,8 +329,7 @@ public class FDeathPanel : FPanel
 		{
 			if( mMode == Modes.Pause )
 			{
-				string  str = "[ff3232]Game Paused on Floor " + (FApp.Hero.FloorID + 1).ToString();
-				PauseText.text  = str;
+				PauseText.text  = "[ff3232]Game Paused on Floor " + (FApp.Hero.FloorID + 1).ToString();
 				DeathText.text  = string.Empty;
 			}
 			else

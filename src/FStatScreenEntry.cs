@@ -15,16 +15,16 @@ public class FStatScreenEntry : MonoBehaviour {
             Name.text = stat.VisibleName;
         }
         if(Text != null) {
-            string units = string.Empty;
+            string valueText = string.Empty;
             if(stat.PrependVisibleUnits && !string.IsNullOrEmpty(stat.VisibleUnits)) {
-                units = stat.VisibleUnits + " ";
+                valueText = stat.VisibleUnits + " ";
             }
-            stat.GetValue(ref units);
+            stat.GetValue(ref valueText);
             if(!stat.PrependVisibleUnits && !string.IsNullOrEmpty(stat.VisibleUnits)) {
-                units = units + " " + stat.VisibleUnits;
+                valueText = valueText + " " + stat.VisibleUnits;
             }
 
-            Text.text = units;
+            Text.text = valueText;
         }
         if(Icon != null) {
             UseIcon();

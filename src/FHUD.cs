@@ -321,10 +321,10 @@ public class FHUD : MonoBehaviour
 
     public void LoadLevel(string levelName)
     {
-        StartCoroutine(FApp.HUD.LoadLevel2(levelName));
+        StartCoroutine(FApp.HUD.LoadLevelCoroutine(levelName));
     }
 
-    public IEnumerator LoadLevel2(string levelName)
+    public IEnumerator LoadLevelCoroutine(string levelName)
     {
         FApp.HUD.AddScreen(FApp.HUD.LoadScreen, false, true);
 

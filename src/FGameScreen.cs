@@ -79,7 +79,7 @@ public class FGameScreen : FScreen
 	{
 		mOriginalHealthBarScale = HealthBar.gameObject.transform.localScale;
 
-		mHealthBarForeground = HealthBar.foreground.gameObject.GetComponent<UIFilledSprite>() as UIFilledSprite;
+		mHealthBarForeground = HealthBar.foreground.gameObject.GetComponent<UIFilledSprite>();
 		if (mHealthBarForeground != null)
 		{
 			mOriginalHealthBarColor = mHealthBarForeground.color;
@@ -106,17 +106,17 @@ public class FGameScreen : FScreen
 
 		if (MenuButton != null)
 		{
-			mMenuButtonCycleImage = MenuButton.GetComponentInChildren<FUICycleImage>() as FUICycleImage;
+			mMenuButtonCycleImage = MenuButton.GetComponentInChildren<FUICycleImage>();
 		}
 
 		if (CoinSprite != null)
 		{
-			mCoinThrob = CoinSprite.GetComponent<FThrob>() as FThrob;
+			mCoinThrob = CoinSprite.GetComponent<FThrob>();
 		}
 
 		if (CoinLabel != null)
 		{
-			mCoinPinball = CoinLabel.GetComponent<FPinballText>() as FPinballText;
+			mCoinPinball = CoinLabel.GetComponent<FPinballText>();
 		}
 	}
 
@@ -208,8 +208,7 @@ public class FGameScreen : FScreen
 		else //paused
 		{
 			//health bar
-			float barSliderValue = Mathf.SmoothDamp(HealthBar.sliderValue, FApp.Hero.Health, ref mHealthBarVelocity, HealthBarDamping, float.PositiveInfinity, Time.deltaTime);
-			HealthBar.sliderValue = barSliderValue;
+			HealthBar.sliderValue = Mathf.SmoothDamp(HealthBar.sliderValue, FApp.Hero.Health, ref mHealthBarVelocity, HealthBarDamping, float.PositiveInfinity, Time.deltaTime);
 		}
 	}
 
@@ -221,8 +220,7 @@ public class FGameScreen : FScreen
 		}
 
 		//health bar
-		float barSliderValue = Mathf.SmoothDamp(HealthBar.sliderValue, FApp.Hero.Health, ref mHealthBarVelocity, HealthBarDamping, float.PositiveInfinity, Time.deltaTime);
-		HealthBar.sliderValue = barSliderValue;
+		HealthBar.sliderValue = Mathf.SmoothDamp(HealthBar.sliderValue, FApp.Hero.Health, ref mHealthBarVelocity, HealthBarDamping, float.PositiveInfinity, Time.deltaTime);
 
 		if (HealthBarText != null)
 		{
@@ -538,7 +536,7 @@ public class FGameScreen : FScreen
 			}
 			catch
 			{
-				//don'float do anything on exception, file not available yet
+				//don't do anything on exception, file not available yet
 			}
 
 			yield return null;

@@ -84,29 +84,26 @@ public class FCamera : MonoBehaviour
 
     public void CalculateAdjustedFocusOffset()
     {
-        float single = 1.3333334f;
-        float single1 = 1.775f;
-        float single2 = (float)Screen.width / (float)Screen.height;
-        float single3 = (single2 - single) / (single1 - single);
-        float focusOffsetWide = (this.FocusOffsetWide.x - this.FocusOffset.x) * single3 + this.FocusOffset.x;
-        this.AdjustedFocusOffsetX = focusOffsetWide;
+        float narrowAspect = 1.3333334f;
+        float wideAspect = 1.775f;
+        float aspect = (float)Screen.width / Screen.height;
+        float wideBlend = (aspect - narrowAspect) / (wideAspect - narrowAspect);
+        this.AdjustedFocusOffsetX = (this.FocusOffsetWide.x - this.FocusOffset.x) * wideBlend + this.FocusOffset.x;
     }
 
     private Vector3 NearestPoint(Vector3 lineStart, Vector3 lineEnd, Vector3 point)
     {
-        Vector3 vector3 = Vector3.Normalize(lineEnd - lineStart);
-        float single = Vector3.Dot(point - lineStart, vector3) / Vector3.Dot(vector3, vector3);
-        Vector3 vector31 = lineStart + single * vector3;
-        return vector31;
+        Vector3 direction = Vector3.Normalize(lineEnd - lineStart);
+        float distanceAlong = Vector3.Dot(point - lineStart, direction) / Vector3.Dot(direction, direction);
+        return lineStart + distanceAlong * direction;
     }
 
     private Vector3 NearestPointStrict(Vector3 lineStart, Vector3 lineEnd, Vector3 point)
     {
-        Vector3 vector3 = lineEnd - lineStart;
-        Vector3 vector31 = Vector3.Normalize(vector3);
-        float single = Vector3.Dot(point - lineStart, vector31) / Vector3.Dot(vector31, vector31);
-        Vector3 vector32 = lineStart + Mathf.Clamp(single, 0f, Vector3.Magnitude(vector3)) * vector31;
-        return vector32;
+        Vector3 line = lineEnd - lineStart;
+        Vector3 direction = Vector3.Normalize(line);
+        float distanceAlong = Vector3.Dot(point - lineStart, direction) / Vector3.Dot(direction, direction);
+        return lineStart + Mathf.Clamp(distanceAlong, 0f, Vector3.Magnitude(line)) * direction;
     }
 
     public void TurnOnInterpolateBoth(float damping)

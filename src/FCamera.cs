@@ -120,27 +120,27 @@ public class FCamera : MonoBehaviour
 
     public void FindMinMaxX()
     {
-        GameObject gameObject = GameObject.Find("ElevatorRight");
-        if (gameObject != null)
+        GameObject elevatorObject = GameObject.Find("ElevatorRight");
+        if (elevatorObject != null)
         {
             float cameraXOffset = 0f;
-            FElevator component = gameObject.GetComponent<FElevator>();
-            if (component != null)
+            FElevator elevator = elevatorObject.GetComponent<FElevator>();
+            if (elevator != null)
             {
-                cameraXOffset = component.CameraXOffset;
+                cameraXOffset = elevator.CameraXOffset;
             }
-            this.mMaximumX = gameObject.transform.position.x - cameraXOffset;
+            this.mMaximumX = elevatorObject.transform.position.x - cameraXOffset;
         }
-        gameObject = GameObject.Find("ElevatorLeft");
-        if (gameObject != null)
+        elevatorObject = GameObject.Find("ElevatorLeft");
+        if (elevatorObject != null)
         {
-            float single = 0f;
-            FElevator fElevator = gameObject.GetComponent<FElevator>();
-            if (fElevator != null)
+            float cameraXOffset = 0f;
+            FElevator elevator = elevatorObject.GetComponent<FElevator>();
+            if (elevator != null)
             {
-                single = fElevator.CameraXOffset;
+                cameraXOffset = elevator.CameraXOffset;
             }
-            this.mMinimumX = gameObject.transform.position.x + single;
+            this.mMinimumX = elevatorObject.transform.position.x + cameraXOffset;
         }
     }
 

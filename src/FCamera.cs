@@ -154,7 +154,7 @@ public class FCamera : MonoBehaviour
         {
             return;
         }
-        float single = Time.deltaTime;
+        float deltaTime = Time.deltaTime;
         this.mDesiredPosition = this.FocusObject.transform.position;
         if (FApp.World.Hero.HorizontalDirection.x >= 0f)
         {
@@ -173,46 +173,46 @@ public class FCamera : MonoBehaviour
             Camera.main.orthographicSize = this.OrthoSize;
             return;
         }
-        float orthographicSize = Camera.main.orthographicSize - this.OrthoSize;
-        if (Mathf.Abs(orthographicSize) > FUtil.Epsilon)
+        float orthoSizeDifference = Camera.main.orthographicSize - this.OrthoSize;
+        if (Mathf.Abs(orthoSizeDifference) > FUtil.Epsilon)
         {
-            if (orthographicSize >= 0f)
+            if (orthoSizeDifference >= 0f)
             {
-                Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, this.OrthoSize, ref this.mSmoothOrthoVelocity, this.OrthoInDamping, float.PositiveInfinity, single);
+                Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, this.OrthoSize, ref this.mSmoothOrthoVelocity, this.OrthoInDamping, float.PositiveInfinity, deltaTime);
             }
             else
             {
-                Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, this.OrthoSize, ref this.mSmoothOrthoVelocity, this.OrthoOutDamping, float.PositiveInfinity, single);
+                Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, this.OrthoSize, ref this.mSmoothOrthoVelocity, this.OrthoOutDamping, float.PositiveInfinity, deltaTime);
             }
         }
         if (this.mInterpolateBoth)
         {
-            Vector3 vector31 = Vector3.SmoothDamp(base.transform.position, this.mDesiredPosition, ref this.mSmoothDampVelocity, this.mInterpolateBothDamping, float.PositiveInfinity, single);
-            if (vector31.x < this.mMinimumX)
+            Vector3 newPosition = Vector3.SmoothDamp(base.transform.position, this.mDesiredPosition, ref this.mSmoothDampVelocity, this.mInterpolateBothDamping, float.PositiveInfinity, deltaTime);
+            if (newPosition.x < this.mMinimumX)
             {
-                vector31.x = this.mMinimumX;
+                newPosition.x = this.mMinimumX;
             }
-            else if (vector31.x > this.mMaximumX)
+            else if (newPosition.x > this.mMaximumX)
             {
-                vector31.x = this.mMaximumX;
+                newPosition.x = this.mMaximumX;
             }
-            base.transform.position = vector31;
+            base.transform.position = newPosition;
         }
         else
         {
-            float single2 = Mathf.SmoothDamp(base.transform.position.x, this.mDesiredPosition.x, ref this.mSmoothDampVelocity.x, this.HorizontalDamping, float.PositiveInfinity, single);
-            if (single2 < this.mMinimumX)
+            float newX = Mathf.SmoothDamp(base.transform.position.x, this.mDesiredPosition.x, ref this.mSmoothDampVelocity.x, this.HorizontalDamping, float.PositiveInfinity, deltaTime);
+            if (newX < this.mMinimumX)
             {
-                single2 = this.mMinimumX;
+                newX = this.mMinimumX;
             }
-            else if (single2 > this.mMaximumX)
+            else if (newX > this.mMaximumX)
             {
-                single2 = this.mMaximumX;
+                newX = this.mMaximumX;
             }
-            float mDesiredPosition = base.transform.position.y;
+            float newY = base.transform.position.y;
             if (this.InterpolateY)
             {
-                mDesiredPosition = Mathf.SmoothDamp(base.transform.position.y, this.mDesiredPosition.y, ref this.mSmoothDampVelocity.y, this.VerticalDamping, float.PositiveInfinity, single);
+                newY = Mathf.SmoothDamp(base.transform.position.y, this.mDesiredPosition.y, ref this.mSmoothDampVelocity.y, this.VerticalDamping, float.PositiveInfinity, deltaTime);
             }
             else
             {
@@ -227,17 +227,17 @@ public class FCamera : MonoBehaviour
                 }
                 if (floorID >= 0)
                 {
-                    FFloor item = FApp.World.Floors[floorID];
-                    this.mDesiredPosition.y = item.Elevation;
+                    FFloor floor = FApp.World.Floors[floorID];
+                    this.mDesiredPosition.y = floor.Elevation;
                     this.mDesiredPosition.y = this.mDesiredPosition.y + this.FocusOffset.y;
-                    mDesiredPosition = Mathf.SmoothDamp(base.transform.position.y, this.mDesiredPosition.y, ref this.mSmoothDampVelocity.y, this.FloorChangeDamping, float.PositiveInfinity, single);
+                    newY = Mathf.SmoothDamp(base.transform.position.y, this.mDesiredPosition.y, ref this.mSmoothDampVelocity.y, this.FloorChangeDamping, float.PositiveInfinity, deltaTime);
                 }
                 else
                 {
-                    mDesiredPosition = Mathf.SmoothDamp(base.transform.position.y, this.FocusOffset.y, ref this.mSmoothDampVelocity.y, this.VerticalDamping, float.PositiveInfinity, single);
+                    newY = Mathf.SmoothDamp(base.transform.position.y, this.FocusOffset.y, ref this.mSmoothDampVelocity.y, this.VerticalDamping, float.PositiveInfinity, deltaTime);
                 }
             }
-            base.transform.position = new Vector3(single2, mDesiredPosition, this.mDesiredPosition.z);
+            base.transform.position = new Vector3(newX, newY, this.mDesiredPosition.z);
         }
     }
 
@@ -247,8 +247,8 @@ public class FCamera : MonoBehaviour
         {
             return;
         }
-        float single = Time.deltaTime;
-        this.mScratchPoint1 = Vector3.SmoothDamp(base.transform.position, FApp.HUD.GameScreen.Announcement.CameraPosition, ref this.mSmoothDampVelocity, FApp.HUD.GameScreen.Announcement.PositionDamping, float.PositiveInfinity, single);
+        float deltaTime = Time.deltaTime;
+        this.mScratchPoint1 = Vector3.SmoothDamp(base.transform.position, FApp.HUD.GameScreen.Announcement.CameraPosition, ref this.mSmoothDampVelocity, FApp.HUD.GameScreen.Announcement.PositionDamping, float.PositiveInfinity, deltaTime);
         if (this.mScratchPoint1.x < this.mMinimumX)
         {
             this.mScratchPoint1.x = this.mMinimumX;
@@ -258,21 +258,21 @@ public class FCamera : MonoBehaviour
             this.mScratchPoint1.x = this.mMaximumX;
         }
         base.transform.position = this.mScratchPoint1;
-        Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, FApp.HUD.GameScreen.Announcement.OrthoSize, ref this.mSmoothOrthoVelocity, FApp.HUD.GameScreen.Announcement.OrthoDamping, float.PositiveInfinity, single);
+        Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, FApp.HUD.GameScreen.Announcement.OrthoSize, ref this.mSmoothOrthoVelocity, FApp.HUD.GameScreen.Announcement.OrthoDamping, float.PositiveInfinity, deltaTime);
     }
 
     public bool IsAtDesiredPosition(float epsilon, bool evaluateZ = false)
     {
-        Vector3 vector3 = this.mDesiredPosition - base.transform.position;
-        if (Mathf.Abs(vector3.x) > epsilon)
+        Vector3 offset = this.mDesiredPosition - base.transform.position;
+        if (Mathf.Abs(offset.x) > epsilon)
         {
             return false;
         }
-        if (Mathf.Abs(vector3.y) > epsilon)
+        if (Mathf.Abs(offset.y) > epsilon)
         {
             return false;
         }
-        if (evaluateZ && Mathf.Abs(vector3.z) > epsilon)
+        if (evaluateZ && Mathf.Abs(offset.z) > epsilon)
         {
             return false;
         }

@@ -217,7 +217,7 @@ public class FCamera : MonoBehaviour
             else
             {
                 int floorID = -1;
-                if (this.FocusObject == (FApp.Hero as Component).gameObject)
+                if (this.FocusObject == FApp.Hero.gameObject)
                 {
                     floorID = FApp.World.Hero.FloorID;
                 }

@@ -204,8 +204,7 @@ public class FProjectile : MonoBehaviour
     public virtual void KillSelf()
     {
 
-        bool released = FObjectManager.ReleaseObject(gameObject);
-        if (!released)
+        if (!FObjectManager.ReleaseObject(gameObject))
         {
             Destroy(gameObject);
         }
@@ -255,9 +254,7 @@ public class FProjectile : MonoBehaviour
                     child.GetComponent<Renderer>().enabled = false;
             }
 
-            float duration = system.duration;
-
-            yield return new WaitForSeconds(duration);
+            yield return new WaitForSeconds(system.duration);
             FObjectManager.ReleaseObject(particle);
         }
         else
@@ -297,8 +294,7 @@ public class FProjectile : MonoBehaviour
                         if (Mathf.Sign(hero.HorizontalDirection.x) != Mathf.Sign(mTargetVector.x))
                         {
                             // the hero's stun velocity is along his run: HeroStunVelocity pushes him back whichever way he faces
-                            Vector3 v = HeroStunVelocity;
-                            hero.QueueStun(HeroStunTime, false, true, v);
+                            hero.QueueStun(HeroStunTime, false, true, HeroStunVelocity);
                         }
 
                     }

@@ -15,8 +15,7 @@ public class FPart
     public static FPart CreateFromXml(XmlElement root)
     {
         FPart part = new FPart();
-        bool b = part.LoadXml(root);
-        if (!b) {
+        if (!part.LoadXml(root)) {
             return null;
         }
         return part;

@@ -49,8 +49,7 @@ public class FHeroManager
     		}
     		
     		FHeroDefinition def = new FHeroDefinition();
-    		bool b = def.LoadXml(child as XmlElement);
-    		if (b) {
+    		if (def.LoadXml(child as XmlElement)) {
     		    if (Heroes.ContainsKey(def.Name)) {
     		        Debug.LogError("Duplicate Hero name: " + def.Name + " in Heroes.xml.");
     		        continue;

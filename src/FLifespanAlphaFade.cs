@@ -38,9 +38,7 @@ public class FLifespanAlphaFade : MonoBehaviour {
 
       case FadeState.Fade: {
         if (mTimeLeft <= 0.0f) {
-          bool returned = FObjectManager.ReleaseObject(gameObject);
-
-          if (!returned) {
+          if (!FObjectManager.ReleaseObject(gameObject)) {
             Object.Destroy(gameObject);
           } else {
             mFadeState = FadeState.Done;

@@ -127,8 +127,7 @@ public class FMobController : MonoBehaviour {
 
         Vector3 rayStart = pos + new Vector3(0f, mColliderYOffset + 0.1f, 0f);
         const float cMaxCastDist = 11f;
-        bool hitSomething = FUtil.SphereCastWithoutTriggers(rayStart, Vector3.down, 0.5f, out hitInfo, cMaxCastDist, mask);
-        if (hitSomething)
+        if (FUtil.SphereCastWithoutTriggers(rayStart, Vector3.down, 0.5f, out hitInfo, cMaxCastDist, mask))
         {
             groundedHeight = hitInfo.point.y - mColliderYOffset;
             groundedNormal = hitInfo.normal;
@@ -153,8 +152,7 @@ public class FMobController : MonoBehaviour {
 
         Vector3 rayStart = pos + new Vector3(0f, mColliderYOffset + 0.1f, 0f);
         const float cMaxRayCastDist = 11f;
-        bool hitSomething = FUtil.RaycastWithoutTriggers(rayStart, Vector3.down, out hitInfo, cMaxRayCastDist, mask);
-		if ( hitSomething ) {
+		if ( FUtil.RaycastWithoutTriggers(rayStart, Vector3.down, out hitInfo, cMaxRayCastDist, mask) ) {
             groundedHeight = hitInfo.point.y - mColliderYOffset;
 			groundedNormal = hitInfo.normal;
 			return true;
@@ -182,9 +180,7 @@ public class FMobController : MonoBehaviour {
 		Vector3 groundedNormal;
 
             // query the ground from that height for our collider off that height rather than our actual position
-			bool didGround = GetGroundedHeight( rayStart, out groundedHeight, out groundedNormal );
-
-		if ( didGround ) {
+		if ( GetGroundedHeight( rayStart, out groundedHeight, out groundedNormal ) ) {
 			mGroundedHeight = groundedHeight;
 			mGroundedNormal = groundedNormal;
 			mGroundedHeightValid = true;

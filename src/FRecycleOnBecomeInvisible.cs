@@ -8,8 +8,7 @@ public class FRecycleOnBecomeInvisible : MonoBehaviour
 {
     void OnBecameInvisible()
     {
-        bool result = FObjectManager.ReleaseObject(this.gameObject);
-        if(!result)
+        if(!FObjectManager.ReleaseObject(this.gameObject))
         {
             Destroy(this.gameObject);
         }

@@ -147,13 +147,11 @@ public class FSimpleSpriteAnim : ScriptableObject
 
     public int GetFrameForWrappedTime( float wrappedTime )
     {
-        int frame = (int)( wrappedTime * mRecipTotalTime * NumFrames ) % NumFrames;
-        return frame;
+        return (int)( wrappedTime * mRecipTotalTime * NumFrames ) % NumFrames;
     }
 
     public float GetWrappedTime( float unwrappedTime )
     {
-        float wrappedTime = unwrappedTime % mTotalTime;
-        return wrappedTime;
+        return unwrappedTime % mTotalTime;
     }
 }

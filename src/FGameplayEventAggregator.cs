@@ -99,7 +99,7 @@ public class FGameplayEventAggregator : MonoBehaviour
         }
         if (this.CompleteCount > 0)
         {
-            this.mProgress = (float)(this.mOriginalCount - this.mObjects.Count) / (float)this.CompleteCount;
+            this.mProgress = (float)(this.mOriginalCount - this.mObjects.Count) / this.CompleteCount;
         }
     }
 

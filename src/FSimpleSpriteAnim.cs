@@ -59,11 +59,11 @@ public class FSimpleSpriteAnim : ScriptableObject
                     FramesPerRow = texture.width/FrameSizeX;
                 }
 
-                mFrameSizeU = (float)FrameSizeX/(float)texture.width;
-                mFrameSizeV = (float)FrameSizeY/(float)texture.height;
+                mFrameSizeU = (float)FrameSizeX/texture.width;
+                mFrameSizeV = (float)FrameSizeY/texture.height;
 
-                mStartU = (float)StartPixelX/(float)texture.width;
-                mStartV = 1.0f - (float)StartPixelY/(float)texture.height;
+                mStartU = (float)StartPixelX/texture.width;
+                mStartV = 1.0f - (float)StartPixelY/texture.height;
             }
             else
             {

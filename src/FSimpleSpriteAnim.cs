@@ -36,7 +36,7 @@ public class FSimpleSpriteAnim : ScriptableObject
         {
             return;
         }
-        if( FramesPerSecond < 0.0001f )
+        if( FramesPerSecond < FUtil.Epsilon )
         {
             if( NumFrames != 1 )
             {

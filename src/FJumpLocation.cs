@@ -31,20 +31,20 @@ public class FJumpLocation
 		mLocationPos = Location.transform.position;
 		Location.SetActive(false);
 
-		FMobController mob2 = mob.GetComponent<FMobController>();
+		FMobController mobController = mob.GetComponent<FMobController>();
 		
 		if (LeftTarget != null)
 		{
 			mLeftTargetPos = LeftTarget.transform.position;
 			LeftTarget.SetActive(false);
 			
-			if (GroundTargets == true && mob2)
+			if (GroundTargets == true && mobController)
 			{
-				float z;
+				float groundedHeight;
 				Vector3 normal;
-				if (mob2.GetGroundedHeight(mLeftTargetPos, out z, out normal))
+				if (mobController.GetGroundedHeight(mLeftTargetPos, out groundedHeight, out normal))
 				{
-					mLeftTargetPos.y = z;
+					mLeftTargetPos.y = groundedHeight;
 				}
 			}
 		}
@@ -54,13 +54,13 @@ public class FJumpLocation
 			mRightTargetPos = RightTarget.transform.position;
 			RightTarget.SetActive(false);
 
-			if (GroundTargets == true && mob2)
+			if (GroundTargets == true && mobController)
 			{
-				float z;
+				float groundedHeight;
 				Vector3 normal;
-				if (mob2.GetGroundedHeight(mRightTargetPos, out z, out normal))
+				if (mobController.GetGroundedHeight(mRightTargetPos, out groundedHeight, out normal))
 				{
-					mRightTargetPos.y = z;
+					mRightTargetPos.y = groundedHeight;
 				}
 			}
 		}

@@ -116,10 +116,10 @@ public class FHeroManager
     
     public FHeroDefinition GetHeroByPrevID(int id)
     {
-        int nextID = id - 1;
-        if (nextID < 0) {
-            nextID = NumberHeroes - 1;
+        int prevID = id - 1;
+        if (prevID < 0) {
+            prevID = NumberHeroes - 1;
         }
-        return GetHeroByID(nextID);
+        return GetHeroByID(prevID);
     }
 }

@@ -74,7 +74,7 @@ public class FHeroActionFly : FHeroAction
             
         mDirection = mGoal - mHero.transform.position;
         mDirection.z = 0.0f;
-        float d1 = mDirection.magnitude;
+        float distanceToGoal = mDirection.magnitude;
         mDirection.Normalize();
         
         mVelocity += mHero.FlyAcceleration * deltaTime;
@@ -86,9 +86,9 @@ public class FHeroActionFly : FHeroAction
         // check if movement puts us past where we want to go
         mTempVector = mGoal - (mHero.transform.position + mDirection);
         mTempVector.z = 0.0f;
-        float d2 = mTempVector.magnitude;
+        float distanceAfterMove = mTempVector.magnitude;
         
-        if (d2 > d1) {
+        if (distanceAfterMove > distanceToGoal) {
             mHero.SetMovementAmount(Vector3.zero);
         } else {
             mHero.SetMovementAmount(mDirection);

@@ -33,25 +33,25 @@ public class FBossEvent : MonoBehaviour
 		SpawnObjects(HealthEvents[newHealth]);
 	}
 
-	protected void SpawnObjects(FBossEventEntryList e)
+	protected void SpawnObjects(FBossEventEntryList entries)
 	{
-		for(int i = 0; i < e.Pairs.Length; ++i)
+		for(int i = 0; i < entries.Pairs.Length; ++i)
 		{
 			// get it from reserve or instantiate a clone
-			GameObject obj = FObjectManager.GetObject(e.Pairs[i].Prefab.name);
-			if(obj == null)
+			GameObject spawned = FObjectManager.GetObject(entries.Pairs[i].Prefab.name);
+			if(spawned == null)
 			{
-				obj = (GameObject)Instantiate(e.Pairs[i].Prefab);
-				if(obj == null)
+				spawned = (GameObject)Instantiate(entries.Pairs[i].Prefab);
+				if(spawned == null)
 					return;
 			}
 
-			obj.transform.position = e.Pairs[i].Position.position;
+			spawned.transform.position = entries.Pairs[i].Position.position;
 
-			FMobController controller = obj.GetComponent<FMobController>();
+			FMobController controller = spawned.GetComponent<FMobController>();
 			if(controller != null)
 			{
-				controller.GroundAtStart = e.Pairs[i].GroundAtStart;
+				controller.GroundAtStart = entries.Pairs[i].GroundAtStart;
 			}
 		}
 	}

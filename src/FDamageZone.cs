@@ -57,10 +57,10 @@ public class FDamageZone : MonoBehaviour
             // Spawner!
             if ((gameObject.transform.parent != null) && (gameObject.transform.parent.transform.parent != null))
             {
-                FSpawner Spawner = gameObject.transform.parent.transform.parent.GetComponent<FSpawner>();
-                if (Spawner != null)
+                FSpawner spawner = gameObject.transform.parent.transform.parent.GetComponent<FSpawner>();
+                if (spawner != null)
                 {
-                    Spawner.Release();
+                    spawner.Release();
                     return;
                 }
             }

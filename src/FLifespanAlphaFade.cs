@@ -14,8 +14,8 @@ public class FLifespanAlphaFade : MonoBehaviour {
   protected FadeState mFadeState;
 
   void Start() {
-    FObjectManagerEventHandler managedObject = FObjectManager.GetEventHandler(gameObject);
-    managedObject.GetObject += OnGetObject;
+    FObjectManagerEventHandler eventHandler = FObjectManager.GetEventHandler(gameObject);
+    eventHandler.GetObject += OnGetObject;
     OnGetObject();
   }
 

@@ -65,8 +65,7 @@ public class FSimpleSprite : MonoBehaviour
 
         if(MobMode)
         {
-            FWorld w = FApp.World;
-            if(w != null)
+            if(FApp.World != null)
             {
                 delta *= FApp.World.MobTimeFactor;
             }

@@ -172,11 +172,11 @@ public class FCollectable : MonoBehaviour
         particle.transform.localScale = new Vector3( scale, scale, scale );
 
         // Back to the pool once it has played
-        FLifespanAlphaFade lasp = particle.GetComponent< FLifespanAlphaFade >();
-        if ( lasp == null )
+        FLifespanAlphaFade lifespanFade = particle.GetComponent< FLifespanAlphaFade >();
+        if ( lifespanFade == null )
         {
-            lasp = particle.AddComponent< FLifespanAlphaFade >();
-            lasp.FadeTime = 0;
+            lifespanFade = particle.AddComponent< FLifespanAlphaFade >();
+            lifespanFade.FadeTime = 0;
         }
     }
 }

@@ -63,23 +63,23 @@ public class FObjectManager : MonoBehaviour
 	/// Gives an object back to the pool: raises its ReleaseObject event, deactivates it and puts it back under the pool.
 	/// False if the object did not come from the pool.
 	/// </summary>
-	public static bool ReleaseObject(GameObject obj)
+	public static bool ReleaseObject(GameObject go)
 	{
 		FObjectManager manager = FApp.ObjectManager;
 		Pool pool;
-		if (manager == null || obj == null || !manager.mOwners.TryGetValue(obj, out pool))
+		if (manager == null || go == null || !manager.mOwners.TryGetValue(go, out pool))
 		{
 			return false;
 		}
-		if (pool.Free.Contains(obj))
+		if (pool.Free.Contains(go))
 		{
 			return true;
 		}
 
-		GetEventHandler(obj).OnReleaseObject();
-		obj.SetActive(false);
-		obj.transform.parent = manager.transform;
-		pool.Free.Add(obj);
+		GetEventHandler(go).OnReleaseObject();
+		go.SetActive(false);
+		go.transform.parent = manager.transform;
+		pool.Free.Add(go);
 		return true;
 	}
 
@@ -103,12 +103,12 @@ public class FObjectManager : MonoBehaviour
 	/// <summary>
 	/// The event handler of an object (added if it has none yet).
 	/// </summary>
-	public static FObjectManagerEventHandler GetEventHandler(GameObject obj)
+	public static FObjectManagerEventHandler GetEventHandler(GameObject go)
 	{
-		FObjectManagerEventHandler handler = obj.GetComponent<FObjectManagerEventHandler>();
+		FObjectManagerEventHandler handler = go.GetComponent<FObjectManagerEventHandler>();
 		if (handler == null)
 		{
-			handler = obj.AddComponent<FObjectManagerEventHandler>();
+			handler = go.AddComponent<FObjectManagerEventHandler>();
 		}
 		return handler;
 	}
@@ -168,16 +168,16 @@ public class FObjectManager : MonoBehaviour
 			manager.CreateCopy(pool);
 		}
 
-		GameObject obj = pool.Free[pool.Free.Count - 1];
+		GameObject copy = pool.Free[pool.Free.Count - 1];
 		pool.Free.RemoveAt(pool.Free.Count - 1);
-		obj.name = pool.Name;
+		copy.name = pool.Name;
 		if (position.HasValue)
 		{
-			obj.transform.position = position.Value;
+			copy.transform.position = position.Value;
 		}
-		obj.SetActive(true);
-		GetEventHandler(obj).OnGetObject();
-		return obj;
+		copy.SetActive(true);
+		GetEventHandler(copy).OnGetObject();
+		return copy;
 	}
 
 	protected void Add(string name, GameObject prefab, int count)
@@ -198,12 +198,12 @@ public class FObjectManager : MonoBehaviour
 
 	protected void CreateCopy(Pool pool)
 	{
-		GameObject obj = Instantiate(pool.Prefab) as GameObject;
-		obj.name = pool.Name;
-		GetEventHandler(obj);
-		obj.SetActive(false);
-		obj.transform.parent = transform;
-		mOwners.Add(obj, pool);
-		pool.Free.Add(obj);
+		GameObject copy = Instantiate(pool.Prefab) as GameObject;
+		copy.name = pool.Name;
+		GetEventHandler(copy);
+		copy.SetActive(false);
+		copy.transform.parent = transform;
+		mOwners.Add(copy, pool);
+		pool.Free.Add(copy);
 	}
 }

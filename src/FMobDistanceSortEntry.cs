@@ -5,9 +5,9 @@ public class FMobDistanceSortEntry
 	public FMob		Mob;
 	public float	Distance;
 	
-	public FMobDistanceSortEntry(FMob m, float d)
+	public FMobDistanceSortEntry(FMob mob, float distance)
 	{
-		Mob			= m;
-		Distance	= d;
+		Mob			= mob;
+		Distance	= distance;
 	}
 }

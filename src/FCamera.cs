@@ -84,29 +84,26 @@ public class FCamera : MonoBehaviour
 
     public void CalculateAdjustedFocusOffset()
     {
-        float single = 1.3333334f;
-        float single1 = 1.775f;
-        float single2 = (float)Screen.width / (float)Screen.height;
-        float single3 = (single2 - single) / (single1 - single);
-        float focusOffsetWide = (this.FocusOffsetWide.x - this.FocusOffset.x) * single3 + this.FocusOffset.x;
-        this.AdjustedFocusOffsetX = focusOffsetWide;
+        float narrowAspect = 1.3333334f;
+        float wideAspect = 1.775f;
+        float aspect = (float)Screen.width / Screen.height;
+        float wideBlend = (aspect - narrowAspect) / (wideAspect - narrowAspect);
+        this.AdjustedFocusOffsetX = (this.FocusOffsetWide.x - this.FocusOffset.x) * wideBlend + this.FocusOffset.x;
     }
 
     private Vector3 NearestPoint(Vector3 lineStart, Vector3 lineEnd, Vector3 point)
     {
-        Vector3 vector3 = Vector3.Normalize(lineEnd - lineStart);
-        float single = Vector3.Dot(point - lineStart, vector3) / Vector3.Dot(vector3, vector3);
-        Vector3 vector31 = lineStart + single * vector3;
-        return vector31;
+        Vector3 direction = Vector3.Normalize(lineEnd - lineStart);
+        float distanceAlong = Vector3.Dot(point - lineStart, direction) / Vector3.Dot(direction, direction);
+        return lineStart + distanceAlong * direction;
     }
 
     private Vector3 NearestPointStrict(Vector3 lineStart, Vector3 lineEnd, Vector3 point)
     {
-        Vector3 vector3 = lineEnd - lineStart;
-        Vector3 vector31 = Vector3.Normalize(vector3);
-        float single = Vector3.Dot(point - lineStart, vector31) / Vector3.Dot(vector31, vector31);
-        Vector3 vector32 = lineStart + Mathf.Clamp(single, 0f, Vector3.Magnitude(vector3)) * vector31;
-        return vector32;
+        Vector3 line = lineEnd - lineStart;
+        Vector3 direction = Vector3.Normalize(line);
+        float distanceAlong = Vector3.Dot(point - lineStart, direction) / Vector3.Dot(direction, direction);
+        return lineStart + Mathf.Clamp(distanceAlong, 0f, Vector3.Magnitude(line)) * direction;
     }
 
     public void TurnOnInterpolateBoth(float damping)
@@ -123,27 +120,27 @@ public class FCamera : MonoBehaviour
 
     public void FindMinMaxX()
     {
-        GameObject gameObject = GameObject.Find("ElevatorRight");
-        if (gameObject != null)
+        GameObject elevatorObject = GameObject.Find("ElevatorRight");
+        if (elevatorObject != null)
         {
             float cameraXOffset = 0f;
-            FElevator component = gameObject.GetComponent<FElevator>();
-            if (component != null)
+            FElevator elevator = elevatorObject.GetComponent<FElevator>();
+            if (elevator != null)
             {
-                cameraXOffset = component.CameraXOffset;
+                cameraXOffset = elevator.CameraXOffset;
             }
-            this.mMaximumX = gameObject.transform.position.x - cameraXOffset;
+            this.mMaximumX = elevatorObject.transform.position.x - cameraXOffset;
         }
-        gameObject = GameObject.Find("ElevatorLeft");
-        if (gameObject != null)
+        elevatorObject = GameObject.Find("ElevatorLeft");
+        if (elevatorObject != null)
         {
-            float single = 0f;
-            FElevator fElevator = gameObject.GetComponent<FElevator>();
-            if (fElevator != null)
+            float cameraXOffset = 0f;
+            FElevator elevator = elevatorObject.GetComponent<FElevator>();
+            if (elevator != null)
             {
-                single = fElevator.CameraXOffset;
+                cameraXOffset = elevator.CameraXOffset;
             }
-            this.mMinimumX = gameObject.transform.position.x + single;
+            this.mMinimumX = elevatorObject.transform.position.x + cameraXOffset;
         }
     }
 
@@ -157,7 +154,7 @@ public class FCamera : MonoBehaviour
         {
             return;
         }
-        float single = Time.deltaTime;
+        float deltaTime = Time.deltaTime;
         this.mDesiredPosition = this.FocusObject.transform.position;
         if (FApp.World.Hero.HorizontalDirection.x >= 0f)
         {
@@ -176,51 +173,51 @@ public class FCamera : MonoBehaviour
             Camera.main.orthographicSize = this.OrthoSize;
             return;
         }
-        float orthographicSize = Camera.main.orthographicSize - this.OrthoSize;
-        if (Mathf.Abs(orthographicSize) > FUtil.Epsilon)
+        float orthoSizeDifference = Camera.main.orthographicSize - this.OrthoSize;
+        if (Mathf.Abs(orthoSizeDifference) > FUtil.Epsilon)
         {
-            if (orthographicSize >= 0f)
+            if (orthoSizeDifference >= 0f)
             {
-                Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, this.OrthoSize, ref this.mSmoothOrthoVelocity, this.OrthoInDamping, float.PositiveInfinity, single);
+                Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, this.OrthoSize, ref this.mSmoothOrthoVelocity, this.OrthoInDamping, float.PositiveInfinity, deltaTime);
             }
             else
             {
-                Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, this.OrthoSize, ref this.mSmoothOrthoVelocity, this.OrthoOutDamping, float.PositiveInfinity, single);
+                Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, this.OrthoSize, ref this.mSmoothOrthoVelocity, this.OrthoOutDamping, float.PositiveInfinity, deltaTime);
             }
         }
         if (this.mInterpolateBoth)
         {
-            Vector3 vector31 = Vector3.SmoothDamp(base.transform.position, this.mDesiredPosition, ref this.mSmoothDampVelocity, this.mInterpolateBothDamping, float.PositiveInfinity, single);
-            if (vector31.x < this.mMinimumX)
+            Vector3 newPosition = Vector3.SmoothDamp(base.transform.position, this.mDesiredPosition, ref this.mSmoothDampVelocity, this.mInterpolateBothDamping, float.PositiveInfinity, deltaTime);
+            if (newPosition.x < this.mMinimumX)
             {
-                vector31.x = this.mMinimumX;
+                newPosition.x = this.mMinimumX;
             }
-            else if (vector31.x > this.mMaximumX)
+            else if (newPosition.x > this.mMaximumX)
             {
-                vector31.x = this.mMaximumX;
+                newPosition.x = this.mMaximumX;
             }
-            base.transform.position = vector31;
+            base.transform.position = newPosition;
         }
         else
         {
-            float single2 = Mathf.SmoothDamp(base.transform.position.x, this.mDesiredPosition.x, ref this.mSmoothDampVelocity.x, this.HorizontalDamping, float.PositiveInfinity, single);
-            if (single2 < this.mMinimumX)
+            float newX = Mathf.SmoothDamp(base.transform.position.x, this.mDesiredPosition.x, ref this.mSmoothDampVelocity.x, this.HorizontalDamping, float.PositiveInfinity, deltaTime);
+            if (newX < this.mMinimumX)
             {
-                single2 = this.mMinimumX;
+                newX = this.mMinimumX;
             }
-            else if (single2 > this.mMaximumX)
+            else if (newX > this.mMaximumX)
             {
-                single2 = this.mMaximumX;
+                newX = this.mMaximumX;
             }
-            float mDesiredPosition = base.transform.position.y;
+            float newY = base.transform.position.y;
             if (this.InterpolateY)
             {
-                mDesiredPosition = Mathf.SmoothDamp(base.transform.position.y, this.mDesiredPosition.y, ref this.mSmoothDampVelocity.y, this.VerticalDamping, float.PositiveInfinity, single);
+                newY = Mathf.SmoothDamp(base.transform.position.y, this.mDesiredPosition.y, ref this.mSmoothDampVelocity.y, this.VerticalDamping, float.PositiveInfinity, deltaTime);
             }
             else
             {
                 int floorID = -1;
-                if (this.FocusObject == (FApp.Hero as Component).gameObject)
+                if (this.FocusObject == FApp.Hero.gameObject)
                 {
                     floorID = FApp.World.Hero.FloorID;
                 }
@@ -230,17 +227,17 @@ public class FCamera : MonoBehaviour
                 }
                 if (floorID >= 0)
                 {
-                    FFloor item = FApp.World.Floors[floorID];
-                    this.mDesiredPosition.y = item.Elevation;
+                    FFloor floor = FApp.World.Floors[floorID];
+                    this.mDesiredPosition.y = floor.Elevation;
                     this.mDesiredPosition.y = this.mDesiredPosition.y + this.FocusOffset.y;
-                    mDesiredPosition = Mathf.SmoothDamp(base.transform.position.y, this.mDesiredPosition.y, ref this.mSmoothDampVelocity.y, this.FloorChangeDamping, float.PositiveInfinity, single);
+                    newY = Mathf.SmoothDamp(base.transform.position.y, this.mDesiredPosition.y, ref this.mSmoothDampVelocity.y, this.FloorChangeDamping, float.PositiveInfinity, deltaTime);
                 }
                 else
                 {
-                    mDesiredPosition = Mathf.SmoothDamp(base.transform.position.y, this.FocusOffset.y, ref this.mSmoothDampVelocity.y, this.VerticalDamping, float.PositiveInfinity, single);
+                    newY = Mathf.SmoothDamp(base.transform.position.y, this.FocusOffset.y, ref this.mSmoothDampVelocity.y, this.VerticalDamping, float.PositiveInfinity, deltaTime);
                 }
             }
-            base.transform.position = new Vector3(single2, mDesiredPosition, this.mDesiredPosition.z);
+            base.transform.position = new Vector3(newX, newY, this.mDesiredPosition.z);
         }
     }
 
@@ -250,8 +247,8 @@ public class FCamera : MonoBehaviour
         {
             return;
         }
-        float single = Time.deltaTime;
-        this.mScratchPoint1 = Vector3.SmoothDamp(base.transform.position, FApp.HUD.GameScreen.Announcement.CameraPosition, ref this.mSmoothDampVelocity, FApp.HUD.GameScreen.Announcement.PositionDamping, float.PositiveInfinity, single);
+        float deltaTime = Time.deltaTime;
+        this.mScratchPoint1 = Vector3.SmoothDamp(base.transform.position, FApp.HUD.GameScreen.Announcement.CameraPosition, ref this.mSmoothDampVelocity, FApp.HUD.GameScreen.Announcement.PositionDamping, float.PositiveInfinity, deltaTime);
         if (this.mScratchPoint1.x < this.mMinimumX)
         {
             this.mScratchPoint1.x = this.mMinimumX;
@@ -261,21 +258,21 @@ public class FCamera : MonoBehaviour
             this.mScratchPoint1.x = this.mMaximumX;
         }
         base.transform.position = this.mScratchPoint1;
-        Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, FApp.HUD.GameScreen.Announcement.OrthoSize, ref this.mSmoothOrthoVelocity, FApp.HUD.GameScreen.Announcement.OrthoDamping, float.PositiveInfinity, single);
+        Camera.main.orthographicSize = Mathf.SmoothDamp(Camera.main.orthographicSize, FApp.HUD.GameScreen.Announcement.OrthoSize, ref this.mSmoothOrthoVelocity, FApp.HUD.GameScreen.Announcement.OrthoDamping, float.PositiveInfinity, deltaTime);
     }
 
     public bool IsAtDesiredPosition(float epsilon, bool evaluateZ = false)
     {
-        Vector3 vector3 = this.mDesiredPosition - base.transform.position;
-        if (Mathf.Abs(vector3.x) > epsilon)
+        Vector3 offset = this.mDesiredPosition - base.transform.position;
+        if (Mathf.Abs(offset.x) > epsilon)
         {
             return false;
         }
-        if (Mathf.Abs(vector3.y) > epsilon)
+        if (Mathf.Abs(offset.y) > epsilon)
         {
             return false;
         }
-        if (evaluateZ && Mathf.Abs(vector3.z) > epsilon)
+        if (evaluateZ && Mathf.Abs(offset.z) > epsilon)
         {
             return false;
         }

@@ -49,8 +49,7 @@ public class FHeroManager
     		}
     		
     		FHeroDefinition def = new FHeroDefinition();
-    		bool b = def.LoadXml(child as XmlElement);
-    		if (b) {
+    		if (def.LoadXml(child as XmlElement)) {
     		    if (Heroes.ContainsKey(def.Name)) {
     		        Debug.LogError("Duplicate Hero name: " + def.Name + " in Heroes.xml.");
     		        continue;
@@ -117,10 +116,10 @@ public class FHeroManager
     
     public FHeroDefinition GetHeroByPrevID(int id)
     {
-        int nextID = id - 1;
-        if (nextID < 0) {
-            nextID = NumberHeroes - 1;
+        int prevID = id - 1;
+        if (prevID < 0) {
+            prevID = NumberHeroes - 1;
         }
-        return GetHeroByID(nextID);
+        return GetHeroByID(prevID);
     }
 }

@@ -36,7 +36,7 @@ public class FSimpleSpriteAnim : ScriptableObject
         {
             return;
         }
-        if( FramesPerSecond < 0.0001f )
+        if( FramesPerSecond < FUtil.Epsilon )
         {
             if( NumFrames != 1 )
             {
@@ -59,11 +59,11 @@ public class FSimpleSpriteAnim : ScriptableObject
                     FramesPerRow = texture.width/FrameSizeX;
                 }
 
-                mFrameSizeU = (float)FrameSizeX/(float)texture.width;
-                mFrameSizeV = (float)FrameSizeY/(float)texture.height;
+                mFrameSizeU = (float)FrameSizeX/texture.width;
+                mFrameSizeV = (float)FrameSizeY/texture.height;
 
-                mStartU = (float)StartPixelX/(float)texture.width;
-                mStartV = 1.0f - (float)StartPixelY/(float)texture.height;
+                mStartU = (float)StartPixelX/texture.width;
+                mStartV = 1.0f - (float)StartPixelY/texture.height;
             }
             else
             {
@@ -147,13 +147,11 @@ public class FSimpleSpriteAnim : ScriptableObject
 
     public int GetFrameForWrappedTime( float wrappedTime )
     {
-        int frame = (int)( wrappedTime * mRecipTotalTime * NumFrames ) % NumFrames;
-        return frame;
+        return (int)( wrappedTime * mRecipTotalTime * NumFrames ) % NumFrames;
     }
 
     public float GetWrappedTime( float unwrappedTime )
     {
-        float wrappedTime = unwrappedTime % mTotalTime;
-        return wrappedTime;
+        return unwrappedTime % mTotalTime;
     }
 }

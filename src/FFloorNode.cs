@@ -60,8 +60,7 @@ public abstract class FFloorNode
 		int RequirementCount = Requirements.Count;
 		for (int RequirementIndex = 0; RequirementIndex < RequirementCount; ++RequirementIndex)
 		{
-			bool Fulfilled = Requirements[RequirementIndex].Evaluate();
-			if (!Fulfilled)
+			if (!Requirements[RequirementIndex].Evaluate())
 			{
 				return false;
 			}
@@ -162,8 +161,7 @@ public abstract class FFloorNode
 			{
 				continue;
 			}
-			bool ParseResult = ParseXmlElement(ChildElement);
-			if (ParseResult)
+			if (ParseXmlElement(ChildElement))
 			{
 				continue;
 			}
@@ -239,9 +237,7 @@ public class FFloorNodeRoom : FFloorNode
 		base.LoadXml(root);
 
 		RoomInfo = new FRoomInfo();
-		bool Success = RoomInfo.LoadXml(root);
-	
-		return Success;
+		return RoomInfo.LoadXml(root);
 	}
 
 	protected override void EvaluateOnce(List<FRoomInfo> resultRooms)
@@ -290,8 +286,7 @@ public abstract class FFloorNodeList : FFloorNode
 		XmlElement element
 		)
 	{
-		bool SuperSuccess = base.ParseXmlElement(element);
-		if (SuperSuccess)
+		if (base.ParseXmlElement(element))
 		{
 			return true;
 		}
@@ -879,8 +874,7 @@ public class FFloorRequirement
 		{
 			return null;
 		}
-		bool Success = Result.LoadXml(element);
-		if (!Success)
+		if (!Result.LoadXml(element))
 		{
 			return null;
 		}
@@ -895,8 +889,7 @@ public class FFloorRequirement
 
 		if (Type == "InLevel")
 		{
-			FFloorRequirement Result = new FFloorRequirementInLevel();
-			return Result;
+			return new FFloorRequirementInLevel();
 		}
 		if (Type == "NotInLevel")
 		{
@@ -906,8 +899,7 @@ public class FFloorRequirement
 		}
 		if (Type == "InPreviousFloors")
 		{
-			FFloorRequirement Result = new FFloorRequirementInPreviousFloors();
-			return Result;
+			return new FFloorRequirementInPreviousFloors();
 		}
 		if (Type == "NotInPreviousFloors")
 		{
@@ -917,8 +909,7 @@ public class FFloorRequirement
 		}
 		if (Type == "InPreviousRooms")
 		{
-			FFloorRequirement Result = new FFloorRequirementInPreviousRooms();
-			return Result;
+			return new FFloorRequirementInPreviousRooms();
 		}
 		if (Type == "NotInPreviousRooms")
 		{
@@ -928,73 +919,62 @@ public class FFloorRequirement
 		}
 		if (Type == "Direction")
 		{
-			FFloorRequirement Result = new FFloorRequirementDirection();
-			return Result;
+			return new FFloorRequirementDirection();
 		}
 		if (Type == "FloorIndexGreaterThanOrEqualTo")
 		{
-			FFloorRequirement Result = new FFloorRequirementFloorIndex();
-			return Result;
+			return new FFloorRequirementFloorIndex();
 		}
 		if (Type == "FloorIndexLessThan")
 		{
-			FFloorRequirement Result = new FFloorRequirementFloorIndex()
+			return new FFloorRequirementFloorIndex()
 			{
 				Negate = true
 			};
-			return Result;
 		}
 		if (Type == "FirstGameTutorial")
 		{
-			FFloorRequirement Result = new FFloorRequirementFirstGameTutorial();
-			return Result;
+			return new FFloorRequirementFirstGameTutorial();
 		}
 		if (Type == "NotFirstGameTutorial")
 		{
-			FFloorRequirement Result = new FFloorRequirementFirstGameTutorial()
+			return new FFloorRequirementFirstGameTutorial()
 			{
 				Negate = true
 			};
-			return Result;
 		}
 		if (Type == "PlayerDataKey")
 		{
-			FFloorRequirement Result = new FFloorRequirementPlayerDataKey();
-			return Result;
+			return new FFloorRequirementPlayerDataKey();
 		}
 		if (Type == "NotPlayerDataKey")
 		{
-			FFloorRequirement Result = new FFloorRequirementPlayerDataKey()
+			return new FFloorRequirementPlayerDataKey()
 			{
 				Negate = true
 			};
-			return Result;
 		}
 		if (Type == "QuestState")
 		{
-			FFloorRequirement Result = new FFloorRequirementQuestState();
-			return Result;
+			return new FFloorRequirementQuestState();
 		}
 		if (Type == "NotQuestState")
 		{
-			FFloorRequirement Result = new FFloorRequirementQuestState()
+			return new FFloorRequirementQuestState()
 			{
 				Negate = true
 			};
-			return Result;
 		}
 		if (Type == "QuestTaskState")
 		{
-			FFloorRequirement Result = new FFloorRequirementQuestTaskState();
-			return Result;
+			return new FFloorRequirementQuestTaskState();
 		}
 		if (Type == "NotQuestTaskState")
 		{
-			FFloorRequirement Result = new FFloorRequirementQuestTaskState()
+			return new FFloorRequirementQuestTaskState()
 			{
 				Negate = true
 			};
-			return Result;
 		}
 
 		Debug.LogError("Unknown floor requirement: " + Type);
@@ -1092,8 +1072,7 @@ public class FFloorRequirementInPreviousFloors : FFloorRequirement
 
 	public override bool LoadXml(XmlElement root)
 	{
-		bool Success = base.LoadXml(root);
-		if (!Success)
+		if (!base.LoadXml(root))
 		{
 			return false;
 		}
@@ -1144,8 +1123,7 @@ public class FFloorRequirementInPreviousRooms : FFloorRequirement
 
 	public override bool LoadXml(XmlElement root)
 	{
-		bool Success = base.LoadXml(root);
-		if (!Success)
+		if (!base.LoadXml(root))
 		{
 			return false;
 		}
@@ -1359,8 +1337,7 @@ public class FFloorRequirementQuestState : FFloorRequirement
 
 	public override bool LoadXml(XmlElement root)
 	{
-		bool Success = base.LoadXml(root);
-		if (!Success)
+		if (!base.LoadXml(root))
 		{
 			return false;
 		}
@@ -1435,8 +1412,7 @@ public class FFloorRequirementQuestTaskState : FFloorRequirement
 
 	public override bool LoadXml(XmlElement root)
 	{
-		bool Success = base.LoadXml(root);
-		if (!Success)
+		if (!base.LoadXml(root))
 		{
 			return false;
 		}

@@ -51,8 +51,7 @@ public abstract class FLootNode {
     // check all the requirements
     int requirementCount = Requirements.Count;
     for (int i = 0;i < requirementCount;i++) {
-      bool requirementValid = Requirements[i].Evaluate();
-      if (!requirementValid) {
+      if (!Requirements[i].Evaluate()) {
         // early exit
         return false;
       }
@@ -119,7 +118,7 @@ public abstract class FLootNode {
     foreach (XmlNode childNode in root.ChildNodes) {
       // ignore non-element nodes
       if (childNode.NodeType != XmlNodeType.Element) {
-        continue;;
+        continue;
       }
       XmlElement childElement = childNode as XmlElement;
       if (childElement == null) {
@@ -213,8 +212,7 @@ public abstract class FLootNodeList : FLootNode {
   }
 
   protected override bool ParseXmlElement(XmlElement element) {
-    bool derivedClassVal = base.ParseXmlElement(element);
-    if (derivedClassVal) {
+    if (base.ParseXmlElement(element)) {
       return true;
     }
 

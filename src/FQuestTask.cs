@@ -206,7 +206,7 @@ public class FQuestTask
                             "LifetimeFloors", FBucketer.Bucket("QuestGameCount", FApp.StatManager.GetIntCounter("LifetimeFloors")),
                             "LifetimeCards", FBucketer.Bucket("QuestGameCount", FApp.StatManager.GetIntCounter("LifetimeCards")));
                         FGoogleAnalytics.TrackEvent("Quest", "QuestTaskComplete", Name, 
-                                                    (int)UnityEngine.Mathf.RoundToInt(this.Quest.GameTimeMinutes));
+                                                    UnityEngine.Mathf.RoundToInt(this.Quest.GameTimeMinutes));
                     }
 
                     try
@@ -349,23 +349,23 @@ public class FQuestTask
         }
     }
 
-    protected void GetCountsInt(ref int c, ref int mc)
+    protected void GetCountsInt(ref int count, ref int maxCount)
     {
-        c = 0; mc = 0;
+        count = 0; maxCount = 0;
         for (int i = 0; i < mStats.Count; i++)
         {
-            c += mStats[i].GetCountInt();
-            mc += mStats[i].GetMaxCountInt();
+            count += mStats[i].GetCountInt();
+            maxCount += mStats[i].GetMaxCountInt();
         }
     }
 
-    protected void GetCountsFloat(ref float c, ref float mc)
+    protected void GetCountsFloat(ref float count, ref float maxCount)
     {
-        c = 0; mc = 0;
+        count = 0; maxCount = 0;
         for (int i = 0; i < mStats.Count; i++)
         {
-            c += mStats[i].GetCountFloat();
-            mc += mStats[i].GetMaxCountFloat();
+            count += mStats[i].GetCountFloat();
+            maxCount += mStats[i].GetMaxCountFloat();
         }
     }
 

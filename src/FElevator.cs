@@ -312,11 +312,11 @@ public class FElevator: MonoBehaviour
 		}
 	}
 	
-	private void CalculateMovement(Vector3 p1, Vector3 p2, float travelTime)
+	private void CalculateMovement(Vector3 startPoint, Vector3 endPoint, float travelTime)
 	{
-		mStartPoint = p1;
-		mEndPoint = p2;
-		mMovementVector = p2 - p1;
+		mStartPoint = startPoint;
+		mEndPoint = endPoint;
+		mMovementVector = endPoint - startPoint;
 		mMovementVector.z = 0;
 		float dist = mMovementVector.magnitude;
 		mMovementVector.Normalize();
@@ -332,27 +332,27 @@ public class FElevator: MonoBehaviour
 	private void SpawnBonusLoot()
 	{
 		string upgradeName = FApp.HUD.GameScreen.ElevatorPanel.Result;
-		FUpgrade u = FApp.UpgradeManager.GetUpgrade(upgradeName);
+		FUpgrade upgrade = FApp.UpgradeManager.GetUpgrade(upgradeName);
 		
-		if(u == null)
+		if(upgrade == null)
 		{
 			return;
 		}
 
-		Vector3 p = FApp.Hero.gameObject.transform.position + BonusLootOffset;
-		Vector3 v;
+		Vector3 spawnPoint = FApp.Hero.gameObject.transform.position + BonusLootOffset;
+		Vector3 spawnDirection;
 
 		if(BonusLootOffset.x < 0)
 		{
-			v = Vector3.left;
+			spawnDirection = Vector3.left;
 		}
 		else
 		{
-			v = Vector3.right;
+			spawnDirection = Vector3.right;
 		}
 		
-		FApp.Hero.ApplyUpgrade(u, p, v, FApp.Hero.FloorID + 1);
-		FApp.Hero.TrackBonus(u.Name);
+		FApp.Hero.ApplyUpgrade(upgrade, spawnPoint, spawnDirection, FApp.Hero.FloorID + 1);
+		FApp.Hero.TrackBonus(upgrade.Name);
 	}
 	
 	private void LeaveElevator()

@@ -17,8 +17,7 @@ public class FFloorDescription
 	public bool LoadXml( XmlElement xmlRoot )
 	{
 		Name = xmlRoot.GetAttribute( "Name" ); // "Lava"
-		bool result = Root.LoadXml( xmlRoot ); // recursively load children
-		return result;
+		return Root.LoadXml( xmlRoot ); // recursively load children
 	}
 
 	public void PostLoadRooms()

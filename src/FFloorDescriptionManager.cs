@@ -39,17 +39,16 @@ public class FFloorDescriptionManager
 					{
 						continue;
 					}
-					FFloorNameSet floorDescription = new FFloorNameSet();
-					bool ok = floorDescription.LoadXml( child as XmlElement );
-					if ( ok )
+					FFloorNameSet nameSet = new FFloorNameSet();
+					if ( nameSet.LoadXml( child as XmlElement ) )
 					{
-						if ( NameSets.ContainsKey( floorDescription.Name ) )
+						if ( NameSets.ContainsKey( nameSet.Name ) )
 						{
-							Debug.LogError( "Duplicate floor NameSet name: " + floorDescription.Name );
+							Debug.LogError( "Duplicate floor NameSet name: " + nameSet.Name );
 						}
 						else
 						{
-							NameSets.Add( floorDescription.Name, floorDescription );
+							NameSets.Add( nameSet.Name, nameSet );
 						}
 					}
 					else
@@ -112,8 +111,7 @@ public class FFloorDescriptionManager
 				continue;
 			}
 			FFloorDescription floorDescription = new FFloorDescription();
-			bool ok = floorDescription.LoadXml( child as XmlElement );
-			if ( ok )
+			if ( floorDescription.LoadXml( child as XmlElement ) )
 			{
 				if ( FloorDescriptions.ContainsKey( floorDescription.Name ) )
 				{

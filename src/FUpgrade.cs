@@ -189,33 +189,29 @@ public class FUpgrade
     //---------------------------------------------------------
     private string ParsePrereqNode(XmlElement root)
     {
-        string name = root.GetAttribute("Name");
-
-        return name;
+        return root.GetAttribute("Name");
     }
 
     //---------------------------------------------------------
     private string ParseHeroNode(XmlElement root)
     {
-        string hero = root.GetAttribute("Name");
-
-        return hero;
+        return root.GetAttribute("Name");
     }
 
     //---------------------------------------------------------
-    public void LinkPrereq(FUpgradeManager um)
+    public void LinkPrereq(FUpgradeManager upgradeManager)
     {
         if (mPrereqNames.Count <= 0)
             return;
 
         foreach (string prereq in mPrereqNames)
         {
-            FUpgrade u = um.GetUpgrade(prereq);
+            FUpgrade prereqUpgrade = upgradeManager.GetUpgrade(prereq);
 
-            if (u != null)
+            if (prereqUpgrade != null)
             {
-                mPrereqs.Add(u);
-                u.Children.Add(this);
+                mPrereqs.Add(prereqUpgrade);
+                prereqUpgrade.Children.Add(this);
             }
             else
                 Debug.LogError("Invalid prereq (" + prereq + ") on upgrade: " + mName);
@@ -326,11 +322,11 @@ public class FUpgrade
     }
 
     //---------------------------------------------------------
-    public bool HasAncestor(FUpgrade u)
+    public bool HasAncestor(FUpgrade ancestor)
     {
         for (int i = 0; i < mPrereqs.Count; i++)
         {
-            if (mPrereqs[i] == u || mPrereqs[i].HasAncestor(u))
+            if (mPrereqs[i] == ancestor || mPrereqs[i].HasAncestor(ancestor))
                 return true;
         }
 

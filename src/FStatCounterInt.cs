@@ -16,13 +16,13 @@ public class FStatCounterInt : FStat
 	public int Count
 	{
 		get { return mCount; }
-		set { mCount = (int)value; }
+		set { mCount = value; }
 	}
 
 	public int MaxCount
 	{
 		get { return mMaxCount; }
-		set { mMaxCount = (int)value; }
+		set { mMaxCount = value; }
 	}
 
 	public bool MaxOnly

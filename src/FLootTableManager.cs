@@ -41,8 +41,7 @@ public class FLootTable
 	public bool LoadXml(XmlElement xmlRoot)
 	{
 		Name = xmlRoot.GetAttribute("Name");
-		bool success = Root.LoadXml(xmlRoot);
-		return success;
+		return Root.LoadXml(xmlRoot);
 	}
 }
 
@@ -93,8 +92,8 @@ public class FLootTableManager
 		
 		try
 		{
-			TextAsset xd = Resources.Load(filename, typeof(TextAsset)) as TextAsset;
-			xml.LoadXml(xd.text);
+			TextAsset textAsset = Resources.Load(filename, typeof(TextAsset)) as TextAsset;
+			xml.LoadXml(textAsset.text);
 			XmlElement root = xml.DocumentElement;
 			if(root == null)
 			{
@@ -121,17 +120,16 @@ public class FLootTableManager
 			if(childNode.NodeType != XmlNodeType.Element)
 				continue;
 			
-			FLootTable slt = new FLootTable();
-			bool thisSuccess = slt.LoadXml((childNode as XmlElement));
-			if(thisSuccess)
+			FLootTable lootTable = new FLootTable();
+			if(lootTable.LoadXml((childNode as XmlElement)))
 			{
-				if(LootTables.ContainsKey(slt.Name))
+				if(LootTables.ContainsKey(lootTable.Name))
 				{
-					Debug.LogError("Duplicate loot table name: " + slt.Name);
+					Debug.LogError("Duplicate loot table name: " + lootTable.Name);
 					continue;
 				}
 				
-				LootTables.Add(slt.Name, slt);
+				LootTables.Add(lootTable.Name, lootTable);
 			}
 			else
 			{
@@ -149,9 +147,9 @@ public class FLootTableManager
 	{
 		if(name == null)
 			return null;
-		FLootTable val = null;
-		if(LootTables.TryGetValue(name, out val))
-			return val;		
+		FLootTable lootTable = null;
+		if(LootTables.TryGetValue(name, out lootTable))
+			return lootTable;		
 		return null;
 	}
 

@@ -13,7 +13,7 @@ public class FBoostManager
 
 	public static FBoostManager CreateFromXmlFile(string filename)
 	{
-		FBoostManager d = new FBoostManager();
+		FBoostManager manager = new FBoostManager();
 		XmlDocument xmlDoc = new XmlDocument();
 		try
 		{
@@ -26,14 +26,14 @@ public class FBoostManager
 			}
 			else
 			{
-				d.LoadXml(eltRoot);
+				manager.LoadXml(eltRoot);
 			}
 		}
 		catch
 		{
 			Debug.LogError("Failed during load of Boosts file.");
 		}
-		return d;
+		return manager;
 	}
 
 	public bool LoadXml(XmlElement root)
@@ -49,8 +49,7 @@ public class FBoostManager
 				continue;
 			}
 			FBoost boost = new FBoost();
-			bool success = boost.LoadXml(xmlNode as XmlElement);
-			if (success)
+			if (boost.LoadXml(xmlNode as XmlElement))
 			{
 				if (mBoosts.ContainsKey(boost.Name))
 				{
@@ -72,10 +71,10 @@ public class FBoostManager
 
 	public FBoost GetBoost(string name)
 	{
-		FBoost d = null;
-		if (mBoosts.TryGetValue(name, out d))
+		FBoost boost = null;
+		if (mBoosts.TryGetValue(name, out boost))
 		{
-			return d;
+			return boost;
 		}
 		return null;
 	}

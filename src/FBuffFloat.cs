@@ -31,29 +31,29 @@ public class FBuffFloat
 		return mValue < mBaseValue;
 	}
 
-	public bool IsEqualToBase(float epsilon = 1e-4f)
+	public bool IsEqualToBase(float epsilon = FUtil.Epsilon)
 	{
 		return Mathf.Abs(mValue - mBaseValue) < epsilon;
 	}
 
-	public void Init(GameObject o, float b, float min, float max)
+	public void Init(GameObject owner, float baseValue, float min, float max)
 	{
-		mOwner = o;
-		mBaseValue = b;
-		mValue = b;
-		mLastValue = b;
+		mOwner = owner;
+		mBaseValue = baseValue;
+		mValue = baseValue;
+		mLastValue = baseValue;
 		mMinValue = min;
 		mMaxValue = max;
 
 		mBuffs = new List<FBuffInstance>();
 	}
 
-	public bool AddBuff(FBuffInstance b)
+	public bool AddBuff(FBuffInstance buff)
 	{
 		// NOTE:  Need to handle the ceil buff...Order is important!!!
-		if(b.Op == FBuffEffect.Op.cCeil || b.Op == FBuffEffect.Op.cFloor)
+		if(buff.Op == FBuffEffect.Op.cCeil || buff.Op == FBuffEffect.Op.cFloor)
 		{
-			mBuffs.Add(b);
+			mBuffs.Add(buff);
 		}
 		else
 		{
@@ -65,29 +65,29 @@ public class FBuffFloat
 					break;
 			}
 			if(ceilIndex >= mBuffs.Count)
-				mBuffs.Add(b);
+				mBuffs.Add(buff);
 			else
-				mBuffs.Insert(ceilIndex, b);
+				mBuffs.Insert(ceilIndex, buff);
 		}
 
-		b.Apply(mOwner);
+		buff.Apply(mOwner);
 
 		return true;
 	}
 
-	public bool HasBuff(FBuff b)
+	public bool HasBuff(FBuff buff)
 	{
 		for(int i = 0; i < mBuffs.Count; ++i)
 		{
-			if(mBuffs[i].Name == b.Name)
+			if(mBuffs[i].Name == buff.Name)
 				return true;
 		}
 		return false;
 	}
 
-	public bool RemoveBuff(FBuff b)
+	public bool RemoveBuff(FBuff buff)
 	{
-		return RemoveBuff(b.Name);
+		return RemoveBuff(buff.Name);
 	}
 
 	public bool RemoveBuff(string name)

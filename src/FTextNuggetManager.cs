@@ -69,11 +69,11 @@ public class FTextNuggetManager
     /// <returns>The manager, even if loading failed.</returns>
     public static FTextNuggetManager CreateFromXmlFile( string filename )
     {
-        FTextNuggetManager tnm = new FTextNuggetManager();
+        FTextNuggetManager manager = new FTextNuggetManager();
 
-        tnm.LoadXml( filename );
+        manager.LoadXml( filename );
 
-        return tnm;
+        return manager;
     }
 
 
@@ -125,9 +125,7 @@ public class FTextNuggetManager
 
             FTextNugget nugget = new FTextNugget();
 
-            bool ok = nugget.LoadXml( child as XmlElement );
-
-            if ( ok )
+            if ( nugget.LoadXml( child as XmlElement ) )
             {
                 mNuggets.Add( nugget );
             }
@@ -142,11 +140,11 @@ public class FTextNuggetManager
 
     //-----------------------------------------------------------------------------
 
-    public void GetNuggets( FTextNugget.Categories c, List< FTextNugget > list )
+    public void GetNuggets( FTextNugget.Categories category, List< FTextNugget > list )
     {
         for ( int i = 0; i < mNuggets.Count; ++i )
         {
-            if ( mNuggets[ i ].Category == c )
+            if ( mNuggets[ i ].Category == category )
             {
                 list.Add( mNuggets[ i ] );
             }

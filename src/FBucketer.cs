@@ -21,13 +21,13 @@ public class FBucketInfo
 
 			if(elem.Name == "Threshold")
 			{
-				float val = 0.0f;
-				if(float.TryParse(elem.GetAttribute("Value"), NumberStyles.Float, CultureInfo.InvariantCulture, out val)== false)
+				float threshold = 0.0f;
+				if(float.TryParse(elem.GetAttribute("Value"), NumberStyles.Float, CultureInfo.InvariantCulture, out threshold)== false)
 				{
 					Debug.LogError("invalid bucket threshold value");
 					continue;
 				}
-				Thresholds.Add(val);
+				Thresholds.Add(threshold);
 			}
 			else if(elem.Name == "Thresholds")
 			{
@@ -39,12 +39,12 @@ public class FBucketInfo
 				if(float.TryParse(elem.GetAttribute("End"), NumberStyles.Float, CultureInfo.InvariantCulture, out end)== false)
 					continue;
 
-				float incre = 0.0f;
-				if(float.TryParse(elem.GetAttribute("Increment"), NumberStyles.Float, CultureInfo.InvariantCulture, out incre)== false)
+				float increment = 0.0f;
+				if(float.TryParse(elem.GetAttribute("Increment"), NumberStyles.Float, CultureInfo.InvariantCulture, out increment)== false)
 					continue;
 
-				for(int i = 0; start + i * incre <= end; ++i)
-					Thresholds.Add(start + i * incre);
+				for(int i = 0; start + i * increment <= end; ++i)
+					Thresholds.Add(start + i * increment);
 			}
 		}
 
@@ -57,24 +57,24 @@ public class FBucketInfo
 		return true;
 	}
 
-	public int IndexOfFirstAbove(float val)
+	public int IndexOfFirstAbove(float value)
 	{
 		int n = Thresholds.Count;
 		for(int i = 0; i < n-1; ++i)
 		{
-			if(val < Thresholds[i])
+			if(value < Thresholds[i])
 				return i;
 		}
 
-		if(val <= Thresholds[n-1])
+		if(value <= Thresholds[n-1])
 			return n-1;
 
 		return n;
 	}
 
-	public string Bucket(float val)
+	public string Bucket(float value)
 	{
-		int index = IndexOfFirstAbove(val);
+		int index = IndexOfFirstAbove(value);
 		if(index == 0)
 			return "< " + Thresholds[0];
 		if(index >= Thresholds.Count)
@@ -95,8 +95,8 @@ public class FBucketer
 		doc.XmlResolver = null;
 		try
 		{
-			TextAsset ta = (TextAsset)Resources.Load(filename, typeof(TextAsset));
-			doc.LoadXml (ta.text);
+			TextAsset textAsset = (TextAsset)Resources.Load(filename, typeof(TextAsset));
+			doc.LoadXml (textAsset.text);
 			XmlElement root = doc.DocumentElement;
 			if(root == null)
 			{
@@ -118,8 +118,7 @@ public class FBucketer
 					continue;
 
 				FBucketInfo info = new FBucketInfo();
-				bool success = info.LoadXml(elem);
-				if(success == false)
+				if(info.LoadXml(elem) == false)
 					continue;
 
 				mBucketInfos.Add(name, info);
@@ -131,12 +130,12 @@ public class FBucketer
 		}
 	}
 
-	public static string Bucket(string bucketInfoName, float val)
+	public static string Bucket(string bucketInfoName, float value)
 	{
-		FBucketInfo bi;
-		if(mBucketInfos.TryGetValue(bucketInfoName, out bi) == false)
+		FBucketInfo bucketInfo;
+		if(mBucketInfos.TryGetValue(bucketInfoName, out bucketInfo) == false)
 			return null;
 
-		return bi.Bucket(val);
+		return bucketInfo.Bucket(value);
 	}
 }

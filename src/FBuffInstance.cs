@@ -39,22 +39,22 @@ public class FBuffInstance
 		mTimed = false;
 	}
 
-	public FBuffInstance(string name, float val, FBuffEffect.Op op)
+	public FBuffInstance(string name, float value, FBuffEffect.Op op)
 	{
-		Init (name, val, op);
+		Init (name, value, op);
 	}
 
-	public virtual void Init(string name, float val, FBuffEffect.Op op)
+	public virtual void Init(string name, float value, FBuffEffect.Op op)
 	{
 		mName = name;
-		mValue = val;
+		mValue = value;
 		mOp = op;
 		mState = BuffState.cNone;
 	}
 
-	public void SetTimer(float v)
+	public void SetTimer(float time)
 	{
-		mTimer = v;
+		mTimer = time;
 		mTimed = true;
 	}
 

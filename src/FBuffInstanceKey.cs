@@ -11,9 +11,9 @@ public class FBuffInstanceKey : FBuffInstance
 
 	}
 
-	public FBuffInstanceKey(string name, float val, FBuffEffect.Op op, KeyCode key, bool activeWhileDown, bool activeWhileUp)
+	public FBuffInstanceKey(string name, float value, FBuffEffect.Op op, KeyCode key, bool activeWhileDown, bool activeWhileUp)
 	{
-		Init(name, val, op, key, activeWhileDown, activeWhileUp);
+		Init(name, value, op, key, activeWhileDown, activeWhileUp);
 	}
 
 	public KeyCode Key
@@ -34,9 +34,9 @@ public class FBuffInstanceKey : FBuffInstance
 		set	{ mActiveWhileUp = value; }
 	}
 
-	public virtual void Init(string name, float val, FBuffEffect.Op op, KeyCode key, bool activeWhileDown, bool activeWhileUp)
+	public virtual void Init(string name, float value, FBuffEffect.Op op, KeyCode key, bool activeWhileDown, bool activeWhileUp)
 	{
-		base.Init(name, val, op);
+		base.Init(name, value, op);
 		mKey = key;
 		mActiveWhileDown = activeWhileDown;
 		mActiveWhileUp = activeWhileUp;

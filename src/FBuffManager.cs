@@ -38,51 +38,50 @@ public class FBuffManager
     public bool LoadXml(XmlElement root)
     {
         mBuffs = new Dictionary<string, FBuff>();
-        int num = 0;
-        bool flag = true;
+        int nextID = 0;
+        bool allGood = true;
         foreach (XmlNode childNode in root.ChildNodes)
         {
             if (childNode.NodeType != XmlNodeType.Element)
             {
                 continue;
             }
-            FBuff fBuff = new FBuff();
-            bool flag1 = fBuff.LoadXml(childNode as XmlElement);
-            if (!flag1)
+            FBuff buff = new FBuff();
+            if (!buff.LoadXml(childNode as XmlElement))
             {
-                flag = false;
+                allGood = false;
             }
-            else if (mBuffs.ContainsKey(fBuff.Name))
+            else if (mBuffs.ContainsKey(buff.Name))
             {
-                Debug.LogError(string.Concat("Duplicate Buff name: ", fBuff.Name));
+                Debug.LogError(string.Concat("Duplicate Buff name: ", buff.Name));
             }
             else
             {
-                fBuff.ID = num;
-                num++;
-                mBuffs.Add(fBuff.Name, fBuff);
+                buff.ID = nextID;
+                nextID++;
+                mBuffs.Add(buff.Name, buff);
             }
         }
-        return flag;
+        return allGood;
     }
 
     public FBuff GetBuff(string name)
     {
-        FBuff fBuff = null;
-        if (mBuffs.TryGetValue(name, out fBuff))
+        FBuff buff = null;
+        if (mBuffs.TryGetValue(name, out buff))
         {
-            return fBuff;
+            return buff;
         }
         return null;
     }
 
     public FBuff GetBuff(int id)
     {
-        foreach (KeyValuePair<string, FBuff> mBuff in mBuffs)
+        foreach (KeyValuePair<string, FBuff> entry in mBuffs)
         {
-            if (mBuff.Value.ID == id)
+            if (entry.Value.ID == id)
             {
-                return mBuff.Value;
+                return entry.Value;
             }
         }
         return null;

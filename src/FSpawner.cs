@@ -72,8 +72,7 @@ public class FSpawner : MonoBehaviour
             collectable.StopAllCoroutines();
         }
 
-        bool released = FObjectManager.ReleaseObject( Instance );
-        if( !released )
+        if( !FObjectManager.ReleaseObject( Instance ) )
         {
             GameObject.Destroy( Instance );
         }

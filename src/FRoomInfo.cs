@@ -25,17 +25,17 @@ public class FRoomInfo
         foreach(XmlNode node in root.ChildNodes)
         {
             if(node.NodeType != XmlNodeType.Element) continue;
-            XmlElement e = node as XmlElement;
+            XmlElement element = node as XmlElement;
             
-            if(e.Name == "Disable" || e.Name == "Enable")
+            if(element.Name == "Disable" || element.Name == "Enable")
             {
-                string v = e.GetAttribute("Name");
-                if(string.IsNullOrEmpty(v))
+                string childName = element.GetAttribute("Name");
+                if(string.IsNullOrEmpty(childName))
                 {
-                    Debug.LogError("Missing name for " + e.Name.ToLower() + " node");
+                    Debug.LogError("Missing name for " + element.Name.ToLower() + " node");
                     continue;
                 }
-                (e.Name == "Disable" ? DisableNames : EnableNames).Add(v);
+                (element.Name == "Disable" ? DisableNames : EnableNames).Add(childName);
             }
 
         }

@@ -41,10 +41,10 @@ public class FFloorNameSet
 			// shuffle everything but the element zero
 			if ( Names.Count > 2 )
 			{
-				int randA = FApp.Random.RangeInt( 0, Names.Count - 2 );
-				string a = Names[ randA ];
-				Names[ randA ] = Names[ 0 ];
-				Names[ 0 ] = a;
+				int swapIndex = FApp.Random.RangeInt( 0, Names.Count - 2 );
+				string swapName = Names[ swapIndex ];
+				Names[ swapIndex ] = Names[ 0 ];
+				Names[ 0 ] = swapName;
 
 				FUtil.Shuffle( Names, 1 );
 			}

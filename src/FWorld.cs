@@ -60,7 +60,7 @@ public class FWorld : MonoBehaviour
     public const float cFloorCoreWidth = 336.0f;
     public const float cFloorCoreHalfWidth = cFloorCoreWidth * 0.5f;
     public const float cDeathLeft = -30;
-    public const float cDeathRight = 336 - cDeathLeft;
+    public const float cDeathRight = cFloorCoreWidth - cDeathLeft;
     
     public float Gravity = 10.0f;
     public float DeathFloor = -6.0f;
@@ -446,7 +446,7 @@ public class FWorld : MonoBehaviour
         FApp.LogMemCounts();
         FloorBeingGenerated = floorID;
         GameObject floor = new GameObject("Floor " + floorID);
-        float elevation = (float)(floorID) * cFloorHeight;
+        float elevation = floorID * cFloorHeight;
         floor.transform.position = new Vector3(0, elevation, 0);
         floor.transform.parent = transform;
         

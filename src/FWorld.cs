@@ -479,14 +479,13 @@ public class FWorld : MonoBehaviour
         // assumes that we're starting from level 0 and doing a contiguous floor generation
         // algorithm, always starting with level 0
         
-        List<FRoomInfo> rip = new List<FRoomInfo>();
-        string desc = FloorDescription;
-        FFloorDescription fd = FApp.FloorDescriptionManager.GetFloorDescription(desc);
-        fd.Evaluate(rip);
+        List<FRoomInfo> roomInfos = new List<FRoomInfo>();
+        FFloorDescription fd = FApp.FloorDescriptionManager.GetFloorDescription(FloorDescription);
+        fd.Evaluate(roomInfos);
         
         if (!floorRunsToTheRight)
         {
-            rip.Reverse();
+            roomInfos.Reverse();
             mFloors[floorID].ReverseRooms();
         }
 
@@ -494,13 +493,12 @@ public class FWorld : MonoBehaviour
         float totalDepthSoFar = 0;
         int roomNumber = 0;
 
-        foreach (FRoomInfo roomInfo in rip)
+        foreach (FRoomInfo roomInfo in roomInfos)
         {
             GameObject roomPrototype = roomInfo.RoomObject;
             GameObject thisRoom = GameObject.Instantiate(roomPrototype) as GameObject;
             thisRoom.SetActive(true);
-            string num = roomNumber.ToString("D2");
-            thisRoom.name = num + " - " + roomPrototype.name;
+            thisRoom.name = roomNumber.ToString("D2") + " - " + roomPrototype.name;
             roomNumber++;
             thisRoom.transform.parent = floor.transform;
             

@@ -558,8 +558,7 @@ public class FWorld : MonoBehaviour
     {
         for (int i = 0; i < mFloors.Count; i++)
         {
-            int coins = mFloors[i].CountCoins();
-            mFloors[i].CoinCount = coins;
+            mFloors[i].CoinCount = mFloors[i].CountCoins();
         }
     }
     
@@ -679,18 +678,15 @@ public class FWorld : MonoBehaviour
 
         FApp.StatManager.Event(null, FStat.StatAction.MaxFloor, Hero.GetGranularFloor());
         
-        float granularFloor = Hero.GetGranularFloor();
-        FLeaderboardManager.ReportScore("Distance", granularFloor);
+        FLeaderboardManager.ReportScore("Distance", Hero.GetGranularFloor());
         FLeaderboardManager.ReportScore("CoinsInOneGame", FApp.Hero.Coins);
-        FStat coinsStat = FApp.StatManager.GetStat("LifetimeCoins");
-        FStatCounterInt lifetimeCoins = coinsStat as FStatCounterInt;
+        FStatCounterInt lifetimeCoins = FApp.StatManager.GetStat("LifetimeCoins") as FStatCounterInt;
         if (lifetimeCoins != null)
         {
             FLeaderboardManager.ReportScore("LifetimeCoins", lifetimeCoins.Count);
         }
         
-        FStat floorsStat = FApp.StatManager.GetStat("LifetimeFloors");
-        FStatCounterInt lifetimeFloors = floorsStat as FStatCounterInt;
+        FStatCounterInt lifetimeFloors = FApp.StatManager.GetStat("LifetimeFloors") as FStatCounterInt;
         if (lifetimeFloors != null)
         {
             FLeaderboardManager.ReportScore("LifetimeFloors", lifetimeFloors.Count);
@@ -989,8 +985,7 @@ public class FWorld : MonoBehaviour
     {
         if (FConfig.LogFileOn)
         {
-            string res = "UN: " + UpdateNumber + ":  " + text;
-            FApp.WriteLog(res);
+            FApp.WriteLog("UN: " + UpdateNumber + ":  " + text);
             mLoggedSomething = true;
         }
     }

@@ -714,33 +714,33 @@ public class FWorld : MonoBehaviour
 
     public string GetGameTimeString()
     {
-        int tiseconds = Mathf.FloorToInt(gameTime);
+        int seconds = Mathf.FloorToInt(gameTime);
 
         int hours = 0;
 
-        if (tiseconds >= 3600)
+        if (seconds >= 3600)
         {
-            hours = tiseconds / 3600;
-            tiseconds -= hours * 3600;
+            hours = seconds / 3600;
+            seconds -= hours * 3600;
         }
 
         int minutes = 0;
 
-        if (tiseconds >= 60)
+        if (seconds >= 60)
         {
-            minutes = tiseconds / 60;
-            tiseconds -= minutes * 60;
+            minutes = seconds / 60;
+            seconds -= minutes * 60;
         }
         
         string time;
         
         if (hours > 0)
         {
-            time = string.Format ("{0:00}:{1:00}:{2:00}", hours, minutes, tiseconds);
+            time = string.Format ("{0:00}:{1:00}:{2:00}", hours, minutes, seconds);
         }
         else
         {
-            time = string.Format ("{0:00}:{1:00}", minutes, tiseconds);
+            time = string.Format ("{0:00}:{1:00}", minutes, seconds);
         }
         
         return time;

@@ -217,11 +217,11 @@ public class FQuest
             }
             else if (node.Name == "Reward")
             {
-                FQuestReward r = new FQuestReward();
-                if (r.LoadXml(node as XmlElement))
+                FQuestReward reward = new FQuestReward();
+                if (reward.LoadXml(node as XmlElement))
                 {
-                    r.Quest = this;
-                    mRewards.Add(r);
+                    reward.Quest = this;
+                    mRewards.Add(reward);
                 }
             }
         }
@@ -292,7 +292,7 @@ public class FQuest
                 "LifetimeFloors",
                 FBucketer.Bucket("QuestGameCount", FApp.StatManager.GetIntCounter("LifetimeFloors", -1)),
             });
-        FGoogleAnalytics.TrackEvent("Quest", "QuestComplete", Name, (int)Mathf.RoundToInt(GameTimeMinutes));
+        FGoogleAnalytics.TrackEvent("Quest", "QuestComplete", Name, Mathf.RoundToInt(GameTimeMinutes));
         
         // Let's save this player's progress by the quest so that they don't
         // have to repeat it on the next visit (if they can't finish the quest in one go)

@@ -73,8 +73,7 @@ public class FQuestManager
 			{				
 				newQuest.ID = mNextID;
 				
-				bool loaded = newQuest.LoadXml(node as XmlElement);
-				if (loaded && !mQuestDictionary.ContainsKey(newQuest.Name))
+				if (newQuest.LoadXml(node as XmlElement) && !mQuestDictionary.ContainsKey(newQuest.Name))
 				{
 					mQuests.Add(newQuest);
 					mQuestDictionary.Add(newQuest.Name, newQuest);

@@ -11,8 +11,7 @@ public class FLootRequirement {
 
     // have requirement load xml
     if (requirement != null) {
-      bool success = requirement.LoadXml(element);
-      if (!success) {
+      if (!requirement.LoadXml(element)) {
         // didn't load right, should never happen, handle it
         return null;
       }
@@ -114,8 +113,7 @@ public class FLootRequirementDirection : FLootRequirement {
   public bool Rightward = true;
 
   public override bool LoadXml(XmlElement root) {
-    bool success = base.LoadXml(root);
-    if (!success) {
+    if (!base.LoadXml(root)) {
       return false;
     }
 
@@ -152,8 +150,7 @@ public class FLootRequirementFloorIndex : FLootRequirement {
   public int FloorIndex;
 
   public override bool LoadXml(XmlElement root) {
-    bool success = base.LoadXml(root);
-    if (!success) {
+    if (!base.LoadXml(root)) {
       return false;
     }
 
@@ -209,8 +206,7 @@ public class FLootRequirementGlobalSpawnCount : FLootRequirement {
   public string PrefabName;
 
   public override bool LoadXml(XmlElement root) {
-    bool success = base.LoadXml(root);
-    if (!success) {
+    if (!base.LoadXml(root)) {
       return false;
     }
 
@@ -249,8 +245,7 @@ public class FLootRequirementQuestState : FLootRequirement {
   public FQuest Quest { get { return FApp.QuestManager.GetQuest(QuestName); } }
 
   public override bool LoadXml(XmlElement root) {
-    bool success = base.LoadXml(root);
-    if (!success) {
+    if (!base.LoadXml(root)) {
       return false;
     }
 
@@ -306,8 +301,7 @@ public class FLootRequirementHeroBuff : FLootRequirement {
   public CompareTypes CompareType;
 
   public override bool LoadXml(XmlElement root) {
-    bool success = base.LoadXml(root);
-    if (!success) {
+    if (!base.LoadXml(root)) {
       return false;
     }
 

@@ -36,8 +36,7 @@ public class FLootRequirementQuestTaskState : FLootRequirement
 
 	public override bool LoadXml(XmlElement root)
 	{
-		bool success = base.LoadXml(root);
-		if (!success)
+		if (!base.LoadXml(root))
 			return false;
 
 		QuestName = root.GetAttribute("Quest");

@@ -56,9 +56,7 @@ public class FTipManager
 
             FTip tip = new FTip();
 
-            bool ok = tip.LoadXml( child as XmlElement );
-
-            if ( ok )
+            if ( tip.LoadXml( child as XmlElement ) )
             {
                 mTips.Add( tip );
             }

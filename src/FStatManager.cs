@@ -119,8 +119,7 @@ public class FStatManager
 			stat.ID = mNextID;
 			
 			// Load the rest of the stat data.
-			bool loadedXml = stat.LoadXml( (XmlElement)node, string.Empty );
-			if( loadedXml )
+			if( stat.LoadXml( (XmlElement)node, string.Empty ) )
 			{
 				if( ! AddStat( stat ) )
 				{
@@ -151,7 +150,7 @@ public class FStatManager
 			return null;
 		}
 		
-		FStat.StatType type = ParseStatType( (XmlElement)root );
+		FStat.StatType type = ParseStatType( root );
 			
 		// We have the data to create the object now.
 		FStat stat = null;
@@ -178,8 +177,7 @@ public class FStatManager
 		stat.ID = mNextID;
 		
 		// Load the rest of the stat data.
-		bool loadedXml = stat.LoadXml( (XmlElement)root, nameOverride );
-		if( loadedXml )
+		if( stat.LoadXml( root, nameOverride ) )
 		{
 			if( ! AddStat( stat ) )
 			{

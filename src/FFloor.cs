@@ -34,55 +34,53 @@ public class FFloor
 		if ( FloorObject == null )
 			return 0;
 
-		FCollectableCoin[] collectables = FloorObject.GetComponentsInChildren< FCollectableCoin >();
-		return collectables.Length;
+		return FloorObject.GetComponentsInChildren< FCollectableCoin >().Length;
 	}
 
 	public void ReplaceObject( string oldType, string newName, float yOffset, float percentage = 1f )
 	{
-		List< GameObject > olds = new List< GameObject >();
-		FUtil.FindChildrenRecursive( FloorObject, oldType, olds );
-		for ( int i = 0; i < olds.Count; i++ )
+		List< GameObject > oldObjects = new List< GameObject >();
+		FUtil.FindChildrenRecursive( FloorObject, oldType, oldObjects );
+		for ( int i = 0; i < oldObjects.Count; i++ )
 		{
 			// this has to be the first instance every time,
 			// so that if we want to replace only SOME, we don't
 			// get any handler bugs
 			if ( i > 0 && percentage < 1f )
 			{
-				float f = FApp.Random.RangeFloat( 0, 1 );
-				if ( f > percentage )
+				float roll = FApp.Random.RangeFloat( 0, 1 );
+				if ( roll > percentage )
 				{
 					continue;
 				}
 			}
 
 			// don't have to instantiate, use pooling!  that's why it exists!
-			GameObject novelty = FObjectManager.GetObject( newName );
-			if ( novelty == null )
+			GameObject newObject = FObjectManager.GetObject( newName );
+			if ( newObject == null )
 				return;
 
 			// calculate the new position
-			Vector3 v = olds[ i ].transform.position;
-			v.y += yOffset;
+			Vector3 newPosition = oldObjects[ i ].transform.position;
+			newPosition.y += yOffset;
 
 			// call clean-up handler on the old object
-			FGameplayEventHandler handler = olds[ i ].GetComponent< FGameplayEventHandler >();
+			FGameplayEventHandler handler = oldObjects[ i ].GetComponent< FGameplayEventHandler >();
 			if ( handler != null )
 			{
-				handler.OnReplace( olds[ i ] );
+				handler.OnReplace( oldObjects[ i ] );
 			}
 
 			// destroy the old object
 			// don't have to destroy, release to pool!
-			bool released = FObjectManager.ReleaseObject( olds[ i ] );
-			if ( ! released )
+			if ( ! FObjectManager.ReleaseObject( oldObjects[ i ] ) )
 			{
-				GameObject.Destroy( olds[ i ] );
+				GameObject.Destroy( oldObjects[ i ] );
 			}
 
 			// move the new object into place
-			novelty.transform.position = v;
-			novelty.transform.parent = FloorObject.transform;
+			newObject.transform.position = newPosition;
+			newObject.transform.parent = FloorObject.transform;
 		}
 	}
 
@@ -93,8 +91,7 @@ public class FFloor
 		HashSet< int > tagIDs = new HashSet< int >();
 		foreach ( KeyValuePair< int, int > kvp in FApp.FloorDescriptionManager.ActiveTags )
 		{
-			int tagID = kvp.Key;
-			tagIDs.Add( tagID );
+			tagIDs.Add( kvp.Key );
 		}
 		mRoomTagIDs.Add( tagIDs );
 	}

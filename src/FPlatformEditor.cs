@@ -67,7 +67,7 @@ public class FPlatformEditor : MonoBehaviour
 		gameObject.transform.position = pos;
 	}
 	
-	private static bool checkXZOverlap(Bounds a, Bounds b)
+	private static bool checkXYOverlap(Bounds a, Bounds b)
 	{
 		if (a.min.x > b.max.x-0.001f)
 		{
@@ -106,9 +106,9 @@ public class FPlatformEditor : MonoBehaviour
 		{
 			closestMinX = System.Single.MaxValue;
 		}
-		foreach (Collider i in overlappingColliders)
+		foreach (Collider overlappingCollider in overlappingColliders)
 		{
-			GameObject g = i.gameObject;
+			GameObject g = overlappingCollider.gameObject;
 			FPlatformEditor pe = g.GetComponent<FPlatformEditor>();
 			if (pe == null)
 			{
@@ -152,7 +152,7 @@ public class FPlatformEditor : MonoBehaviour
 					continue;
 				}
 			}
-			if (!checkXZOverlap(selfBounds, otherBounds))
+			if (!checkXYOverlap(selfBounds, otherBounds))
 			{
 				continue;
 			}

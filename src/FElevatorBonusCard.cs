@@ -87,31 +87,31 @@ public class FElevatorBonusCard: MonoBehaviour
 		}
 	}
 	
-	public void SetData(FUpgrade u, bool newData)
+	public void SetData(FUpgrade upgrade, bool newData)
 	{
-		if(u == null)
+		if(upgrade == null)
 		{
 			return;
 		}
 		
-		mUpgrade = u;
+		mUpgrade = upgrade;
 		
 		if(Icon != null)
 		{
-			Icon.spriteName = u.Icon;
+			Icon.spriteName = upgrade.Icon;
 			Icon.alpha = 1.0f;
 		}
 		
 		if(Name != null)
 		{
-			Name.text = u.VisibleName;
+			Name.text = upgrade.VisibleName;
 		}
 		
 		mNew = newData;
 		
 		if(Background != null)
 		{
-			int tier = u.GetUpgradeLevel() + u.TierOffset;
+			int tier = upgrade.GetUpgradeLevel() + upgrade.TierOffset;
 			
 			if(tier >= 2)
 			{
@@ -129,9 +129,9 @@ public class FElevatorBonusCard: MonoBehaviour
 		}		
 	}
 	
-	public void SetSelected(bool v)
+	public void SetSelected(bool selected)
 	{
-		mSelected = v;
+		mSelected = selected;
 		
 		if(Glow != null)
 		{

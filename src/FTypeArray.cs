@@ -79,12 +79,12 @@ public class FTypeArray : ScriptableObject
 	/// <param name='type'>
 	/// Type to set the flag for.
 	/// </param>
-	/// <param name='val'>
+	/// <param name='isSet'>
 	/// True to set the flag, false to clear the flag.
 	/// </param>
-    public void SetTypeToValue( FType type, bool val )
+    public void SetTypeToValue( FType type, bool isSet )
     {
-        if ( val )
+        if ( isSet )
         {
             SetType( type );
         }

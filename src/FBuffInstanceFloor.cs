@@ -9,9 +9,9 @@ public class FBuffInstanceFloor : FBuffInstance
 
 	}
 
-	public FBuffInstanceFloor(string name, float val, FBuffEffect.Op op, int floorID)
+	public FBuffInstanceFloor(string name, float value, FBuffEffect.Op op, int floorID)
 	{
-		Init(name, val, op, floorID);
+		Init(name, value, op, floorID);
 	}
 
 	public int FloorID
@@ -20,9 +20,9 @@ public class FBuffInstanceFloor : FBuffInstance
 		set { mFloorID = value; }
 	}
 
-	public virtual void Init(string name, float val, FBuffEffect.Op op, int floorID)
+	public virtual void Init(string name, float value, FBuffEffect.Op op, int floorID)
 	{
-		base.Init(name, val, op);
+		base.Init(name, value, op);
 		mFloorID = floorID;
 	}
 

@@ -31,12 +31,12 @@ public class FBoost
 		RewardEffect = root.GetAttribute("RewardEffect");
 		RewardOnly = root.HasAttribute("RewardOnly");
 		RequiresCard = root.HasAttribute("RequiresCard");
-		string tmp = root.GetAttribute("Currency");
-		if (!string.IsNullOrEmpty(tmp))
+		string currencyName = root.GetAttribute("Currency");
+		if (!string.IsNullOrEmpty(currencyName))
 		{
-			if (System.Enum.IsDefined(typeof(FPlayerData.Currency), tmp))
+			if (System.Enum.IsDefined(typeof(FPlayerData.Currency), currencyName))
 			{
-				Currency = (FPlayerData.Currency)System.Enum.Parse(typeof(FPlayerData.Currency), tmp);
+				Currency = (FPlayerData.Currency)System.Enum.Parse(typeof(FPlayerData.Currency), currencyName);
 			}
 			else
 			{
@@ -44,37 +44,37 @@ public class FBoost
 				Currency = FPlayerData.Currency.Token;
 			}
 		}
-		int temp;
-		if (int.TryParse(root.GetAttribute("Cost"), out temp))
+		int number;
+		if (int.TryParse(root.GetAttribute("Cost"), out number))
 		{
-			Cost = temp;
+			Cost = number;
 		}
 		else 
 		{
 			Cost = 1;
 		}
 
-		if (int.TryParse(root.GetAttribute("Weight"), out temp))
+		if (int.TryParse(root.GetAttribute("Weight"), out number))
 		{
-			Weight = temp;
+			Weight = number;
 		}
 		else
 		{
 			Weight = 1;
 		}
 
-		if (int.TryParse(root.GetAttribute("MinimumFloor"), out temp))
+		if (int.TryParse(root.GetAttribute("MinimumFloor"), out number))
 		{
-			MinimumFloor = temp;
+			MinimumFloor = number;
 		}
 		else
 		{
 			MinimumFloor = 0;
 		}
 
-		if (int.TryParse(root.GetAttribute("AwardMax"), out temp))
+		if (int.TryParse(root.GetAttribute("AwardMax"), out number))
 		{
-			AwardMax = temp;
+			AwardMax = number;
 		}
 		else
 		{

@@ -27,10 +27,10 @@ public class FRemoveByFloor : MonoBehaviour
         {
             // If we find a SpawnByLootTable component, we should mark it for destroy so that
             // The object isn't respawned incorrectly by the loot table
-            FSpawnByLootTable slt = base.gameObject.GetComponent<FSpawnByLootTable>();
-            if(slt != null)
+            FSpawnByLootTable lootSpawner = base.gameObject.GetComponent<FSpawnByLootTable>();
+            if(lootSpawner != null)
             {
-                slt.MarkForDestroy();
+                lootSpawner.MarkForDestroy();
             }
 
             // Release this object back to the pool, or destroy it if its not poolable

@@ -19,7 +19,6 @@ public class FGetTipText : MonoBehaviour
 			return;
 		}
 		
-		string tipString = FTipManager.GetNextTip();
-		Label.text = tipString;
+		Label.text = FTipManager.GetNextTip();
 	}
 }

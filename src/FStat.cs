@@ -206,7 +206,7 @@ public class FStat
 			mName = root.GetAttribute( "Name" );
 			if( ! FUtil.StringValid( mName ) )
 			{
-				Debug.LogError( "Invalid name specified for stat nextID=" + mID + "" );
+				Debug.LogError( "Invalid name specified for stat nextID=" + mID );
 				return false;
 			}
 		}

@@ -60,7 +60,7 @@ public class FWorld : MonoBehaviour
     public const float cFloorCoreWidth = 336.0f;
     public const float cFloorCoreHalfWidth = cFloorCoreWidth * 0.5f;
     public const float cDeathLeft = -30;
-    public const float cDeathRight = 336 - cDeathLeft;
+    public const float cDeathRight = cFloorCoreWidth - cDeathLeft;
     
     public float Gravity = 10.0f;
     public float DeathFloor = -6.0f;
@@ -446,7 +446,7 @@ public class FWorld : MonoBehaviour
         FApp.LogMemCounts();
         FloorBeingGenerated = floorID;
         GameObject floor = new GameObject("Floor " + floorID);
-        float elevation = (float)(floorID) * cFloorHeight;
+        float elevation = floorID * cFloorHeight;
         floor.transform.position = new Vector3(0, elevation, 0);
         floor.transform.parent = transform;
         
@@ -479,14 +479,13 @@ public class FWorld : MonoBehaviour
         // assumes that we're starting from level 0 and doing a contiguous floor generation
         // algorithm, always starting with level 0
         
-        List<FRoomInfo> rip = new List<FRoomInfo>();
-        string desc = FloorDescription;
-        FFloorDescription fd = FApp.FloorDescriptionManager.GetFloorDescription(desc);
-        fd.Evaluate(rip);
+        List<FRoomInfo> roomInfos = new List<FRoomInfo>();
+        FFloorDescription fd = FApp.FloorDescriptionManager.GetFloorDescription(FloorDescription);
+        fd.Evaluate(roomInfos);
         
         if (!floorRunsToTheRight)
         {
-            rip.Reverse();
+            roomInfos.Reverse();
             mFloors[floorID].ReverseRooms();
         }
 
@@ -494,13 +493,12 @@ public class FWorld : MonoBehaviour
         float totalDepthSoFar = 0;
         int roomNumber = 0;
 
-        foreach (FRoomInfo roomInfo in rip)
+        foreach (FRoomInfo roomInfo in roomInfos)
         {
             GameObject roomPrototype = roomInfo.RoomObject;
             GameObject thisRoom = GameObject.Instantiate(roomPrototype) as GameObject;
             thisRoom.SetActive(true);
-            string num = roomNumber.ToString("D2");
-            thisRoom.name = num + " - " + roomPrototype.name;
+            thisRoom.name = roomNumber.ToString("D2") + " - " + roomPrototype.name;
             roomNumber++;
             thisRoom.transform.parent = floor.transform;
             
@@ -560,8 +558,7 @@ public class FWorld : MonoBehaviour
     {
         for (int i = 0; i < mFloors.Count; i++)
         {
-            int coins = mFloors[i].CountCoins();
-            mFloors[i].CoinCount = coins;
+            mFloors[i].CoinCount = mFloors[i].CountCoins();
         }
     }
     
@@ -681,18 +678,15 @@ public class FWorld : MonoBehaviour
 
         FApp.StatManager.Event(null, FStat.StatAction.MaxFloor, Hero.GetGranularFloor());
         
-        float granularFloor = Hero.GetGranularFloor();
-        FLeaderboardManager.ReportScore("Distance", granularFloor);
+        FLeaderboardManager.ReportScore("Distance", Hero.GetGranularFloor());
         FLeaderboardManager.ReportScore("CoinsInOneGame", FApp.Hero.Coins);
-        FStat coinsStat = FApp.StatManager.GetStat("LifetimeCoins");
-        FStatCounterInt lifetimeCoins = coinsStat as FStatCounterInt;
+        FStatCounterInt lifetimeCoins = FApp.StatManager.GetStat("LifetimeCoins") as FStatCounterInt;
         if (lifetimeCoins != null)
         {
             FLeaderboardManager.ReportScore("LifetimeCoins", lifetimeCoins.Count);
         }
         
-        FStat floorsStat = FApp.StatManager.GetStat("LifetimeFloors");
-        FStatCounterInt lifetimeFloors = floorsStat as FStatCounterInt;
+        FStatCounterInt lifetimeFloors = FApp.StatManager.GetStat("LifetimeFloors") as FStatCounterInt;
         if (lifetimeFloors != null)
         {
             FLeaderboardManager.ReportScore("LifetimeFloors", lifetimeFloors.Count);
@@ -720,33 +714,33 @@ public class FWorld : MonoBehaviour
 
     public string GetGameTimeString()
     {
-        int tiseconds = Mathf.FloorToInt(gameTime);
+        int seconds = Mathf.FloorToInt(gameTime);
 
         int hours = 0;
 
-        if (tiseconds >= 3600)
+        if (seconds >= 3600)
         {
-            hours = tiseconds / 3600;
-            tiseconds -= hours * 3600;
+            hours = seconds / 3600;
+            seconds -= hours * 3600;
         }
 
         int minutes = 0;
 
-        if (tiseconds >= 60)
+        if (seconds >= 60)
         {
-            minutes = tiseconds / 60;
-            tiseconds -= minutes * 60;
+            minutes = seconds / 60;
+            seconds -= minutes * 60;
         }
         
         string time;
         
         if (hours > 0)
         {
-            time = string.Format ("{0:00}:{1:00}:{2:00}", hours, minutes, tiseconds);
+            time = string.Format ("{0:00}:{1:00}:{2:00}", hours, minutes, seconds);
         }
         else
         {
-            time = string.Format ("{0:00}:{1:00}", minutes, tiseconds);
+            time = string.Format ("{0:00}:{1:00}", minutes, seconds);
         }
         
         return time;
@@ -991,8 +985,7 @@ public class FWorld : MonoBehaviour
     {
         if (FConfig.LogFileOn)
         {
-            string res = "UN: " + UpdateNumber + ":  " + text;
-            FApp.WriteLog(res);
+            FApp.WriteLog("UN: " + UpdateNumber + ":  " + text);
             mLoggedSomething = true;
         }
     }

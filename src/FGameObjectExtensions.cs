@@ -2,18 +2,18 @@ using UnityEngine;
 
 public static class FGameObjectExtensions
 {
-    public static GameObject GetParentGameObject(this GameObject obj)
+    public static GameObject GetParentGameObject(this GameObject gameObj)
     {
-        if (obj.transform.parent == null)
+        if (gameObj.transform.parent == null)
         {
             return null;
         }
-        return obj.transform.parent.gameObject;
+        return gameObj.transform.parent.gameObject;
     }
 
-    public static bool HasAncestor(this GameObject obj, GameObject ancestor)
+    public static bool HasAncestor(this GameObject gameObj, GameObject ancestor)
     {
-        for (GameObject parentGameObject = obj.GetParentGameObject(); parentGameObject != null; parentGameObject = parentGameObject.GetParentGameObject())
+        for (GameObject parentGameObject = gameObj.GetParentGameObject(); parentGameObject != null; parentGameObject = parentGameObject.GetParentGameObject())
         {
             if (parentGameObject == ancestor)
             {
@@ -23,65 +23,65 @@ public static class FGameObjectExtensions
         return false;
     }
 
-    public static void PlayParticleSystemsAndTrailsRecursive(this GameObject obj)
+    public static void PlayParticleSystemsAndTrailsRecursive(this GameObject gameObj)
     {
-        ParticleSystem particles = obj.GetComponent<ParticleSystem>();
+        ParticleSystem particles = gameObj.GetComponent<ParticleSystem>();
         if (particles && !particles.isPlaying)
         {
             particles.Play();
         }
-        TimedTrailRenderer trail = obj.GetComponent<TimedTrailRenderer>();
+        TimedTrailRenderer trail = gameObj.GetComponent<TimedTrailRenderer>();
         if (trail)
         {
             trail.emit = true;
         }
-        for (int i = 0; i < obj.transform.childCount; i++)
+        for (int i = 0; i < gameObj.transform.childCount; i++)
         {
-            GameObject child = obj.transform.GetChild(i).gameObject;
+            GameObject child = gameObj.transform.GetChild(i).gameObject;
             child.PlayParticleSystemsAndTrailsRecursive();
         }
     }
 
-    public static void StopParticleSystemsAndTrailsRecursive(this GameObject obj)
+    public static void StopParticleSystemsAndTrailsRecursive(this GameObject gameObj)
     {
-        ParticleSystem particles = obj.GetComponent<ParticleSystem>();
+        ParticleSystem particles = gameObj.GetComponent<ParticleSystem>();
         if (particles && particles.isPlaying)
         {
             particles.Stop();
         }
-        TimedTrailRenderer trail = obj.GetComponent<TimedTrailRenderer>();
+        TimedTrailRenderer trail = gameObj.GetComponent<TimedTrailRenderer>();
         if (trail)
         {
             trail.emit = false;
         }
-        for (int i = 0; i < obj.transform.childCount; i++)
+        for (int i = 0; i < gameObj.transform.childCount; i++)
         {
-            GameObject child = obj.transform.GetChild(i).gameObject;
+            GameObject child = gameObj.transform.GetChild(i).gameObject;
             child.StopParticleSystemsAndTrailsRecursive();
         }
     }
 
-    public static void ClearParticleSystemsRecursive(this GameObject obj)
+    public static void ClearParticleSystemsRecursive(this GameObject gameObj)
     {
-        ParticleSystem particles = obj.GetComponent<ParticleSystem>();
+        ParticleSystem particles = gameObj.GetComponent<ParticleSystem>();
         if (particles)
         {
             particles.Clear();
         }
-        for (int i = 0; i < obj.transform.childCount; i++)
+        for (int i = 0; i < gameObj.transform.childCount; i++)
         {
-            GameObject child = obj.transform.GetChild(i).gameObject;
+            GameObject child = gameObj.transform.GetChild(i).gameObject;
             child.ClearParticleSystemsRecursive();
         }
     }
 
-    public static bool HasAnimEnded(this GameObject obj, string animName, float endTolerance = 0.01f)
+    public static bool HasAnimEnded(this GameObject gameObj, string animName, float endTolerance = 0.01f)
     {
-        if (obj.GetComponent<Animation>() == null)
+        if (gameObj.GetComponent<Animation>() == null)
         {
             return true;
         }
-        AnimationState animationState = obj.GetComponent<Animation>()[animName];
+        AnimationState animationState = gameObj.GetComponent<Animation>()[animName];
         return !(animationState != null) || (!animationState.enabled || (animationState.normalizedTime + endTolerance >= 1f));
     }
 
@@ -158,21 +158,21 @@ public static class FGameObjectExtensions
         return null;
     }
 
-    public static void ResetMaterialsRecursive(this GameObject obj, GameObject prefab)
+    public static void ResetMaterialsRecursive(this GameObject gameObj, GameObject prefab)
     {
         if (prefab == null)
         {
-            Debug.LogError(obj.name, obj);
+            Debug.LogError(gameObj.name, gameObj);
             return;
         }
-        Renderer renderer = obj.GetComponent<Renderer>();
+        Renderer renderer = gameObj.GetComponent<Renderer>();
         if (renderer != null)
         {
             renderer.materials = prefab.GetComponent<Renderer>().sharedMaterials;
         }
-        for (int i = 0; i < obj.transform.childCount && i < prefab.transform.childCount; i++)
+        for (int i = 0; i < gameObj.transform.childCount && i < prefab.transform.childCount; i++)
         {
-            GameObject child = obj.transform.GetChild(i).gameObject;
+            GameObject child = gameObj.transform.GetChild(i).gameObject;
             GameObject prefabChild = prefab.transform.GetChild(i).gameObject;
             child.ResetMaterialsRecursive(prefabChild);
         }

@@ -82,7 +82,7 @@ public static class FGameObjectExtensions
             return true;
         }
         AnimationState animationState = gameObj.GetComponent<Animation>()[animName];
-        return !(animationState != null) || (!animationState.enabled || (animationState.normalizedTime + endTolerance >= 1f));
+        return animationState == null || (!animationState.enabled || (animationState.normalizedTime + endTolerance >= 1f));
     }
 
     public static void PlayAnim(this GameObject gameObj, string animName, float speed = 1f, bool crossfade = true)
@@ -133,8 +133,8 @@ public static class FGameObjectExtensions
 
     public static void PrimeAnimation(this GameObject gameObj)
     {
-        Animation[] components = gameObj.GetComponents<Animation>();
-        foreach (Animation animation in components)
+        Animation[] animations = gameObj.GetComponents<Animation>();
+        foreach (Animation animation in animations)
         {
             animation.Sample();
         }

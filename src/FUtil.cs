@@ -179,9 +179,9 @@ public static class FUtil
     /// <summary>
     /// Sets the alpha of the material colour of every renderer in the object and below it.
     /// </summary>
-    public static void SetAlphaRecursive(GameObject obj, float alpha)
+    public static void SetAlphaRecursive(GameObject root, float alpha)
     {
-        Renderer[] renderers = obj.GetComponentsInChildren<Renderer>();
+        Renderer[] renderers = root.GetComponentsInChildren<Renderer>();
         for (int i = 0; i < renderers.Length; i++)
         {
             Color color = renderers[i].material.color;
@@ -190,12 +190,12 @@ public static class FUtil
         }
     }
 
-    public static FGameplayEventHandler GetOrCreateGameplayEventHandler(GameObject obj)
+    public static FGameplayEventHandler GetOrCreateGameplayEventHandler(GameObject gameObj)
     {
-        FGameplayEventHandler handler = obj.GetComponent<FGameplayEventHandler>();
+        FGameplayEventHandler handler = gameObj.GetComponent<FGameplayEventHandler>();
         if (handler == null)
         {
-            handler = obj.AddComponent<FGameplayEventHandler>();
+            handler = gameObj.AddComponent<FGameplayEventHandler>();
         }
         return handler;
     }
@@ -238,10 +238,10 @@ public static class FUtil
     /// <summary>
     /// Bounds enclosing every renderer in the object and below it; false when there is none.
     /// </summary>
-    public static bool GetBoundsRecursive(GameObject obj, out Bounds bounds)
+    public static bool GetBoundsRecursive(GameObject root, out Bounds bounds)
     {
         bounds = new Bounds();
-        Renderer[] renderers = obj.GetComponentsInChildren<Renderer>();
+        Renderer[] renderers = root.GetComponentsInChildren<Renderer>();
         if (renderers.Length == 0)
         {
             return false;

@@ -44,10 +44,10 @@ internal class FConfig
     {
         if (str == null) return;
 
-        string[] ary = str.Split(new string[] { "\r\n", "\n", "|||" }, System.StringSplitOptions.None);
-        for (int i = 0; i < ary.Length; i++)
+        string[] lines = str.Split(new string[] { "\r\n", "\n", "|||" }, System.StringSplitOptions.None);
+        for (int i = 0; i < lines.Length; i++)
         {
-            string s = ary[i].Trim();
+            string s = lines[i].Trim();
             if (s.Length == 0
                 || (s.Length >= 2 && s[0] == '/' && s[1] == '/'))
             {
@@ -139,14 +139,14 @@ internal class FConfig
         }
     }
 
-    public static bool Set<T>(string name, T val)
+    public static bool Set<T>(string name, T value)
     {
         PropertyInfo propertyInfo = typeof(FConfig).GetProperty(name);
         if (propertyInfo != null)
         {
-            if (propertyInfo.PropertyType == val.GetType())
+            if (propertyInfo.PropertyType == value.GetType())
             {
-                propertyInfo.SetValue(null, val, null);
+                propertyInfo.SetValue(null, value, null);
             }
             else
             {

@@ -8,7 +8,7 @@ public class FGoogleAnalytics
     {
     }
 
-    public static void TrackEvent(string category, string action, string label, long val = 0)
+    public static void TrackEvent(string category, string action, string label, long value = 0)
     {
     }
 }

@@ -13,7 +13,7 @@ public class FKeychain
 		}
 	}
 
-	public static void SetString(string key, string val, bool compressed)
+	public static void SetString(string key, string value, bool compressed)
 	{
 	}
 

@@ -72,12 +72,12 @@ public class FChartboost
         {
             location = CBLocation.Default;
         }
-        bool flag = Chartboost.hasInterstitial(location);
-        if (!flag)
+        bool cached = Chartboost.hasInterstitial(location);
+        if (!cached)
         {
             FChartboost.CacheInterstitial(location);
         }
-        return flag;
+        return cached;
     }
 
     public static bool HasCachedMoreApps()
@@ -91,9 +91,9 @@ public class FChartboost
         {
             return;
         }
-        GameObject gameObject = new GameObject("zzzChartboost");
-        UnityEngine.Object.DontDestroyOnLoad(gameObject);
-        FChartboost.mChartboost = gameObject.AddComponent<Chartboost>();
+        GameObject chartboostObject = new GameObject("zzzChartboost");
+        UnityEngine.Object.DontDestroyOnLoad(chartboostObject);
+        FChartboost.mChartboost = chartboostObject.AddComponent<Chartboost>();
         FChartboost.CacheMoreApps();
         FChartboost.CacheInterstitial(CBLocation.Default);
         Chartboost.didDisplayInterstitial += new Action<CBLocation>(FChartboost.didShowInterstitialEvent);

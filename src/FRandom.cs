@@ -40,14 +40,12 @@ public class FRandom
     public float RangeFloat(float min, float max)
     {
         float u = mMT.NextUInt32() / 4.294967296E9f;
-        float v = min + (max - min) * u;
-        return v;
+        return min + (max - min) * u;
     }
 
     public double RangeDouble(double min, double max)
     {
         double u = mMT.NextDouble(true);
-        double v = min + (max - min) * u;
-        return v;
+        return min + (max - min) * u;
     }
 }

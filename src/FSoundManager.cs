@@ -81,9 +81,8 @@ public class FSoundManager
             }
 
             FSoundSet soundSet = new FSoundSet();
-            bool wasLoaded = soundSet.LoadXml( node as XmlElement );
 
-            if( wasLoaded )
+            if( soundSet.LoadXml( node as XmlElement ) )
             {
                 if( SoundSets.ContainsKey( soundSet.Name ) )
                 {
@@ -165,9 +164,7 @@ public class FSoundManager
             return null;
         }
 
-        FAudioHelper helper = soundSet.PlayAtPoint( position, volume*EffectVolume, pitch, looping, selfDestruct  );
-
-        return helper;
+        return soundSet.PlayAtPoint( position, volume*EffectVolume, pitch, looping, selfDestruct  );
     }
 
     public FAudioHelper GetAudioHelper()

@@ -44,8 +44,7 @@ public class FSoundSet
             if( node.Name == "Sound" )
             {
                 FSoundSetEntry entry = new FSoundSetEntry();
-                bool wasLoaded = entry.LoadXml( node as XmlElement );
-                if( wasLoaded )
+                if( entry.LoadXml( node as XmlElement ) )
                 {
                     Entries.Add( entry );
                     mTotalWeight += entry.Weight;

@@ -112,8 +112,6 @@ public class FSoundSetEntry
 
     public FAudioHelper PlayAtPoint( Vector3 position, float parentVolume, float parentPitch, bool looping, bool selfDestruct )
     {
-        FAudioHelper audioHelper = FApp.SoundManager.PlayClipAtPoint( Clip, position, PlaybackInfo.GetVolume( parentVolume ), PlaybackInfo.GetPitch( parentPitch ), looping, selfDestruct );
-
-        return audioHelper;
+        return FApp.SoundManager.PlayClipAtPoint( Clip, position, PlaybackInfo.GetVolume( parentVolume ), PlaybackInfo.GetPitch( parentPitch ), looping, selfDestruct );
     }
 }

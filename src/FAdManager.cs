@@ -290,8 +290,7 @@ public class FAdManager
             }
 
             FAdPlacement placement = new FAdPlacement();
-            bool success = placement.LoadXml(placementElement);
-            if (success)
+            if (placement.LoadXml(placementElement))
             {
                 mPlacements[placement.Name] = placement;
             }

@@ -314,8 +314,7 @@ public class FApp {
         if (name == null) { return null; }
         FileStream stream = new FileStream(name, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         using (StreamReader reader = new StreamReader(stream)) {
-            string fileContents = reader.ReadToEnd();
-            return fileContents;
+            return reader.ReadToEnd();
         }
     }
 

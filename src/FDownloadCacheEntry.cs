@@ -53,8 +53,7 @@ public class FDownloadCacheEntry
     public static FDownloadCacheEntry	CreateFromXml( XmlElement root )
     {
     	FDownloadCacheEntry	entry	= new FDownloadCacheEntry();
-    	bool	worked	= entry.LoadFromXml( root );
-    	if( worked == false )
+    	if( entry.LoadFromXml( root ) == false )
     	{
     		return ( null );
     	}

@@ -27,7 +27,7 @@ public class FHttpRequest
         }
         
         if (mRequest.exception != null) {
-            string msg = (mRequest.exception).ToString();
+            string msg = mRequest.exception.ToString();
             if (mFailureHandler != null) {
                 mFailureHandler(msg, mRequest);
             }
@@ -35,7 +35,7 @@ public class FHttpRequest
         }
         
         if (mRequest.response.status != 200) {
-            string msg = (mRequest.response.status).ToString();
+            string msg = mRequest.response.status.ToString();
             if (mFailureHandler != null) {
                 mFailureHandler(msg, mRequest);
             }

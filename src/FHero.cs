@@ -2139,11 +2139,11 @@ public class FHero : MonoBehaviour
 		int collisionMask = FPhysicsLayers.GetLayerCollisionMaskByIndex(gameObject.layer);
 		RaycastHit hitInfo;
 		float characterHalfHeight = 0.5f * mCharacterController.height;
-		Vector3 nadirOfMovementAmount = mCharacterController.center + transform.position;
-		Vector3 bottomOfCollider = nadirOfMovementAmount;
+		Vector3 colliderCenter = mCharacterController.center + transform.position;
+		Vector3 bottomOfCollider = colliderCenter;
 		bottomOfCollider.y -= characterHalfHeight;
 		float radius = 0.3f;
-		bool hitSomething = FUtil.SphereCastWithoutTriggers(nadirOfMovementAmount,
+		bool hitSomething = FUtil.SphereCastWithoutTriggers(colliderCenter,
 			Vector3.down,
 			radius,
 			out hitInfo,

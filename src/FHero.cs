@@ -2480,11 +2480,11 @@ public class FHero : MonoBehaviour
 		if ((normalInlineWithLeft && horizontalDirection.x > 0) ||
 			(normalInlineWithRight && horizontalDirection.x < 0))
 		{
-			bool jumping = false;
+			bool wasJumping = false;
 			if (Jumping)
 			{
 				StopJump();
-				jumping = true;
+				wasJumping = true;
 			}
 			
 			if (hit.collider.gameObject != stunObject)
@@ -2496,7 +2496,7 @@ public class FHero : MonoBehaviour
 				}
 				bounceAngle = bounceAngle * horizontalDirection.x;
 				
-				if (jumping || Falling)
+				if (wasJumping || Falling)
 				{
 					DoStun(WallJumpStunTime, true, false, new Vector3(horizontalVelocity * WallJumpStunHorizontalVelocityFactor, WallJumpStunVerticalVelocity, 0.0f), hit.collider.gameObject, true, WallJumpStunKnockbackAnimSpeed);
 					FApp.SoundManager.PlaySoundSetAtPoint("FrankSigh", transform.position, 1.0f, 1.0f, false);

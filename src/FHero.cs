@@ -3079,11 +3079,11 @@ public class FHero : MonoBehaviour
 		{
 			return;
 		}
-		int floorFloor = Mathf.FloorToInt(mNumberNukeStomps);
-		float floatAmount = amount * mNukeStompModifier.Value;
-		mNumberNukeStomps += floatAmount;
-		int intfloor = Mathf.FloorToInt(mNumberNukeStomps);
-		if (floorFloor < NukeStompTarget && intfloor >= NukeStompTarget)
+		int stompsBefore = Mathf.FloorToInt(mNumberNukeStomps);
+		float scaledAmount = amount * mNukeStompModifier.Value;
+		mNumberNukeStomps += scaledAmount;
+		int stompsAfter = Mathf.FloorToInt(mNumberNukeStomps);
+		if (stompsBefore < NukeStompTarget && stompsAfter >= NukeStompTarget)
 		{
 			NukeCharges++;
 			NukeStompTarget += NukeStompTargetIncrement; 
@@ -3094,15 +3094,15 @@ public class FHero : MonoBehaviour
 			int quarter = NukeStompTarget / 4;
 			int half = NukeStompTarget / 2;
 			int threequarters = quarter * 3;
-			if (floorFloor < quarter && intfloor >= quarter)
+			if (stompsBefore < quarter && stompsAfter >= quarter)
 			{
 				FApp.HUD.GameScreen.TurnOnNukePanel(25);
 			}
-			else if (floorFloor < half && intfloor >= half)
+			else if (stompsBefore < half && stompsAfter >= half)
 			{
 				FApp.HUD.GameScreen.TurnOnNukePanel(50);
 			}
-			else if (floorFloor < threequarters && intfloor >= threequarters)
+			else if (stompsBefore < threequarters && stompsAfter >= threequarters)
 			{
 				FApp.HUD.GameScreen.TurnOnNukePanel(75);
 			}

@@ -2703,8 +2703,8 @@ public class FHero : MonoBehaviour
 	
 	public void RefillHealthPercentage(float v)
 	{
-		float num = v * MaximumHitpoints;
-		mHitpoints += num;
+		float amount = v * MaximumHitpoints;
+		mHitpoints += amount;
 		if (mHitpoints > MaximumHitpoints)
 		{
 			mHitpoints = MaximumHitpoints;

@@ -2815,7 +2815,7 @@ public class FHero : MonoBehaviour
 			return 0.0f;
 		}
 	
-		float floorDistance = 336.0f;
+		float floorDistance = FWorld.cFloorCoreWidth;
 		float result = 0.0f;
 		result = mFloorID + 1;
 
@@ -2919,7 +2919,7 @@ public class FHero : MonoBehaviour
 		FApp.Log("InFirstHalfFloor: hd.x=" + horizontalDirection.x + ", x=" + transform.position.x);
 		if (horizontalDirection.x < 0)
 		{
-			if (transform.position.x >= 168.0f)
+			if (transform.position.x >= FWorld.cFloorCoreHalfWidth)
 			{
 				return true;
 			}
@@ -2927,7 +2927,7 @@ public class FHero : MonoBehaviour
 		}
 		else
 		{
-			if (transform.position.x <= 168.0f)
+			if (transform.position.x <= FWorld.cFloorCoreHalfWidth)
 			{
 				return true;
 			}

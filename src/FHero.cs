@@ -1772,7 +1772,7 @@ public class FHero : MonoBehaviour
 			return;
 		}
 		
-		FFloor currentFloor = FApp.World.Floors[floorID] as FFloor;
+		FFloor currentFloor = FApp.World.Floors[floorID];
 		horizontalDirection = currentFloor.DefaultRunDirection;
 		horizontalVelocity = 0.0f;
 		

@@ -627,7 +627,7 @@ public class FMob : MonoBehaviour
 			if(mPatrolPauseTimer > 0)
 			{
 				wasPaused = true;
-				mPatrolPauseTimer -= (float) deltaTime;
+				mPatrolPauseTimer -= deltaTime;
 				if(mPatrolPauseTimer <= 0)
 				{
 					UnpausePatrol();
@@ -974,7 +974,7 @@ public class FMob : MonoBehaviour
 				}
 				else 
 				{
-					mJumpTimeLeft -= (float) deltaTime;
+					mJumpTimeLeft -= deltaTime;
 					if(mJumpTimeLeft <= 0)
 					{
 						SetJumping(true);
@@ -1010,13 +1010,13 @@ public class FMob : MonoBehaviour
 			{
 				if(mCharacterController != null || mMobController != null)
 				{
-					mCurrentFallVelocity -= (float) deltaTime * FApp.World.Gravity;
+					mCurrentFallVelocity -= deltaTime * FApp.World.Gravity;
 				}
 			}
 			movementVelocity.y += mCurrentFallVelocity;
 		}
 		
-		Vector3 mvmt = (float) deltaTime * movementVelocity;
+		Vector3 mvmt = deltaTime * movementVelocity;
 		if(mCharacterController != null)
 		{
 			mCharacterController.Move(mvmt);	
@@ -1027,7 +1027,7 @@ public class FMob : MonoBehaviour
 		}
 		else if(!mIsDead && mvmt.sqrMagnitude > 0.0000001f)
 		{
-			gameObject.transform.position += (float) deltaTime * movementVelocity;			
+			gameObject.transform.position += deltaTime * movementVelocity;			
 		}
 	}
 	

@@ -437,10 +437,10 @@ public class FMob : MonoBehaviour
 
 		if(Moveable)
 		{
-			Vector3 heroPosition = transform.position;
+			Vector3 position = transform.position;
 			
 			// death by fall or bounds
-			if(heroPosition.y < world.DeathFloor || heroPosition.x < -30.0f || heroPosition.x > 366.0f)			
+			if(position.y < world.DeathFloor || position.x < FWorld.cDeathLeft || position.x > FWorld.cDeathRight)			
 			{	
 				DoDeath(true);
 				Destroy(gameObject);

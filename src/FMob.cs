@@ -600,7 +600,7 @@ public class FMob : MonoBehaviour
 	
 	protected void UpdateMovement(float deltaTime)
 	{	
-		bool gIsGrounded = isGrounded;
+		bool grounded = isGrounded;
 
 		// patrol
 		Vector3 movementVelocity = Vector3.zero;
@@ -609,10 +609,10 @@ public class FMob : MonoBehaviour
 		// we need to recalculate maximum speed each frame as spiders change speed because of the timefactor
 		float maximumSpeed = CalculateMaximumSpeed();
 		
-		bool across = false;
+		bool maximumSpeedChanged = false;
 		if(Mathf.Abs(maximumSpeed - mPreviousMaximumSpeed) > FUtil.Epsilon)
 		{
-			across = true;
+			maximumSpeedChanged = true;
 		}
 		mPreviousMaximumSpeed = maximumSpeed;
 		
@@ -643,7 +643,7 @@ public class FMob : MonoBehaviour
 				}
 			}	
 			
-			bool setMTFPCaller = false;
+			bool refreshAnim = false;
 		
 			if(mDoesPatrol && isPaused == false && jumpLocationJump == false)
 			{
@@ -692,7 +692,7 @@ public class FMob : MonoBehaviour
 									mPatrolDirection.x = -mPatrolDirection.x;
 								}
 								mCurrentPatrolVelocity = maximumSpeed; // max speed 
-								setMTFPCaller = true;
+								refreshAnim = true;
 								
 								if(FApp.HUD != null && FApp.HUD.GameScreen != null)
 								{
@@ -720,7 +720,7 @@ public class FMob : MonoBehaviour
 						if(dist > RunFromHeroStopDistance * lrm)
 						{
 							mCurrentPatrolVelocity = 0;
-							setMTFPCaller = true;
+							refreshAnim = true;
 						}
 						else if(isGrounded && FApp.Hero.IsStomping)
 						{
@@ -837,7 +837,7 @@ public class FMob : MonoBehaviour
 							mCurrentPatrolVelocity = Acceleration * deltaTime;
 							FApp.SoundManager.PlaySoundSetAtPoint(RunFromHeroStartSoundSet, transform.position);
 							
-							setMTFPCaller = true;
+							refreshAnim = true;
 						}
 					}
 				}
@@ -882,7 +882,7 @@ public class FMob : MonoBehaviour
 					}
 				}
 				
-				if(wasPaused != isPaused || across || FApp.World.MobTimeFactorChanged || mQueuedMTFChange || setMTFPCaller)
+				if(wasPaused != isPaused || maximumSpeedChanged || FApp.World.MobTimeFactorChanged || mQueuedMTFChange || refreshAnim)
 				{	
 					PlayDefaultAnim();
 					mQueuedMTFChange = false;
@@ -900,7 +900,7 @@ public class FMob : MonoBehaviour
 				}
 			}
 			
-			if(gIsGrounded)
+			if(grounded)
 			{
 				if(mAnimState == AnimStates.JumpLand)
 				{
@@ -943,7 +943,7 @@ public class FMob : MonoBehaviour
 				}
 			}
 			
-			if(gIsGrounded)
+			if(grounded)
 			{
 				mCurrentFallVelocity = 0;
 			}
@@ -1006,7 +1006,7 @@ public class FMob : MonoBehaviour
 		
 		if(!jumpLocationJump)
 		{
-			if(gIsGrounded == false)
+			if(grounded == false)
 			{
 				if(mCharacterController != null || mMobController != null)
 				{

@@ -755,10 +755,10 @@ public class FMob : MonoBehaviour
 					Vector3 diff = FApp.Hero.transform.position - transform.position;
 					float dist = Mathf.Abs(diff.x);
 
-					bool fast = Mathf.Abs(mCurrentPatrolVelocity) > FUtil.Epsilon;
-					if(fast)
+					bool running = Mathf.Abs(mCurrentPatrolVelocity) > FUtil.Epsilon;
+					if(running)
 					{
-						float mod = maximumSpeed / 6;
+						float slowSpeed = maximumSpeed / 6;
 						
 						if(mRunState == RunState.SpeedUp && dist > RunFromHeroStopDistance)
 						{
@@ -774,17 +774,17 @@ public class FMob : MonoBehaviour
 							if(mCurrentPatrolVelocity < 0)
 							{
 								mCurrentPatrolVelocity += Acceleration * deltaTime;
-								if(mCurrentPatrolVelocity > -mod)
+								if(mCurrentPatrolVelocity > -slowSpeed)
 								{
-									mCurrentPatrolVelocity = -mod;
+									mCurrentPatrolVelocity = -slowSpeed;
 								}
 							}
 							else
 							{
 								mCurrentPatrolVelocity -= Acceleration * deltaTime;
-								if(mCurrentPatrolVelocity < mod)
+								if(mCurrentPatrolVelocity < slowSpeed)
 								{
-									mCurrentPatrolVelocity = mod;
+									mCurrentPatrolVelocity = slowSpeed;
 								}
 							}
 						}
@@ -811,19 +811,19 @@ public class FMob : MonoBehaviour
 						FFloor floor = FApp.World.GetFloor(FApp.Hero.FloorID);
 						if(floor != null)
 						{
-							float floorMinZ = 1.0f + floor.Elevation;
-							float floorMinZ2 = 6.0f + floor.Elevation;
+							float floorMinY = 1.0f + floor.Elevation;
+							float floorMaxY = 6.0f + floor.Elevation;
 							
 							if(mVerticalState == VerticalState.GoingUp)
 							{
-								if(transform.position.y > floorMinZ2)
+								if(transform.position.y > floorMaxY)
 								{
 									mVerticalState = VerticalState.GoingDown;
 								}
 							}
 							if(mVerticalState == VerticalState.GoingDown)
 							{
-								if(transform.position.y < floorMinZ)
+								if(transform.position.y < floorMinY)
 								{
 									mVerticalState = VerticalState.GoingUp;
 								}

@@ -1697,8 +1697,8 @@ public class FMob : MonoBehaviour
 						
 						if(ProjectileTargetMode == FMob.ProjectileTargetModes.Forward)
 						{
-							bool rotOffset = ProjectileFacingRight();
-							fp.SetDirection(rotOffset);
+							bool toRight = ProjectileFacingRight();
+							fp.SetDirection(toRight);
 						}
 						else if(ProjectileTargetMode == FMob.ProjectileTargetModes.Hero)
 						{													
@@ -1750,21 +1750,21 @@ public class FMob : MonoBehaviour
 	protected bool IsFacingHero()
 	{
 		Vector3 heroPosition = FApp.Hero.transform.position;
-		Vector3 dFromHero = heroPosition - transform.position;
-		dFromHero.Normalize();
+		Vector3 toHero = heroPosition - transform.position;
+		toHero.Normalize();
 		
-		bool rotOffset = true;
+		bool faceRight = true;
 		
 		if(Mathf.Sign(transform.localScale.x) != Mathf.Sign(mOriginalScaleX))
 		{
-			rotOffset = false;
+			faceRight = false;
 		}
 		
-		if(rotOffset && dFromHero.x < 0)
+		if(faceRight && toHero.x < 0)
 		{
 			return false;
 		}
-		if(!rotOffset && dFromHero.x > 0)
+		if(!faceRight && toHero.x > 0)
 		{
 			return false;
 		}

@@ -714,10 +714,10 @@ public class FMob : MonoBehaviour
 				{
 					Vector3 diff = FApp.Hero.transform.position - transform.position;
 					float dist = Mathf.Abs(diff.x);
-					float lrm = FApp.Hero.LootRatModifier;
+					float lootRatModifier = FApp.Hero.LootRatModifier;
 					if(mCurrentPatrolVelocity > 0)
 					{
-						if(dist > RunFromHeroStopDistance * lrm)
+						if(dist > RunFromHeroStopDistance * lootRatModifier)
 						{
 							mCurrentPatrolVelocity = 0;
 							refreshAnim = true;
@@ -731,7 +731,7 @@ public class FMob : MonoBehaviour
 					else
 					{
 						bool playSound = false;
-						if(dist < RunFromHeroStartDistance * lrm && FApp.Hero.Jumping == false)
+						if(dist < RunFromHeroStartDistance * lootRatModifier && FApp.Hero.Jumping == false)
 						{
 							mCurrentPatrolVelocity = maximumSpeed; // max speed 
 							SetJumping(true);
@@ -1975,14 +1975,12 @@ public class FMob : MonoBehaviour
 		
 		if(PatrolMode == PatrolModes.RunFromHero)
 		{
-			float lrm = FApp.Hero.LootRatModifier;
-			return Speed * lrm;
+			return Speed * FApp.Hero.LootRatModifier;
 		}
 		
 		if(FTypeManager.IsType(gameObject, FType.TypeSpider))
 		{
-			float sms = hero.SpiderSpeedModifier;
-			return Speed * sms;
+			return Speed * hero.SpiderSpeedModifier;
 			
 		}
 		
@@ -2007,14 +2005,14 @@ public class FMob : MonoBehaviour
 			return 0.0f;
 		}
 		
-		float ss = 1.0f;
+		float speed = 1.0f;
 		
 		// this is the hit pause, so freeze all
 		if(FApp.World.MobTimeFactor <= FUtil.Epsilon)
 		{
 			return 0.0f;
 		}
-		ss *= FApp.World.MobTimeFactor;
+		speed *= FApp.World.MobTimeFactor;
 		
 		if(FTypeManager.IsType(gameObject, FType.TypeSpider))
 		{
@@ -2023,9 +2021,9 @@ public class FMob : MonoBehaviour
 				return 0;
 			}
 			
-			ss *= hero.SpiderSpeedModifier;
+			speed *= hero.SpiderSpeedModifier;
 		}
 		
-		return ss;
+		return speed;
 	}	
 }

@@ -1413,18 +1413,18 @@ public class FMob : MonoBehaviour
 		}
 		
 		// Animation speed is adjusted for time factors. We need to update the jump amount accordingly.
-		float aDeltaTime = deltaTime * CalculateAnimSpeed();
+		float animDeltaTime = deltaTime * CalculateAnimSpeed();
 		
-		if(mJumpTimeLeft < aDeltaTime)
+		if(mJumpTimeLeft < animDeltaTime)
 		{
-			aDeltaTime = mJumpTimeLeft;
+			animDeltaTime = mJumpTimeLeft;
 			SetJumping(false);
 		}
 		else
 		{
 			mJumpTimeLeft -= deltaTime;
 		}
-		mCurrentFallVelocity += aDeltaTime * JumpAcceleration;			
+		mCurrentFallVelocity += animDeltaTime * JumpAcceleration;			
 	}
 	
 	protected float GetProjectileLocationDot()
@@ -1470,12 +1470,12 @@ public class FMob : MonoBehaviour
 			particle.transform.position = gameObject.transform.position;
 		}
 		
-		FLifespanAlphaFade lasp = particle.GetComponent<FLifespanAlphaFade>();
-		if(lasp == null)
+		FLifespanAlphaFade fade = particle.GetComponent<FLifespanAlphaFade>();
+		if(fade == null)
 		{
-			lasp = particle.AddComponent<FLifespanAlphaFade>();
-			lasp.FadeDelay = DeathParticleKillTime;
-			lasp.FadeTime = 0;
+			fade = particle.AddComponent<FLifespanAlphaFade>();
+			fade.FadeDelay = DeathParticleKillTime;
+			fade.FadeTime = 0;
 		}
 	}
 	
@@ -1497,12 +1497,12 @@ public class FMob : MonoBehaviour
 			particle.transform.position = gameObject.transform.position;
 		}
 		
-		FLifespanAlphaFade lasp = particle.GetComponent<FLifespanAlphaFade>();
-		if(lasp == null)
+		FLifespanAlphaFade fade = particle.GetComponent<FLifespanAlphaFade>();
+		if(fade == null)
 		{
-			lasp = particle.AddComponent<FLifespanAlphaFade>();
-			lasp.FadeDelay = 6.0f;
-			lasp.FadeTime = 0;
+			fade = particle.AddComponent<FLifespanAlphaFade>();
+			fade.FadeDelay = 6.0f;
+			fade.FadeTime = 0;
 		}
 	}
 	
@@ -1524,12 +1524,12 @@ public class FMob : MonoBehaviour
 			particle.transform.position = gameObject.transform.position;
 		}
 		
-		FLifespanAlphaFade lasp = particle.GetComponent<FLifespanAlphaFade>();
-		if(lasp == null)
+		FLifespanAlphaFade fade = particle.GetComponent<FLifespanAlphaFade>();
+		if(fade == null)
 		{
-			lasp = particle.AddComponent<FLifespanAlphaFade>();
-			lasp.FadeDelay = 1.0f;
-			lasp.FadeTime = 0;
+			fade = particle.AddComponent<FLifespanAlphaFade>();
+			fade.FadeDelay = 1.0f;
+			fade.FadeTime = 0;
 		}
 	}
 	

@@ -409,10 +409,10 @@ public class FMob : MonoBehaviour
 			{
 				if(AnimationObject != null && AnimationObject.GetComponent<Animation>() != null)
 				{
-					AnimationState ps = AnimationObject.GetComponent<Animation>()[mLastPlayedAnim];
-					if(ps != null)
+					AnimationState state = AnimationObject.GetComponent<Animation>()[mLastPlayedAnim];
+					if(state != null)
 					{
-						ps.speed = CalculateAnimSpeed();
+						state.speed = CalculateAnimSpeed();
 					}
 				}
 			}
@@ -1226,10 +1226,10 @@ public class FMob : MonoBehaviour
 							PlayAttackAnim();
 							
 							float length = 0;
-							AnimationState ps = AnimationObject.GetComponent<Animation>()[mLastPlayedAnim];
-							if(ps != null)
+							AnimationState state = AnimationObject.GetComponent<Animation>()[mLastPlayedAnim];
+							if(state != null)
 							{
-								length = ps.length;
+								length = state.length;
 							}
 							
 							if(mDoesPatrol)

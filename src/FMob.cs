@@ -310,7 +310,7 @@ public class FMob : MonoBehaviour
 		mOriginalScaleX = gameObject.transform.localScale.x;
 		mOriginalScaleY = gameObject.transform.localScale.y;
 			
-		Vector3 epos = gameObject.transform.position;
+		Vector3 startPosition = gameObject.transform.position;
 		
 		if(RandomizePatrolPosition)
 		{
@@ -320,7 +320,7 @@ public class FMob : MonoBehaviour
 				Vector3 newPos = mPatrolDirection;
 				newPos *= randomPosition*mag;
 				newPos += mPatrolStart;
-				epos = newPos;
+				startPosition = newPos;
 			}
 		}
 		
@@ -332,7 +332,7 @@ public class FMob : MonoBehaviour
 		}
 		ResetJumpTimer();
 		
-		gameObject.transform.position = epos;
+		gameObject.transform.position = startPosition;
 		
 		if(mMobController != null && mMobController.GroundAtStart)
 		{

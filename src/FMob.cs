@@ -1147,10 +1147,10 @@ public class FMob : MonoBehaviour
 			return;
 		}
 		
-		GameObject om = other.gameObject;
+		GameObject otherObject = other.gameObject;
 		FHero hero = FApp.Hero;
 		
-		if((bool)hero && om == hero.StompCollider)
+		if((bool)hero && otherObject == hero.StompCollider)
 		{
 			hero.AddStompContact(this);
 			
@@ -1160,10 +1160,10 @@ public class FMob : MonoBehaviour
 			}
 		}
 		
-		if(om.transform.parent != null)
+		if(otherObject.transform.parent != null)
 		{
-			GameObject op = om.transform.parent.gameObject;
-			if(op != null && op.GetComponent<FHero>() != null)
+			GameObject otherParent = otherObject.transform.parent.gameObject;
+			if(otherParent != null && otherParent.GetComponent<FHero>() != null)
 			{
 				if(hero.Alive == false)
 				{
@@ -1178,7 +1178,7 @@ public class FMob : MonoBehaviour
 				bool doesStomp = Stompable && hero.IsStomping;
 				if(doesStomp)
 				{
-					if(om == FApp.Hero.StompCollider)
+					if(otherObject == FApp.Hero.StompCollider)
 					{
 						Stomp(hero.StompID);
 					}
@@ -1270,10 +1270,10 @@ public class FMob : MonoBehaviour
 	
 	public void OnTriggerExit(Collider other) 
 	{
-		GameObject om = other.gameObject;
+		GameObject otherObject = other.gameObject;
 		
 		FHero hero = FApp.Hero;
-		if(hero != null && om == FApp.Hero.StompCollider)
+		if(hero != null && otherObject == FApp.Hero.StompCollider)
 		{
 			hero.RemoveStompContact(this);
 		}

@@ -1150,7 +1150,7 @@ public class FMob : MonoBehaviour
 		GameObject otherObject = other.gameObject;
 		FHero hero = FApp.Hero;
 		
-		if((bool)hero && otherObject == hero.StompCollider)
+		if(hero && otherObject == hero.StompCollider)
 		{
 			hero.AddStompContact(this);
 			

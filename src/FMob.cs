@@ -1380,7 +1380,7 @@ public class FMob : MonoBehaviour
 		ApplyDamage();
 	}
 	
-	public bool IsKilledWhenTouched(GameObject gameObject)
+	public bool IsKilledWhenTouched(GameObject toucher)
 	{
 		if(!KilledWhenTouched)
 		{
@@ -1392,7 +1392,7 @@ public class FMob : MonoBehaviour
 			return true;
 		}
 		
-		if(FTypeManager.MatchesAnyType(gameObject, KilledWhenTouchedByTypes))
+		if(FTypeManager.MatchesAnyType(toucher, KilledWhenTouchedByTypes))
 		{
 			return true;
 		}

@@ -1356,8 +1356,8 @@ public class FMob : MonoBehaviour
 			if(HeroStunTime > 0 && !hero.Retaliate)
 			{
 				// flip x
-				Vector3 mod = HeroStunVelocity;
-				mod.x *= hero.HorizontalDirection.x;
+				Vector3 flippedVelocity = HeroStunVelocity;
+				flippedVelocity.x *= hero.HorizontalDirection.x;
 				
 				hero.QueueStun(HeroStunTime, false, true, HeroStunVelocity);
 				

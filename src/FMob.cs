@@ -959,8 +959,7 @@ public class FMob : MonoBehaviour
 				{
 					foreach(FJumpLocation jumpLocation in JumpLocations)
 					{
-						bool jump = jumpLocation.Update(gameObject);
-						if(jump)
+						if(jumpLocation.Update(gameObject))
 						{
 							SetJumping(true);
 						}
@@ -1431,8 +1430,7 @@ public class FMob : MonoBehaviour
 	{
 		Vector3 curToEnd = mProjectileLocation - gameObject.transform.position;
 		curToEnd.Normalize();
-		float dot = Vector3.Dot(curToEnd, mPatrolDirection);
-		return dot;
+		return Vector3.Dot(curToEnd, mPatrolDirection);
 	}
 	
 	public void HeadButt(GameObject butter)

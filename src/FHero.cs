@@ -1772,7 +1772,7 @@ public class FHero : MonoBehaviour
 			return;
 		}
 		
-		FFloor currentFloor = FApp.World.Floors[floorID] as FFloor;
+		FFloor currentFloor = FApp.World.Floors[floorID];
 		horizontalDirection = currentFloor.DefaultRunDirection;
 		horizontalVelocity = 0.0f;
 		
@@ -2139,11 +2139,11 @@ public class FHero : MonoBehaviour
 		int collisionMask = FPhysicsLayers.GetLayerCollisionMaskByIndex(gameObject.layer);
 		RaycastHit hitInfo;
 		float characterHalfHeight = 0.5f * mCharacterController.height;
-		Vector3 nadirOfMovementAmount = mCharacterController.center + transform.position;
-		Vector3 bottomOfCollider = nadirOfMovementAmount;
+		Vector3 colliderCenter = mCharacterController.center + transform.position;
+		Vector3 bottomOfCollider = colliderCenter;
 		bottomOfCollider.y -= characterHalfHeight;
 		float radius = 0.3f;
-		bool hitSomething = FUtil.SphereCastWithoutTriggers(nadirOfMovementAmount,
+		bool hitSomething = FUtil.SphereCastWithoutTriggers(colliderCenter,
 			Vector3.down,
 			radius,
 			out hitInfo,
@@ -2480,11 +2480,11 @@ public class FHero : MonoBehaviour
 		if ((normalInlineWithLeft && horizontalDirection.x > 0) ||
 			(normalInlineWithRight && horizontalDirection.x < 0))
 		{
-			bool jumping = false;
+			bool wasJumping = false;
 			if (Jumping)
 			{
 				StopJump();
-				jumping = true;
+				wasJumping = true;
 			}
 			
 			if (hit.collider.gameObject != stunObject)
@@ -2496,7 +2496,7 @@ public class FHero : MonoBehaviour
 				}
 				bounceAngle = bounceAngle * horizontalDirection.x;
 				
-				if (jumping || Falling)
+				if (wasJumping || Falling)
 				{
 					DoStun(WallJumpStunTime, true, false, new Vector3(horizontalVelocity * WallJumpStunHorizontalVelocityFactor, WallJumpStunVerticalVelocity, 0.0f), hit.collider.gameObject, true, WallJumpStunKnockbackAnimSpeed);
 					FApp.SoundManager.PlaySoundSetAtPoint("FrankSigh", transform.position, 1.0f, 1.0f, false);
@@ -2703,8 +2703,8 @@ public class FHero : MonoBehaviour
 	
 	public void RefillHealthPercentage(float v)
 	{
-		float num = v * MaximumHitpoints;
-		mHitpoints += num;
+		float amount = v * MaximumHitpoints;
+		mHitpoints += amount;
 		if (mHitpoints > MaximumHitpoints)
 		{
 			mHitpoints = MaximumHitpoints;
@@ -2815,7 +2815,7 @@ public class FHero : MonoBehaviour
 			return 0.0f;
 		}
 	
-		float floorDistance = 336.0f;
+		float floorDistance = FWorld.cFloorCoreWidth;
 		float result = 0.0f;
 		result = mFloorID + 1;
 
@@ -2919,7 +2919,7 @@ public class FHero : MonoBehaviour
 		FApp.Log("InFirstHalfFloor: hd.x=" + horizontalDirection.x + ", x=" + transform.position.x);
 		if (horizontalDirection.x < 0)
 		{
-			if (transform.position.x >= 168.0f)
+			if (transform.position.x >= FWorld.cFloorCoreHalfWidth)
 			{
 				return true;
 			}
@@ -2927,7 +2927,7 @@ public class FHero : MonoBehaviour
 		}
 		else
 		{
-			if (transform.position.x <= 168.0f)
+			if (transform.position.x <= FWorld.cFloorCoreHalfWidth)
 			{
 				return true;
 			}
@@ -3079,11 +3079,11 @@ public class FHero : MonoBehaviour
 		{
 			return;
 		}
-		int floorFloor = Mathf.FloorToInt(mNumberNukeStomps);
-		float floatAmount = amount * mNukeStompModifier.Value;
-		mNumberNukeStomps += floatAmount;
-		int intfloor = Mathf.FloorToInt(mNumberNukeStomps);
-		if (floorFloor < NukeStompTarget && intfloor >= NukeStompTarget)
+		int stompsBefore = Mathf.FloorToInt(mNumberNukeStomps);
+		float scaledAmount = amount * mNukeStompModifier.Value;
+		mNumberNukeStomps += scaledAmount;
+		int stompsAfter = Mathf.FloorToInt(mNumberNukeStomps);
+		if (stompsBefore < NukeStompTarget && stompsAfter >= NukeStompTarget)
 		{
 			NukeCharges++;
 			NukeStompTarget += NukeStompTargetIncrement; 
@@ -3094,15 +3094,15 @@ public class FHero : MonoBehaviour
 			int quarter = NukeStompTarget / 4;
 			int half = NukeStompTarget / 2;
 			int threequarters = quarter * 3;
-			if (floorFloor < quarter && intfloor >= quarter)
+			if (stompsBefore < quarter && stompsAfter >= quarter)
 			{
 				FApp.HUD.GameScreen.TurnOnNukePanel(25);
 			}
-			else if (floorFloor < half && intfloor >= half)
+			else if (stompsBefore < half && stompsAfter >= half)
 			{
 				FApp.HUD.GameScreen.TurnOnNukePanel(50);
 			}
-			else if (floorFloor < threequarters && intfloor >= threequarters)
+			else if (stompsBefore < threequarters && stompsAfter >= threequarters)
 			{
 				FApp.HUD.GameScreen.TurnOnNukePanel(75);
 			}

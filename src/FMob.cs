@@ -310,7 +310,7 @@ public class FMob : MonoBehaviour
 		mOriginalScaleX = gameObject.transform.localScale.x;
 		mOriginalScaleY = gameObject.transform.localScale.y;
 			
-		Vector3 epos = gameObject.transform.position;
+		Vector3 startPosition = gameObject.transform.position;
 		
 		if(RandomizePatrolPosition)
 		{
@@ -320,7 +320,7 @@ public class FMob : MonoBehaviour
 				Vector3 newPos = mPatrolDirection;
 				newPos *= randomPosition*mag;
 				newPos += mPatrolStart;
-				epos = newPos;
+				startPosition = newPos;
 			}
 		}
 		
@@ -332,7 +332,7 @@ public class FMob : MonoBehaviour
 		}
 		ResetJumpTimer();
 		
-		gameObject.transform.position = epos;
+		gameObject.transform.position = startPosition;
 		
 		if(mMobController != null && mMobController.GroundAtStart)
 		{
@@ -409,10 +409,10 @@ public class FMob : MonoBehaviour
 			{
 				if(AnimationObject != null && AnimationObject.GetComponent<Animation>() != null)
 				{
-					AnimationState ps = AnimationObject.GetComponent<Animation>()[mLastPlayedAnim];
-					if(ps != null)
+					AnimationState state = AnimationObject.GetComponent<Animation>()[mLastPlayedAnim];
+					if(state != null)
 					{
-						ps.speed = CalculateAnimSpeed();
+						state.speed = CalculateAnimSpeed();
 					}
 				}
 			}
@@ -437,10 +437,10 @@ public class FMob : MonoBehaviour
 
 		if(Moveable)
 		{
-			Vector3 heroPosition = transform.position;
+			Vector3 position = transform.position;
 			
 			// death by fall or bounds
-			if(heroPosition.y < world.DeathFloor || heroPosition.x < -30.0f || heroPosition.x > 366.0f)			
+			if(position.y < world.DeathFloor || position.x < FWorld.cDeathLeft || position.x > FWorld.cDeathRight)			
 			{	
 				DoDeath(true);
 				Destroy(gameObject);
@@ -600,7 +600,7 @@ public class FMob : MonoBehaviour
 	
 	protected void UpdateMovement(float deltaTime)
 	{	
-		bool gIsGrounded = isGrounded;
+		bool grounded = isGrounded;
 
 		// patrol
 		Vector3 movementVelocity = Vector3.zero;
@@ -609,10 +609,10 @@ public class FMob : MonoBehaviour
 		// we need to recalculate maximum speed each frame as spiders change speed because of the timefactor
 		float maximumSpeed = CalculateMaximumSpeed();
 		
-		bool across = false;
+		bool maximumSpeedChanged = false;
 		if(Mathf.Abs(maximumSpeed - mPreviousMaximumSpeed) > FUtil.Epsilon)
 		{
-			across = true;
+			maximumSpeedChanged = true;
 		}
 		mPreviousMaximumSpeed = maximumSpeed;
 		
@@ -627,7 +627,7 @@ public class FMob : MonoBehaviour
 			if(mPatrolPauseTimer > 0)
 			{
 				wasPaused = true;
-				mPatrolPauseTimer -= (float) deltaTime;
+				mPatrolPauseTimer -= deltaTime;
 				if(mPatrolPauseTimer <= 0)
 				{
 					UnpausePatrol();
@@ -643,7 +643,7 @@ public class FMob : MonoBehaviour
 				}
 			}	
 			
-			bool setMTFPCaller = false;
+			bool refreshAnim = false;
 		
 			if(mDoesPatrol && isPaused == false && jumpLocationJump == false)
 			{
@@ -692,7 +692,7 @@ public class FMob : MonoBehaviour
 									mPatrolDirection.x = -mPatrolDirection.x;
 								}
 								mCurrentPatrolVelocity = maximumSpeed; // max speed 
-								setMTFPCaller = true;
+								refreshAnim = true;
 								
 								if(FApp.HUD != null && FApp.HUD.GameScreen != null)
 								{
@@ -714,13 +714,13 @@ public class FMob : MonoBehaviour
 				{
 					Vector3 diff = FApp.Hero.transform.position - transform.position;
 					float dist = Mathf.Abs(diff.x);
-					float lrm = FApp.Hero.LootRatModifier;
+					float lootRatModifier = FApp.Hero.LootRatModifier;
 					if(mCurrentPatrolVelocity > 0)
 					{
-						if(dist > RunFromHeroStopDistance * lrm)
+						if(dist > RunFromHeroStopDistance * lootRatModifier)
 						{
 							mCurrentPatrolVelocity = 0;
-							setMTFPCaller = true;
+							refreshAnim = true;
 						}
 						else if(isGrounded && FApp.Hero.IsStomping)
 						{
@@ -731,7 +731,7 @@ public class FMob : MonoBehaviour
 					else
 					{
 						bool playSound = false;
-						if(dist < RunFromHeroStartDistance * lrm && FApp.Hero.Jumping == false)
+						if(dist < RunFromHeroStartDistance * lootRatModifier && FApp.Hero.Jumping == false)
 						{
 							mCurrentPatrolVelocity = maximumSpeed; // max speed 
 							SetJumping(true);
@@ -755,10 +755,10 @@ public class FMob : MonoBehaviour
 					Vector3 diff = FApp.Hero.transform.position - transform.position;
 					float dist = Mathf.Abs(diff.x);
 
-					bool fast = Mathf.Abs(mCurrentPatrolVelocity) > FUtil.Epsilon;
-					if(fast)
+					bool running = Mathf.Abs(mCurrentPatrolVelocity) > FUtil.Epsilon;
+					if(running)
 					{
-						float mod = maximumSpeed / 6;
+						float slowSpeed = maximumSpeed / 6;
 						
 						if(mRunState == RunState.SpeedUp && dist > RunFromHeroStopDistance)
 						{
@@ -774,17 +774,17 @@ public class FMob : MonoBehaviour
 							if(mCurrentPatrolVelocity < 0)
 							{
 								mCurrentPatrolVelocity += Acceleration * deltaTime;
-								if(mCurrentPatrolVelocity > -mod)
+								if(mCurrentPatrolVelocity > -slowSpeed)
 								{
-									mCurrentPatrolVelocity = -mod;
+									mCurrentPatrolVelocity = -slowSpeed;
 								}
 							}
 							else
 							{
 								mCurrentPatrolVelocity -= Acceleration * deltaTime;
-								if(mCurrentPatrolVelocity < mod)
+								if(mCurrentPatrolVelocity < slowSpeed)
 								{
-									mCurrentPatrolVelocity = mod;
+									mCurrentPatrolVelocity = slowSpeed;
 								}
 							}
 						}
@@ -811,19 +811,19 @@ public class FMob : MonoBehaviour
 						FFloor floor = FApp.World.GetFloor(FApp.Hero.FloorID);
 						if(floor != null)
 						{
-							float floorMinZ = 1.0f + floor.Elevation;
-							float floorMinZ2 = 6.0f + floor.Elevation;
+							float floorMinY = 1.0f + floor.Elevation;
+							float floorMaxY = 6.0f + floor.Elevation;
 							
 							if(mVerticalState == VerticalState.GoingUp)
 							{
-								if(transform.position.y > floorMinZ2)
+								if(transform.position.y > floorMaxY)
 								{
 									mVerticalState = VerticalState.GoingDown;
 								}
 							}
 							if(mVerticalState == VerticalState.GoingDown)
 							{
-								if(transform.position.y < floorMinZ)
+								if(transform.position.y < floorMinY)
 								{
 									mVerticalState = VerticalState.GoingUp;
 								}
@@ -837,7 +837,7 @@ public class FMob : MonoBehaviour
 							mCurrentPatrolVelocity = Acceleration * deltaTime;
 							FApp.SoundManager.PlaySoundSetAtPoint(RunFromHeroStartSoundSet, transform.position);
 							
-							setMTFPCaller = true;
+							refreshAnim = true;
 						}
 					}
 				}
@@ -882,7 +882,7 @@ public class FMob : MonoBehaviour
 					}
 				}
 				
-				if(wasPaused != isPaused || across || FApp.World.MobTimeFactorChanged || mQueuedMTFChange || setMTFPCaller)
+				if(wasPaused != isPaused || maximumSpeedChanged || FApp.World.MobTimeFactorChanged || mQueuedMTFChange || refreshAnim)
 				{	
 					PlayDefaultAnim();
 					mQueuedMTFChange = false;
@@ -900,7 +900,7 @@ public class FMob : MonoBehaviour
 				}
 			}
 			
-			if(gIsGrounded)
+			if(grounded)
 			{
 				if(mAnimState == AnimStates.JumpLand)
 				{
@@ -943,7 +943,7 @@ public class FMob : MonoBehaviour
 				}
 			}
 			
-			if(gIsGrounded)
+			if(grounded)
 			{
 				mCurrentFallVelocity = 0;
 			}
@@ -959,8 +959,7 @@ public class FMob : MonoBehaviour
 				{
 					foreach(FJumpLocation jumpLocation in JumpLocations)
 					{
-						bool jump = jumpLocation.Update(gameObject);
-						if(jump)
+						if(jumpLocation.Update(gameObject))
 						{
 							SetJumping(true);
 						}
@@ -974,7 +973,7 @@ public class FMob : MonoBehaviour
 				}
 				else 
 				{
-					mJumpTimeLeft -= (float) deltaTime;
+					mJumpTimeLeft -= deltaTime;
 					if(mJumpTimeLeft <= 0)
 					{
 						SetJumping(true);
@@ -1006,17 +1005,17 @@ public class FMob : MonoBehaviour
 		
 		if(!jumpLocationJump)
 		{
-			if(gIsGrounded == false)
+			if(grounded == false)
 			{
 				if(mCharacterController != null || mMobController != null)
 				{
-					mCurrentFallVelocity -= (float) deltaTime * FApp.World.Gravity;
+					mCurrentFallVelocity -= deltaTime * FApp.World.Gravity;
 				}
 			}
 			movementVelocity.y += mCurrentFallVelocity;
 		}
 		
-		Vector3 mvmt = (float) deltaTime * movementVelocity;
+		Vector3 mvmt = deltaTime * movementVelocity;
 		if(mCharacterController != null)
 		{
 			mCharacterController.Move(mvmt);	
@@ -1027,7 +1026,7 @@ public class FMob : MonoBehaviour
 		}
 		else if(!mIsDead && mvmt.sqrMagnitude > 0.0000001f)
 		{
-			gameObject.transform.position += (float) deltaTime * movementVelocity;			
+			gameObject.transform.position += deltaTime * movementVelocity;			
 		}
 	}
 	
@@ -1147,10 +1146,10 @@ public class FMob : MonoBehaviour
 			return;
 		}
 		
-		GameObject om = other.gameObject;
+		GameObject otherObject = other.gameObject;
 		FHero hero = FApp.Hero;
 		
-		if((bool)hero && om == hero.StompCollider)
+		if(hero && otherObject == hero.StompCollider)
 		{
 			hero.AddStompContact(this);
 			
@@ -1160,10 +1159,10 @@ public class FMob : MonoBehaviour
 			}
 		}
 		
-		if(om.transform.parent != null)
+		if(otherObject.transform.parent != null)
 		{
-			GameObject op = om.transform.parent.gameObject;
-			if(op != null && op.GetComponent<FHero>() != null)
+			GameObject otherParent = otherObject.transform.parent.gameObject;
+			if(otherParent != null && otherParent.GetComponent<FHero>() != null)
 			{
 				if(hero.Alive == false)
 				{
@@ -1178,7 +1177,7 @@ public class FMob : MonoBehaviour
 				bool doesStomp = Stompable && hero.IsStomping;
 				if(doesStomp)
 				{
-					if(om == FApp.Hero.StompCollider)
+					if(otherObject == FApp.Hero.StompCollider)
 					{
 						Stomp(hero.StompID);
 					}
@@ -1226,10 +1225,10 @@ public class FMob : MonoBehaviour
 							PlayAttackAnim();
 							
 							float length = 0;
-							AnimationState ps = AnimationObject.GetComponent<Animation>()[mLastPlayedAnim];
-							if(ps != null)
+							AnimationState state = AnimationObject.GetComponent<Animation>()[mLastPlayedAnim];
+							if(state != null)
 							{
-								length = ps.length;
+								length = state.length;
 							}
 							
 							if(mDoesPatrol)
@@ -1270,10 +1269,10 @@ public class FMob : MonoBehaviour
 	
 	public void OnTriggerExit(Collider other) 
 	{
-		GameObject om = other.gameObject;
+		GameObject otherObject = other.gameObject;
 		
 		FHero hero = FApp.Hero;
-		if(hero != null && om == FApp.Hero.StompCollider)
+		if(hero != null && otherObject == FApp.Hero.StompCollider)
 		{
 			hero.RemoveStompContact(this);
 		}
@@ -1356,8 +1355,8 @@ public class FMob : MonoBehaviour
 			if(HeroStunTime > 0 && !hero.Retaliate)
 			{
 				// flip x
-				Vector3 mod = HeroStunVelocity;
-				mod.x *= hero.HorizontalDirection.x;
+				Vector3 flippedVelocity = HeroStunVelocity;
+				flippedVelocity.x *= hero.HorizontalDirection.x;
 				
 				hero.QueueStun(HeroStunTime, false, true, HeroStunVelocity);
 				
@@ -1380,7 +1379,7 @@ public class FMob : MonoBehaviour
 		ApplyDamage();
 	}
 	
-	public bool IsKilledWhenTouched(GameObject gameObject)
+	public bool IsKilledWhenTouched(GameObject toucher)
 	{
 		if(!KilledWhenTouched)
 		{
@@ -1392,7 +1391,7 @@ public class FMob : MonoBehaviour
 			return true;
 		}
 		
-		if(FTypeManager.MatchesAnyType(gameObject, KilledWhenTouchedByTypes))
+		if(FTypeManager.MatchesAnyType(toucher, KilledWhenTouchedByTypes))
 		{
 			return true;
 		}
@@ -1413,26 +1412,25 @@ public class FMob : MonoBehaviour
 		}
 		
 		// Animation speed is adjusted for time factors. We need to update the jump amount accordingly.
-		float aDeltaTime = deltaTime * CalculateAnimSpeed();
+		float animDeltaTime = deltaTime * CalculateAnimSpeed();
 		
-		if(mJumpTimeLeft < aDeltaTime)
+		if(mJumpTimeLeft < animDeltaTime)
 		{
-			aDeltaTime = mJumpTimeLeft;
+			animDeltaTime = mJumpTimeLeft;
 			SetJumping(false);
 		}
 		else
 		{
 			mJumpTimeLeft -= deltaTime;
 		}
-		mCurrentFallVelocity += aDeltaTime * JumpAcceleration;			
+		mCurrentFallVelocity += animDeltaTime * JumpAcceleration;			
 	}
 	
 	protected float GetProjectileLocationDot()
 	{
 		Vector3 curToEnd = mProjectileLocation - gameObject.transform.position;
 		curToEnd.Normalize();
-		float dot = Vector3.Dot(curToEnd, mPatrolDirection);
-		return dot;
+		return Vector3.Dot(curToEnd, mPatrolDirection);
 	}
 	
 	public void HeadButt(GameObject butter)
@@ -1470,12 +1468,12 @@ public class FMob : MonoBehaviour
 			particle.transform.position = gameObject.transform.position;
 		}
 		
-		FLifespanAlphaFade lasp = particle.GetComponent<FLifespanAlphaFade>();
-		if(lasp == null)
+		FLifespanAlphaFade fade = particle.GetComponent<FLifespanAlphaFade>();
+		if(fade == null)
 		{
-			lasp = particle.AddComponent<FLifespanAlphaFade>();
-			lasp.FadeDelay = DeathParticleKillTime;
-			lasp.FadeTime = 0;
+			fade = particle.AddComponent<FLifespanAlphaFade>();
+			fade.FadeDelay = DeathParticleKillTime;
+			fade.FadeTime = 0;
 		}
 	}
 	
@@ -1497,12 +1495,12 @@ public class FMob : MonoBehaviour
 			particle.transform.position = gameObject.transform.position;
 		}
 		
-		FLifespanAlphaFade lasp = particle.GetComponent<FLifespanAlphaFade>();
-		if(lasp == null)
+		FLifespanAlphaFade fade = particle.GetComponent<FLifespanAlphaFade>();
+		if(fade == null)
 		{
-			lasp = particle.AddComponent<FLifespanAlphaFade>();
-			lasp.FadeDelay = 6.0f;
-			lasp.FadeTime = 0;
+			fade = particle.AddComponent<FLifespanAlphaFade>();
+			fade.FadeDelay = 6.0f;
+			fade.FadeTime = 0;
 		}
 	}
 	
@@ -1524,12 +1522,12 @@ public class FMob : MonoBehaviour
 			particle.transform.position = gameObject.transform.position;
 		}
 		
-		FLifespanAlphaFade lasp = particle.GetComponent<FLifespanAlphaFade>();
-		if(lasp == null)
+		FLifespanAlphaFade fade = particle.GetComponent<FLifespanAlphaFade>();
+		if(fade == null)
 		{
-			lasp = particle.AddComponent<FLifespanAlphaFade>();
-			lasp.FadeDelay = 1.0f;
-			lasp.FadeTime = 0;
+			fade = particle.AddComponent<FLifespanAlphaFade>();
+			fade.FadeDelay = 1.0f;
+			fade.FadeTime = 0;
 		}
 	}
 	
@@ -1697,8 +1695,8 @@ public class FMob : MonoBehaviour
 						
 						if(ProjectileTargetMode == FMob.ProjectileTargetModes.Forward)
 						{
-							bool rotOffset = ProjectileFacingRight();
-							fp.SetDirection(rotOffset);
+							bool toRight = ProjectileFacingRight();
+							fp.SetDirection(toRight);
 						}
 						else if(ProjectileTargetMode == FMob.ProjectileTargetModes.Hero)
 						{													
@@ -1750,21 +1748,21 @@ public class FMob : MonoBehaviour
 	protected bool IsFacingHero()
 	{
 		Vector3 heroPosition = FApp.Hero.transform.position;
-		Vector3 dFromHero = heroPosition - transform.position;
-		dFromHero.Normalize();
+		Vector3 toHero = heroPosition - transform.position;
+		toHero.Normalize();
 		
-		bool rotOffset = true;
+		bool faceRight = true;
 		
 		if(Mathf.Sign(transform.localScale.x) != Mathf.Sign(mOriginalScaleX))
 		{
-			rotOffset = false;
+			faceRight = false;
 		}
 		
-		if(rotOffset && dFromHero.x < 0)
+		if(faceRight && toHero.x < 0)
 		{
 			return false;
 		}
-		if(!rotOffset && dFromHero.x > 0)
+		if(!faceRight && toHero.x > 0)
 		{
 			return false;
 		}
@@ -1975,14 +1973,12 @@ public class FMob : MonoBehaviour
 		
 		if(PatrolMode == PatrolModes.RunFromHero)
 		{
-			float lrm = FApp.Hero.LootRatModifier;
-			return Speed * lrm;
+			return Speed * FApp.Hero.LootRatModifier;
 		}
 		
 		if(FTypeManager.IsType(gameObject, FType.TypeSpider))
 		{
-			float sms = hero.SpiderSpeedModifier;
-			return Speed * sms;
+			return Speed * hero.SpiderSpeedModifier;
 			
 		}
 		
@@ -2007,14 +2003,14 @@ public class FMob : MonoBehaviour
 			return 0.0f;
 		}
 		
-		float ss = 1.0f;
+		float speed = 1.0f;
 		
 		// this is the hit pause, so freeze all
 		if(FApp.World.MobTimeFactor <= FUtil.Epsilon)
 		{
 			return 0.0f;
 		}
-		ss *= FApp.World.MobTimeFactor;
+		speed *= FApp.World.MobTimeFactor;
 		
 		if(FTypeManager.IsType(gameObject, FType.TypeSpider))
 		{
@@ -2023,9 +2019,9 @@ public class FMob : MonoBehaviour
 				return 0;
 			}
 			
-			ss *= hero.SpiderSpeedModifier;
+			speed *= hero.SpiderSpeedModifier;
 		}
 		
-		return ss;
+		return speed;
 	}	
 }

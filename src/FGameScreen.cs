@@ -520,7 +520,7 @@ public class FGameScreen : FScreen
 		System.IO.File.Delete(path);	
 
 		FApp.HUD.HUDCamera.enabled = false;
-		Application.CaptureScreenshot("temp.png");
+		ScreenCapture.CaptureScreenshot("temp.png");
 		
 		float startTime = Time.realtimeSinceStartup;
 		while (true)

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Audio;
 
 using System.Collections;
 using System.Collections.Generic;

@@ -1,8 +1,7 @@
 // Stand-in for Unity's Application: a playing Android player (not the editor). persistentDataPath is
 // the folder named by the GAME_DATA_DIR environment variable, else one under the system temp folder.
 // Scene loads go through the scenes the host registered (Engine.RegisterScene) and happen at the end
-// of the frame. OpenURL only logs the address; nothing is opened. CaptureScreenshot writes a 1x1
-// placeholder PNG.
+// of the frame. OpenURL only logs the address; nothing is opened.
 using System;
 using System.IO;
 
@@ -34,16 +33,6 @@ namespace UnityEngine
         public static void OpenURL(string url)
         {
             Debug.Log("OpenURL: " + url);
-        }
-
-        // a 1x1 transparent PNG
-        static readonly byte[] Placeholder = Convert.FromBase64String(
-            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
-
-        /// <summary>Writes a placeholder image; a relative name goes under persistentDataPath, as on a device.</summary>
-        public static void CaptureScreenshot(string filename)
-        {
-            File.WriteAllBytes(Path.Combine(persistentDataPath, filename), Placeholder);
         }
 
         /// <summary>At the end of the frame: destroys the scene's objects (except DontDestroyOnLoad ones), then builds the named scene.</summary>

@@ -65,3 +65,11 @@ namespace UnityEngine
     {
     }
 }
+
+namespace UnityEngine.Audio
+{
+    // The game imports this namespace but uses none of its types (mixers); a namespace exists only with a type in it.
+    internal sealed class AudioNamespace
+    {
+    }
+}

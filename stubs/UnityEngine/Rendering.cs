@@ -2,8 +2,9 @@
 // systems store what they are given; nothing is drawn. Camera maps viewport to world with a plain
 // orthographic projection (960x640 screen aspect). A renderer's material/materials getters make
 // the renderer's own copies, as in Unity. Gizmos and GUILayout draw nothing (there is no editor or
-// IMGUI); quality levels only are stored.
+// IMGUI); quality levels only are stored; ScreenCapture writes a 1x1 placeholder PNG.
 using System;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -366,5 +367,18 @@ namespace UnityEngine
 
     public sealed class GUILayoutOption
     {
+    }
+
+    public static class ScreenCapture
+    {
+        // a 1x1 transparent PNG
+        static readonly byte[] Placeholder = Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
+
+        /// <summary>Writes a placeholder image; a relative name goes under persistentDataPath, as on a device.</summary>
+        public static void CaptureScreenshot(string filename)
+        {
+            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, filename), Placeholder);
+        }
     }
 }
